@@ -1,0 +1,10 @@
+/*
+ * Contract that cancels a pushed notification identified by an integer id.
+ */
+namespace TALLEMEX.Abstractions
+{
+    public interface IPushCancel
+    {
+        void CancelPush(int id);
+    }
+}

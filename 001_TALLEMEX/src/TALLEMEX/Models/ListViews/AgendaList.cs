@@ -1,0 +1,12 @@
+/*
+ * Wraps one Agenda with a list id and a display title.
+ */
+namespace TALLEMEX.Models.ListViews
+{
+    public class AgendaList
+    {
+        public int idListAgenda { get; set; }
+        public string TitleAgenda { get; set; }
+        public Agenda agenda { get; set; }
+    }
+}

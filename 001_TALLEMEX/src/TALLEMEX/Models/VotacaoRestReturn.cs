@@ -1,0 +1,11 @@
+/*
+ * Reply shape holding a message text and a boolean status flag.
+ */
+namespace TALLEMEX.Models
+{
+    public class VotacaoRestReturn
+    {
+        public string message { get; set; }
+        public bool status { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+/*
+ * Two-value alignment choice, Left or Right, for placing an image.
+ */
+using Xamarin.Forms;
+
+namespace TALLEMEX.UI.Controls
+{
+    public enum ImageAlignment
+    {
+        Left,
+        Right
+    }
+}

@@ -1,0 +1,27 @@
+/*
+ * Code-behind for the travel-details page, which builds the compiled XAML layout whose bindings
+ * read from a HospedagemViewModel.
+ */
+using TALLEMEX.ViewModels;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+
+namespace TALLEMEX.View
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class HospedagemPage : BasePage
+    {
+        /// <summary>
+        /// Yields null whenever BindingContext is not a HospedagemViewModel.
+        /// </summary>
+        HospedagemViewModel ViewModel => BindingContext as HospedagemViewModel;
+
+        public HospedagemPage()
+        {
+            InitializeComponent();
+
+            BindingContext = ViewModel;
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using System.Threading.Tasks;
+
+namespace TALLEMEX.ViewModels
+{
+    public class AgendaListSelectionsViewModel : BaseViewModel
+    {
+        public override Task LoadAsync()
+        {
+            return base.LoadAsync();
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using _TALLEMEX.Extensions;
+using _TALLEMEX.ViewModels;
+
+namespace _TALLEMEX.View
+{
+    public partial class CertificadoDetailPage
+    {
+        CertificadoDetailViewModel ViewModel => BindingContext as CertificadoDetailViewModel;
+
+        public CertificadoDetailPage()
+        {
+            BindingContext = ViewModel;
+            InitializeComponent();
+        }
+    }
+}

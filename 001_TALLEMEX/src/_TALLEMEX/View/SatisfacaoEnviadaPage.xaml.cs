@@ -1,0 +1,29 @@
+using System;
+using _TALLEMEX.ViewModels;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace _TALLEMEX.View
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class SatisfacaoEnviadaPage : BasePage
+    {
+        SatisfacaoEnviadaViewModel ViewModel => BindingContext as SatisfacaoEnviadaViewModel;
+
+        public SatisfacaoEnviadaPage()
+        {
+            InitializeComponent();
+            BindingContext = ViewModel;
+        }
+
+        protected override async void OnAppearing()
+        {
+            if (ViewModel == null)
+                return;
+            await ViewModel.LoadAsync();
+            ViewModel.TranslateString.Text = "Voltar a Home".ToUpper();
+            EnviarButton.Text = ViewModel.TranslateString.traducao;
+            ViewModel.Navigation = Navigation;
+        }
+    }
+}

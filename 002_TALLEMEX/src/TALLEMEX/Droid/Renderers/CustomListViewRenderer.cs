@@ -1,0 +1,27 @@
+using Android.Content;
+using TALLEMEX.Droid.Renderers;
+using Android.Views;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+
+[assembly: ExportRenderer(typeof(ListView), typeof(CustomListViewRenderer))]
+
+namespace TALLEMEX.Droid.Renderers
+{
+	public class CustomListViewRenderer : ListViewRenderer
+	{
+		public CustomListViewRenderer(Context context) : base(context)
+		{
+		}
+
+		protected override void OnElementChanged(ElementChangedEventArgs<ListView> e)
+		{
+			base.OnElementChanged(e);
+
+			if (Control != null)
+			{
+                Control.SetSelector(TALLEMEX.Droid.Resource.Layout.empty_selector);
+            }
+		}
+	}
+}
