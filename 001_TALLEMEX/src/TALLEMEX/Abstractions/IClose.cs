@@ -1,7 +1,7 @@
 /*
  * Contract with a single call that closes the application.
  */
-namespace TALLEMEX.Abstractions
+namespace _TALLEMEX.Abstractions
 {
     public interface IClose
     {

@@ -2,7 +2,7 @@
  * Contract returning three strings: a file location, a download directory and a photo file
  * location.
  */
-namespace TALLEMEX.Abstractions
+namespace _TALLEMEX.Abstractions
 {
     public interface IConnectFileService
     {

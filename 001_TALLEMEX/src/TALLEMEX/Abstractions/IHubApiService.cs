@@ -6,12 +6,12 @@
  * typed models, plain strings, booleans or dictionaries depending on the call, so callers must
  * check each signature to see how success is reported.
  */
-using TALLEMEX.Models;
+using _TALLEMEX.Models;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
 
-namespace TALLEMEX.Abstractions
+namespace _TALLEMEX.Abstractions
 {
     public interface IHubApiService
     {

@@ -1,9 +1,9 @@
 /*
  * Contract that raises a local notification built from one Contato.
  */
-using TALLEMEX.Models;
+using _TALLEMEX.Models;
 
-namespace TALLEMEX.Abstractions
+namespace _TALLEMEX.Abstractions
 {
     public interface ILocalPush
     {

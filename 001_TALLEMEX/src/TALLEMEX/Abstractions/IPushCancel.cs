@@ -1,7 +1,7 @@
 /*
  * Contract that cancels a pushed notification identified by an integer id.
  */
-namespace TALLEMEX.Abstractions
+namespace _TALLEMEX.Abstractions
 {
     public interface IPushCancel
     {

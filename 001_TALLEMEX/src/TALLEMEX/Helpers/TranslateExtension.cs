@@ -15,11 +15,11 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Resources;
-using TALLEMEX.Models;
-using TALLEMEX.Service;
-using TALLEMEX.UI.Controls;
+using _TALLEMEX.Models;
+using _TALLEMEX.Service;
+using _TALLEMEX.UI.Controls;
 
-namespace TALLEMEX.Helpers
+namespace _TALLEMEX.Helpers
 {
     [ContentProperty("Text")]
     public class TranslateExtension : IMarkupExtension

@@ -3,9 +3,9 @@
  * notes, and derives from ModelBackup.
  */
 using System;
-using TALLEMEX.Service;
+using _TALLEMEX.Service;
 
-namespace TALLEMEX.Models
+namespace _TALLEMEX.Models
 {
     public class VersionAppModel : ModelBackup
     {

@@ -1,7 +1,7 @@
 /*
  * Reply shape holding a message text and a boolean status flag.
  */
-namespace TALLEMEX.Models
+namespace _TALLEMEX.Models
 {
     public class VotacaoRestReturn
     {

@@ -1,12 +1,12 @@
-using TALLEMEX.Models;
-using TALLEMEX.UI.Controls;
-using TALLEMEX.ViewModels;
-using TALLEMEX.View.RegisterPerson;
+using _TALLEMEX.Models;
+using _TALLEMEX.UI.Controls;
+using _TALLEMEX.ViewModels;
+using _TALLEMEX.View.RegisterPerson;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 
-namespace TALLEMEX.View
+namespace _TALLEMEX.View
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AtividadePage : BasePage

@@ -1,5 +1,5 @@
-using TALLEMEX.UI.Behaviors;
-using TALLEMEX.ViewModels;
+using _TALLEMEX.UI.Behaviors;
+using _TALLEMEX.ViewModels;
 using FFImageLoading.Forms;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
@@ -8,7 +8,7 @@ using Plugin.Permissions.Abstractions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace TALLEMEX.View
+namespace _TALLEMEX.View
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ConfigVisitCardPage : BasePage

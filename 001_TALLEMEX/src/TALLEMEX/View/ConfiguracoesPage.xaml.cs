@@ -1,8 +1,8 @@
-using TALLEMEX.Models;
-using TALLEMEX.Service;
-using TALLEMEX.UI.Controls;
-using TALLEMEX.UI.Util;
-using TALLEMEX.ViewModels;
+using _TALLEMEX.Models;
+using _TALLEMEX.Service;
+using _TALLEMEX.UI.Controls;
+using _TALLEMEX.UI.Util;
+using _TALLEMEX.ViewModels;
 using Rg.Plugins.Popup.Services;
 using System;
 using System.Linq;
@@ -10,7 +10,7 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace TALLEMEX.View;
+namespace _TALLEMEX.View;
 
 [XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class ConfiguracoesPage : BasePage

@@ -1,15 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TALLEMEX.Modal;
-using TALLEMEX.UI.Controls;
-using TALLEMEX.ViewModels;
+using _TALLEMEX.Modal;
+using _TALLEMEX.UI.Controls;
+using _TALLEMEX.ViewModels;
 using Plugin.Multilingual;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace TALLEMEX.View
+namespace _TALLEMEX.View
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CustomizedCardPage : BasePage

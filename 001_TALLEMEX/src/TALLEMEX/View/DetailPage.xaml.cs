@@ -1,11 +1,11 @@
 using System;
 using FFImageLoading.Args;
 using FFImageLoading.Forms;
-using TALLEMEX.ViewModels;
+using _TALLEMEX.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace TALLEMEX.View
+namespace _TALLEMEX.View
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DetailPage : BasePage

@@ -2,12 +2,12 @@
  * Code-behind for the travel-details page, which builds the compiled XAML layout whose bindings
  * read from a HospedagemViewModel.
  */
-using TALLEMEX.ViewModels;
+using _TALLEMEX.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 
-namespace TALLEMEX.View
+namespace _TALLEMEX.View
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class HospedagemPage : BasePage

@@ -1,11 +1,11 @@
-using TALLEMEX.UI.Effects;
-using TALLEMEX.ViewModels;
+using _TALLEMEX.UI.Effects;
+using _TALLEMEX.ViewModels;
 using FFImageLoading.Forms;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace TALLEMEX.View
+namespace _TALLEMEX.View
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class LoginSMSPage : BasePage

@@ -1,9 +1,9 @@
-using TALLEMEX.Interfaces;
-using TALLEMEX.Models;
-using TALLEMEX.Service;
-using TALLEMEX.UI.Controls;
-using TALLEMEX.UI.Util;
-using TALLEMEX.ViewModels;
+using _TALLEMEX.Interfaces;
+using _TALLEMEX.Models;
+using _TALLEMEX.Service;
+using _TALLEMEX.UI.Controls;
+using _TALLEMEX.UI.Util;
+using _TALLEMEX.ViewModels;
 using Rg.Plugins.Popup.Extensions;
 using System;
 using System.Collections.Generic;
@@ -12,7 +12,7 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace TALLEMEX.View
+namespace _TALLEMEX.View
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MainPage : MasterDetailPage

@@ -4,7 +4,7 @@ using FFImageLoading.Forms;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace TALLEMEX.View
+namespace _TALLEMEX.View
 {
     public partial class MasterPage : BasePage
     {

@@ -1,17 +1,17 @@
 using System;
 using System.Linq;
-using TALLEMEX.UI.Behaviors;
-using TALLEMEX.UI.Converters;
-using TALLEMEX.UI.Controls;
-using TALLEMEX.UI.Effects;
-using TALLEMEX.ViewModels;
+using _TALLEMEX.UI.Behaviors;
+using _TALLEMEX.UI.Converters;
+using _TALLEMEX.UI.Controls;
+using _TALLEMEX.UI.Effects;
+using _TALLEMEX.ViewModels;
 using FFImageLoading.Forms;
 using FFImageLoading.Transformations;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Grid = Xamarin.Forms.Grid;
 
-namespace TALLEMEX.View
+namespace _TALLEMEX.View
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MensagemContatoPage : BasePage

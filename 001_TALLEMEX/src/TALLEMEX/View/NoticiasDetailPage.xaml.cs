@@ -1,10 +1,10 @@
-using TALLEMEX.ViewModels;
+using _TALLEMEX.ViewModels;
 using FFImageLoading.Forms;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace TALLEMEX.View
+namespace _TALLEMEX.View
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class NoticiasDetailPage : BasePage

@@ -1,9 +1,9 @@
 using System;
-using TALLEMEX.Dtos.Cortesia;
-using TALLEMEX.Services;
-using TALLEMEX.ViewModels;
-using TALLEMEX.Helpers;
-using TALLEMEX.Resources;
+using _TALLEMEX.Dtos.Cortesia;
+using _TALLEMEX.Services;
+using _TALLEMEX.ViewModels;
+using _TALLEMEX.Helpers;
+using _TALLEMEX.Resources;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Essentials;
 using Microsoft.AspNetCore.SignalR.Client;
@@ -14,7 +14,7 @@ using System.Net.WebSockets;
 using System.Net.Http;
 using Plugin.Media.Abstractions;
 using Microsoft.EntityFrameworkCore;
-namespace TALLEMEX.View
+namespace _TALLEMEX.View
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ParticipantesPage : BasePage

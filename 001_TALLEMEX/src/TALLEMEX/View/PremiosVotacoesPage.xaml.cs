@@ -2,10 +2,10 @@
  * Builds the awards-and-votes page from its markup and exposes the markup's binding context as a
  * typed view model.
  */
-using TALLEMEX.ViewModels;
+using _TALLEMEX.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-namespace TALLEMEX.View
+namespace _TALLEMEX.View
 {
     public partial class PremiosVotacoesPage : BasePage
     {

@@ -1,11 +1,11 @@
-using TALLEMEX.Controller;
-using TALLEMEX.Model;
-using TALLEMEX.Resources;
-using TALLEMEX.Utils;
+using _TALLEMEX.Controller;
+using _TALLEMEX.Model;
+using _TALLEMEX.Resources;
+using _TALLEMEX.Utils;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace TALLEMEX.View
+namespace _TALLEMEX.View
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SatisfacaoPage: BasePage

@@ -2,10 +2,10 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using TALLEMEX.Models;
+using _TALLEMEX.Models;
 using Xamarin.Forms;
 
-namespace TALLEMEX.ViewModels
+namespace _TALLEMEX.ViewModels
 {
     /// <summary>
     /// ViewModel responsável por realizar mapeamento dos dados de uma atividade

@@ -1,6 +1,6 @@
 using System.Threading.Tasks;
 
-namespace TALLEMEX.ViewModels
+namespace _TALLEMEX.ViewModels
 {
     public class AgendaListSelectionsViewModel : BaseViewModel
     {

@@ -1,6 +1,6 @@
-using TALLEMEX.Models;
-using TALLEMEX.UI.Controls;
-using TALLEMEX.View;
+using _TALLEMEX.Models;
+using _TALLEMEX.UI.Controls;
+using _TALLEMEX.View;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -13,7 +13,7 @@ using Plugin.Connectivity;
 using Rg.Plugins.Popup.Extensions;
 using Xamarin.Forms;
 
-namespace TALLEMEX.ViewModels
+namespace _TALLEMEX.ViewModels
 {
     public class AgendaViewModel : BaseViewModel
    {

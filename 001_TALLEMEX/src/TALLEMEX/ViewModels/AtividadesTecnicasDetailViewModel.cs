@@ -1,8 +1,8 @@
-using TALLEMEX.Models;
+using _TALLEMEX.Models;
 using System.Windows.Input;
 using Xamarin.Forms;
 
-namespace TALLEMEX.ViewModels
+namespace _TALLEMEX.ViewModels
 {
     public class AtividadesTecnicasDetailViewModel : BaseViewModel
     {

@@ -12,7 +12,7 @@ using System.Windows.Input;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 
-namespace TALLEMEX.ViewModels
+namespace _TALLEMEX.ViewModels
 {
     public class DisplayAlertViewModel : BaseViewModel
     {

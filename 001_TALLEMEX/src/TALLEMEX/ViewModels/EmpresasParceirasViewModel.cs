@@ -12,12 +12,12 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
-using TALLEMEX.Models;
+using _TALLEMEX.Models;
 using FFImageLoading.Forms;
 using FFImageLoading.Transformations;
 using Xamarin.Forms;
 
-namespace TALLEMEX.ViewModels
+namespace _TALLEMEX.ViewModels
 {
     public class EmpresasParceirasViewModel : BaseViewModel
     {

@@ -11,11 +11,11 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using TALLEMEX.Models;
-using TALLEMEX.UI.Controls;
+using _TALLEMEX.Models;
+using _TALLEMEX.UI.Controls;
 using Xamarin.Forms;
 
-namespace TALLEMEX.ViewModels
+namespace _TALLEMEX.ViewModels
 {
     public class EnsalamentoViewModel : BaseViewModel
     {

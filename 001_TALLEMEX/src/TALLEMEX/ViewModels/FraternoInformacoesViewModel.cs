@@ -4,7 +4,7 @@
  */
 using System.Threading.Tasks;
 
-namespace TALLEMEX.ViewModels
+namespace _TALLEMEX.ViewModels
 {
     public class FraternoInformacoesViewModel : BaseViewModel
     {

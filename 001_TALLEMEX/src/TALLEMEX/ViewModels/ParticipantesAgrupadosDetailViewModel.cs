@@ -1,6 +1,6 @@
-using TALLEMEX.Models;
-using TALLEMEX.Service;
-using TALLEMEX.UI.Util;
+using _TALLEMEX.Models;
+using _TALLEMEX.Service;
+using _TALLEMEX.UI.Util;
 using Plugin.Multilingual;
 using System;
 using System.Collections.Generic;
@@ -9,7 +9,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
 
-namespace TALLEMEX.ViewModels
+namespace _TALLEMEX.ViewModels
 {
     public class ParticipantesAgrupadosDetailViewModel : BaseViewModel
     {

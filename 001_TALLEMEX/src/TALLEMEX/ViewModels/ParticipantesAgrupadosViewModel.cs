@@ -1,5 +1,5 @@
-using TALLEMEX.Models;
-using TALLEMEX.UI.Util;
+using _TALLEMEX.Models;
+using _TALLEMEX.UI.Util;
 using FFImageLoading;
 using Plugin.Multilingual;
 using Plugin.Permissions;
@@ -13,7 +13,7 @@ using System.Windows.Input;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 
-namespace TALLEMEX.ViewModels
+namespace _TALLEMEX.ViewModels
 {
     public class ParticipantesAgrupadosViewModel : BaseViewModel
     {

@@ -2,17 +2,17 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using TALLEMEX.Abstractions;
-using TALLEMEX.Models;
-using TALLEMEX.Service;
+using _TALLEMEX.Abstractions;
+using _TALLEMEX.Models;
+using _TALLEMEX.Service;
 using Xamarin.Forms;
-using TALLEMEX.UI.Util;
+using _TALLEMEX.UI.Util;
 
-namespace TALLEMEX.ViewModels {
+namespace _TALLEMEX.ViewModels {
     public class ParticipantesConfirmadosViewModel : BaseViewModel {
-        public System.Collections.ObjectModel.ObservableCollection<TALLEMEX.Models.Participantes> Participantes { get; }
-        public System.Collections.ObjectModel.ObservableCollection<TALLEMEX.Models.Participantes> ParticipantesBackupSearch { get; }
-        public System.Collections.ObjectModel.ObservableCollection<TALLEMEX.Models.Participantes> ParticipantesFiltrados { get; }
+        public System.Collections.ObjectModel.ObservableCollection<_TALLEMEX.Models.Participantes> Participantes { get; }
+        public System.Collections.ObjectModel.ObservableCollection<_TALLEMEX.Models.Participantes> ParticipantesBackupSearch { get; }
+        public System.Collections.ObjectModel.ObservableCollection<_TALLEMEX.Models.Participantes> ParticipantesFiltrados { get; }
         private int eventCode;
         private int user;
         private string list;
@@ -39,7 +39,7 @@ namespace TALLEMEX.ViewModels {
             set { SetProperty(ref visibleSearch, value); }
         }
 
-        public Command<TALLEMEX.Models.Participantes> ShowParticipantesCommand { get; }
+        public Command<_TALLEMEX.Models.Participantes> ShowParticipantesCommand { get; }
         public Command SearchParticipantesCommand { get; }
         public ICommand SelectedParticipantesCommand { get; private set; }
 

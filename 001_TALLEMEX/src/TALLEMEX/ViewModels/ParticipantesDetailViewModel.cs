@@ -2,14 +2,14 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using TALLEMEX.Abstractions;
-using TALLEMEX.Models;
-using TALLEMEX.Service;
-using TALLEMEX.Views;
+using _TALLEMEX.Abstractions;
+using _TALLEMEX.Models;
+using _TALLEMEX.Service;
+using _TALLEMEX.Views;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 
-namespace TALLEMEX.ViewModels {
+namespace _TALLEMEX.ViewModels {
     public class ParticipantesDetailViewModel : BaseViewModel {
         public Participantes Participante { get; set; }
         public Contato Contato { get; set; }

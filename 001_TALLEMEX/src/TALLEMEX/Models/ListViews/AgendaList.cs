@@ -1,7 +1,7 @@
 /*
  * Wraps one Agenda with a list id and a display title.
  */
-namespace TALLEMEX.Models.ListViews
+namespace _TALLEMEX.Models.ListViews
 {
     public class AgendaList
     {

@@ -5,7 +5,7 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 
-namespace TALLEMEX.Models.ListViews
+namespace _TALLEMEX.Models.ListViews
 {
     public class ListViewEventos : ObservableCollection<Eventos>
     {

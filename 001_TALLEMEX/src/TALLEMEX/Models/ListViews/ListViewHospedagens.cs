@@ -4,9 +4,9 @@
  */
 using System.Collections.ObjectModel;
 using System.Collections.Generic;
-using TALLEMEX.UI.Controls;
+using _TALLEMEX.UI.Controls;
 
-namespace TALLEMEX.Models.ListViews
+namespace _TALLEMEX.Models.ListViews
 {
     public class ListViewHospedagens : ObservableCollection<Hospedagens>
     {

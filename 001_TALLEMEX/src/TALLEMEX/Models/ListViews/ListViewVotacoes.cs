@@ -3,9 +3,9 @@
  * ListVotacoes carries one award option with its ids, category, image, name, description and two
  * flags, VotoLiberado and TextoInformativo.
  */
-using TALLEMEX.Service;
+using _TALLEMEX.Service;
 
-namespace TALLEMEX.Models.ListViews
+namespace _TALLEMEX.Models.ListViews
 {
     public class ListRadio
     {

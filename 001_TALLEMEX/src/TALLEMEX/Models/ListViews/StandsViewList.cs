@@ -2,7 +2,7 @@
  * Row models that place up to three items side by side: StandsViewList holds three StandsModel
  * entries and PatrofcinadorViewList holds three Cota entries, filled in order by each constructor.
  */
-namespace TALLEMEX.Models.ListViews
+namespace _TALLEMEX.Models.ListViews
 {
     public class StandsViewList
     {

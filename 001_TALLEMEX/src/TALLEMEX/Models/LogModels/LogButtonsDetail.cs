@@ -2,11 +2,11 @@
  * Loads the latest saved DetailButtons record from the inherited serviceBackup as soon as an
  * instance is built, and exposes it through the buttonsLog field.
  */
-using TALLEMEX.UI.Menu;
-using TALLEMEX.ViewModels;
+using _TALLEMEX.UI.Menu;
+using _TALLEMEX.ViewModels;
 
 
-namespace TALLEMEX.Models.LogModels
+namespace _TALLEMEX.Models.LogModels
 {
     public class LogButtonsDetail: BaseViewModel
     {

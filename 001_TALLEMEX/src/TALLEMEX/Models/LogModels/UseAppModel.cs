@@ -1,9 +1,9 @@
 /*
  * Pairs a page name with a use count, as a ModelBackup-derived record.
  */
-using TALLEMEX.Service;
+using _TALLEMEX.Service;
 
-namespace TALLEMEX.Models.LogModels
+namespace _TALLEMEX.Models.LogModels
 {
     public class UseAppModel: ModelBackup
     {

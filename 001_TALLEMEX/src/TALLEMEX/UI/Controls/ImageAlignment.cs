@@ -3,7 +3,7 @@
  */
 using Xamarin.Forms;
 
-namespace TALLEMEX.UI.Controls
+namespace _TALLEMEX.UI.Controls
 {
     public enum ImageAlignment
     {

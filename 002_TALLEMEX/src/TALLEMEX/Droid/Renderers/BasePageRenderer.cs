@@ -6,18 +6,18 @@ using Android.Widget;
 using Plugin.CurrentActivity;
 using System;
 using System.Linq;
-using TALLEMEX.Droid.Renderers;
-using TALLEMEX.Models;
-using TALLEMEX.Service;
-using TALLEMEX.View;
-using TALLEMEX.ViewModels;
+using _TALLEMEX.Droid.Renderers;
+using _TALLEMEX.Models;
+using _TALLEMEX.Service;
+using _TALLEMEX.View;
+using _TALLEMEX.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Application = Xamarin.Forms.Application;
 
 [assembly: ExportRenderer(typeof(Page), typeof(BasePageRenderer))]
 
-namespace TALLEMEX.Droid.Renderers
+namespace _TALLEMEX.Droid.Renderers
 {
     public class BasePageRenderer : PageRenderer
     {

@@ -1,12 +1,12 @@
 using Android.Content;
-using TALLEMEX.Droid.Renderers;
+using _TALLEMEX.Droid.Renderers;
 using Android.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
 [assembly: ExportRenderer(typeof(ListView), typeof(CustomListViewRenderer))]
 
-namespace TALLEMEX.Droid.Renderers
+namespace _TALLEMEX.Droid.Renderers
 {
 	public class CustomListViewRenderer : ListViewRenderer
 	{

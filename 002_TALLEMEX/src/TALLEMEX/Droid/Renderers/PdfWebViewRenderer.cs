@@ -1,10 +1,10 @@
-using TALLEMEX.Droid.Renderers;
+using _TALLEMEX.Droid.Renderers;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
 [assembly: ExportRenderer(typeof(WebView), typeof(PdfWebViewRenderer))]
 
-namespace TALLEMEX.Droid.Renderers
+namespace _TALLEMEX.Droid.Renderers
 {
     public class PdfWebViewRenderer : WebViewRenderer
     {

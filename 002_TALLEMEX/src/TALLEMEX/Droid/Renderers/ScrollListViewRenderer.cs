@@ -1,8 +1,8 @@
 using System.ComponentModel;
 using System.Linq;
-using TALLEMEX.Droid.Renderers;
+using _TALLEMEX.Droid.Renderers;
 using Android.Views;
-using TALLEMEX.UI.Controls;
+using _TALLEMEX.UI.Controls;
 using System.Collections;
 using System.Collections.Generic;
 using Xamarin.Forms;
@@ -10,7 +10,7 @@ using Xamarin.Forms.Platform.Android;
 
 [assembly: ExportRenderer(typeof(ListView), typeof(ScrollListViewRenderer))]
 
-namespace TALLEMEX.Droid.Renderers
+namespace _TALLEMEX.Droid.Renderers
 {
     public class ScrollListViewRenderer : ListViewRenderer
     {

@@ -1,0 +1,1 @@
+System.Console.WriteLine("TALLEMEX device stand-in: not ready yet");
