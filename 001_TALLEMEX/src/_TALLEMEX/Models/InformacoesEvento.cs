@@ -1,0 +1,11 @@
+/*
+ * The event's "sobre" reply.
+ */
+using _TALLEMEX.Service;
+
+namespace _TALLEMEX.Models
+{
+    public class InformacoesEvento : ModelBackup
+    {
+    }
+}
