@@ -1,0 +1,176 @@
+/*
+ * Stand-in for the screen the Android platform draws: which page is visible (the top popup or
+ * alert, then the top modal, then the MainPage chain), Appearing/Disappearing as pages enter and
+ * leave that chain, pages made platform-enabled, alerts and action sheets held until answered
+ * (or answered from a queue), and the global navigation that, as on a device, refuses PushAsync
+ * outside a NavigationPage.
+ */
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Xamarin.Forms.Internals;
+
+namespace Xamarin.Forms.Platform.Android
+{
+    /// <summary>A dialog on the screen: an alert (Accept/Cancel), an action sheet (Buttons) or a prompt.</summary>
+    public class Dialog
+    {
+        public string Title, Message, Accept, Cancel, Destruction;
+        public string[] Buttons = new string[0];
+        internal Action<object> Reply;
+        /// <summary>Closes the dialog: true/false for an alert, the button text for an action sheet, the text for a prompt.</summary>
+        public void Answer(object value)
+        {
+            Screen.Dialogs.Remove(this);
+            Reply(value);
+            Headless.RunPending();
+        }
+    }
+
+    public static class Screen
+    {
+        static readonly object subscriber = new object();
+        static List<Page> chain = new List<Page>();
+        static bool refreshing;
+        internal static Application App;
+        /// <summary>Open dialogs, the last on top.</summary>
+        public static List<Dialog> Dialogs { get; } = new List<Dialog>();
+        /// <summary>Answers given in advance to the next dialogs (bool, button text or prompt text).</summary>
+        public static Queue<object> Answers { get; } = new Queue<object>();
+        /// <summary>The popup stack (Rg.Plugins.Popup), bottom first; set by whoever reads it.</summary>
+        public static Func<IEnumerable<Page>> Popups = () => Enumerable.Empty<Page>();
+
+        internal static void Install()
+        {
+            Dialogs.Clear();
+            Answers.Clear();
+            chain = new List<Page>();
+            App = null;
+            MessagingCenter.Unsubscribe<Page, AlertArguments>(subscriber, Page.AlertSignalName);
+            MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(subscriber, Page.ActionSheetSignalName);
+            MessagingCenter.Unsubscribe<Page, PromptArguments>(subscriber, Page.PromptSignalName);
+            MessagingCenter.Subscribe<Page, AlertArguments>(subscriber, Page.AlertSignalName, (p, a) =>
+                Show(new Dialog { Title = a.Title, Message = a.Message, Accept = a.Accept, Cancel = a.Cancel, Reply = v => a.SetResult(v is bool b && b) }));
+            MessagingCenter.Subscribe<Page, ActionSheetArguments>(subscriber, Page.ActionSheetSignalName, (p, a) =>
+                Show(new Dialog { Title = a.Title, Cancel = a.Cancel, Destruction = a.Destruction, Buttons = (a.Buttons ?? new string[0]).ToArray(), Reply = v => a.SetResult(v as string) }));
+            MessagingCenter.Subscribe<Page, PromptArguments>(subscriber, Page.PromptSignalName, (p, a) =>
+                Show(new Dialog { Title = a.Title, Message = a.Message, Accept = a.Accept, Cancel = a.Cancel, Reply = v => a.SetResult(v as string) }));
+        }
+
+        static void Show(Dialog dialog)
+        {
+            if (Answers.Count > 0) { dialog.Reply(Answers.Dequeue()); return; }
+            Dialogs.Add(dialog);
+        }
+
+        internal static void Start(Application app)
+        {
+            App = app;
+            app.NavigationProxy.Inner = new GlobalNavigation();
+            app.DescendantAdded += (s, e) => { if (e.Element is VisualElement v) Enable(v); };
+            app.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(Application.MainPage)) Refresh(); };
+            foreach (var e in app.Descendants().OfType<VisualElement>()) Enable(e);
+            app.SendStart();
+            Refresh();
+        }
+
+        static void Enable(VisualElement element)
+        {
+            foreach (var v in new[] { element }.Concat(element.Descendants().OfType<VisualElement>()))
+                ((IVisualElementController)v).IsPlatformEnabled = true;
+        }
+
+        /// <summary>The page the person sees, popups excluded: the top modal or MainPage, down its current pages.</summary>
+        public static Page CurrentPage => MainChain().LastOrDefault();
+
+        /// <summary>The top popup page, if any.</summary>
+        public static Page TopPopup => Popups().LastOrDefault();
+
+        static List<Page> MainChain()
+        {
+            var list = new List<Page>();
+            if (App == null) return list;
+            var page = App.NavigationProxy.ModalStack.LastOrDefault() ?? App.MainPage;
+            while (page != null)
+            {
+                list.Add(page);
+                switch (page)
+                {
+                    case NavigationPage nav: page = nav.CurrentPage; break;
+                    case FlyoutPage flyout:
+                        if (flyout.IsPresented && flyout.Flyout != null) list.Add(flyout.Flyout);
+                        page = flyout.Detail; break;
+                    case TabbedPage tabs: page = tabs.CurrentPage; break;
+                    case CarouselPage carousel: page = carousel.CurrentPage; break;
+                    default: page = null; break;
+                }
+            }
+            return list;
+        }
+
+        /// <summary>Sends Appearing/Disappearing to the pages that entered or left the visible chain (popups included).</summary>
+        public static void Refresh()
+        {
+            if (refreshing || App == null) return;
+            refreshing = true;
+            try
+            {
+                for (int n = 0; n < 20; n++)
+                {
+                    var now = MainChain().Concat(Popups()).ToList();
+                    if (now.SequenceEqual(chain)) break;
+                    var old = chain;
+                    chain = now;
+                    foreach (var p in old.Where(p => !now.Contains(p)).Reverse()) p.SendDisappearing();
+                    foreach (var p in now.Where(p => !old.Contains(p))) { Enable(p); p.SendAppearing(); }
+                }
+            }
+            finally { refreshing = false; }
+        }
+
+        /// <summary>The hardware back button as the platform handles it when the activity passes it on: the top modal or
+        /// MainPage gets it; false when nothing handled it (the activity then goes to the background).</summary>
+        public static bool SendBackPressed()
+        {
+            var page = App?.NavigationProxy.ModalStack.LastOrDefault() ?? App?.MainPage;
+            var handled = page != null && page.SendBackButtonPressed();
+            Headless.RunPending();
+            return handled;
+        }
+
+        /// <summary>The application's navigation outside any NavigationPage, as Android's platform does it.</summary>
+        class GlobalNavigation : INavigation
+        {
+            readonly List<Page> modals = new List<Page>();
+            static Exception NotSupported(string what) => new InvalidOperationException(what + " is not supported globally on Android, please use a NavigationPage.");
+            public IReadOnlyList<Page> ModalStack => modals;
+            public IReadOnlyList<Page> NavigationStack => new List<Page>();
+            public void InsertPageBefore(Page page, Page before) => throw NotSupported("InsertPageBefore");
+            public Task<Page> PopAsync() => throw NotSupported("PopAsync");
+            public Task<Page> PopAsync(bool animated) => throw NotSupported("PopAsync");
+            public Task PopToRootAsync() => throw NotSupported("PopToRootAsync");
+            public Task PopToRootAsync(bool animated) => throw NotSupported("PopToRootAsync");
+            public Task PushAsync(Page page) => throw NotSupported("PushAsync");
+            public Task PushAsync(Page page, bool animated) => throw NotSupported("PushAsync");
+            public void RemovePage(Page page) => throw NotSupported("RemovePage");
+            public Task<Page> PopModalAsync() => PopModalAsync(true);
+            public Task<Page> PopModalAsync(bool animated)
+            {
+                var page = modals.LastOrDefault();
+                if (page == null) throw new InvalidOperationException("No modal page to pop");
+                modals.Remove(page);
+                Refresh();
+                return Task.FromResult(page);
+            }
+            public Task PushModalAsync(Page page) => PushModalAsync(page, true);
+            public Task PushModalAsync(Page page, bool animated)
+            {
+                modals.Add(page);
+                Enable(page);
+                Refresh();
+                return Task.CompletedTask;
+            }
+        }
+    }
+}
