@@ -1,9 +1,7 @@
 using System;
-using _TALLEMEX.Dtos.Cortesia;
 using _TALLEMEX.Services;
 using _TALLEMEX.ViewModels;
 using _TALLEMEX.Helpers;
-using _TALLEMEX.Resources;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Essentials;
 using Microsoft.AspNetCore.SignalR.Client;

@@ -43,7 +43,7 @@ namespace _TALLEMEX.ViewModels
         /// <summary>
         /// After each PopulateGrid this holds exactly one item, StackPage.
         /// </summary>
-        public ObservableCollection<View> viewPage { get; }
+        public ObservableCollection<Xamarin.Forms.View> viewPage { get; }
 
         #endregion
 
@@ -83,7 +83,7 @@ namespace _TALLEMEX.ViewModels
             IsPatOpen = false;
             StackPage = new StackLayout();
             ShowDetailPatrocinador = new Command<Cota>(async (Cota patrocinador) => await ExecuteShowDetailPatrocinadorCommand(patrocinador));
-            viewPage = new ObservableCollection<View>();
+            viewPage = new ObservableCollection<Xamarin.Forms.View>();
             IsVisibleStack = false;
         }
 

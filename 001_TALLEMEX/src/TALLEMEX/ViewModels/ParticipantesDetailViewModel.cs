@@ -5,7 +5,6 @@ using System.Windows.Input;
 using _TALLEMEX.Abstractions;
 using _TALLEMEX.Models;
 using _TALLEMEX.Service;
-using _TALLEMEX.Views;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 

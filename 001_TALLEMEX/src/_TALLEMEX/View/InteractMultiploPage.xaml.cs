@@ -1,4 +1,3 @@
-using _TALLEMEX.Resources;
 using _TALLEMEX.ViewModels;
 using SkiaSharp;
 using System;

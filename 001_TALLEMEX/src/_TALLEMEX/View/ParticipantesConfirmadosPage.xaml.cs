@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using FFImageLoading.Forms;
 using FFImageLoading.Transformations;
-using _TALLEMEX.Service.Service;
 using _TALLEMEX.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;

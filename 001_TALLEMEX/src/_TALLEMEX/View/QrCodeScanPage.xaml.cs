@@ -8,7 +8,7 @@ using Xamarin.Forms.Xaml;
 
 namespace _TALLEMEX.View
 {
-    [XamlFilePath("View\\QrCodeScanPage.xaml")]
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class QrCodeScanPage : BasePage
     {
         private QrCodeScanViewModel ViewModel

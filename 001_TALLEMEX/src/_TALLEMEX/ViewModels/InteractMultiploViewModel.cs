@@ -3,7 +3,6 @@ using _TALLEMEX.Models.ListViews;
 using _TALLEMEX.UI.Controls;
 using _TALLEMEX.UI.Util;
 using _TALLEMEX.View;
-using _TALLEMEX.View.DinamicForms;
 using Microcharts;
 using Microcharts.Forms;
 using Newtonsoft.Json;

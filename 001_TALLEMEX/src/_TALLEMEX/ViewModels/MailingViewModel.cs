@@ -2,13 +2,11 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using _TALLEMEX.UI.Common;
 using _TALLEMEX.UI.Controls;
 using _TALLEMEX.Models;
 using Xamarin.Forms;
 using Plugin.Permissions.Abstractions;
 using Plugin.Permissions;
-using _TALLEMEX.UI.Helpers;
 using Xamarin.Essentials;
 
 namespace _TALLEMEX.ViewModels

@@ -19,7 +19,6 @@ using _TALLEMEX.Service;
 using _TALLEMEX.UI.Controls;
 using _TALLEMEX.UI.Util;
 using _TALLEMEX.View;
-using _TALLEMEX.ViewModels.Extensions;
 using Microcharts;
 using Microcharts.Forms;
 using SkiaSharp;

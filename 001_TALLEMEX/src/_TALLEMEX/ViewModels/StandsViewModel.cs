@@ -11,7 +11,6 @@ using Xamarin.Forms;
 using Plugin.Permissions;
 using _TALLEMEX.UI.Controls;
 using Plugin.Permissions.Abstractions;
-using _TALLEMEX.UI.Util.QRCodeTabletDetect;
 
 namespace _TALLEMEX.ViewModels
 {
