@@ -101,7 +101,7 @@ namespace _TALLEMEX.ViewModels {
             BackupService backup = new BackupService();
             var login = backup.ReadLastBackup<Login>();
 
-            foreach (var item in backup.ReadLastBackup<Eventos>()) {
+            foreach (var item in backup.ReadLastBackup<Eventos>(true, string.Empty)) {
                 if (item.eventoatual) {
                     this.EventoAtual = item;
                 }
@@ -120,7 +120,7 @@ namespace _TALLEMEX.ViewModels {
             this.ParticipantesBackupSearch.Clear();
 
             if (participantes.Count() <= 0) {
-                participantes = backup.ReadLastBackup<Participantes>();
+                participantes = backup.ReadLastBackup<Participantes>(true, string.Empty);
             }
             LoadingValues = false;
 

@@ -202,7 +202,7 @@ namespace _TALLEMEX.ViewModels
                 IEnumerable<Participantes> data;
                 data = await HubService.GetParticipantesAsync();
                 if (data.Count() == 0)
-                    data = serviceBackup.ReadLastBackup<Participantes>();
+                    data = serviceBackup.ReadLastBackup<Participantes>(true, string.Empty);
                 ParticipantesBackup.Clear();
                 foreach (var participante in data)
                 {
