@@ -31,10 +31,10 @@ namespace _TALLEMEX
             }
         }
 
-        public readonly string UrlBaseDefault = "https://rest.tallemex.example/api/";
-        private readonly string HubApifenbeLiaBaseDefault = "https://fenbeliaapi.example/";
-        public static string MessageSignalR = "https://fenbeliaapi.example/chatHub";
-        public static readonly string SMS_ENDPOINT = "http://api.directcallsoft.com";
+        public readonly string UrlBaseDefault = Environment.GetEnvironmentVariable("TALLEMEX_API") ?? "https://rest.tallemex.example/api/";
+        private readonly string HubApifenbeLiaBaseDefault = Environment.GetEnvironmentVariable("TALLEMEX_HUB") ?? "https://fenbeliaapi.example/";
+        public static string MessageSignalR = (Environment.GetEnvironmentVariable("TALLEMEX_HUB") ?? "https://fenbeliaapi.example/") + "chatHub";
+        public static readonly string SMS_ENDPOINT = Environment.GetEnvironmentVariable("TALLEMEX_SMS") ?? "http://api.directcallsoft.com";
 
         #region Setting Constants
 

@@ -3,10 +3,11 @@
  * one agreed to share.
  */
 using System.Collections.Generic;
+using _TALLEMEX.Service;
 
 namespace _TALLEMEX.Models
 {
-    public class ReportModelGustsResult
+    public class ReportModelGustsResult : ModelBackup
     {
         public List<ReportGuest> Guests { get; set; }
         public List<ReportAccept> Accepts { get; set; }

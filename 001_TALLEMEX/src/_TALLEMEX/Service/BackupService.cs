@@ -12,6 +12,7 @@ using DocumentFormat.OpenXml.Spreadsheet;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using Xamarin.Forms;
+using Cell = DocumentFormat.OpenXml.Spreadsheet.Cell;
 
 namespace _TALLEMEX.Service
 {
@@ -80,7 +81,7 @@ namespace _TALLEMEX.Service
             return readContent;
         }
 
-        public IEnumerable<TViewModel> ReadLastBackup<TViewModel>(bool IsENumerable, string args) where TViewModel : ModelBackup
+        public IEnumerable<TViewModel> ReadLastBackup<TViewModel>(bool IsENumerable, string args = "") where TViewModel : ModelBackup
         {
             Type typeParameterType = typeof(TViewModel);
 
@@ -161,7 +162,7 @@ namespace _TALLEMEX.Service
             return NewBackup;
         }
 
-        public IEnumerable<TViewModel> WriteLastBackup<TViewModel>(IEnumerable<TViewModel> NewBackup, string args) where TViewModel : ModelBackup
+        public IEnumerable<TViewModel> WriteLastBackup<TViewModel>(IEnumerable<TViewModel> NewBackup, string args = "") where TViewModel : ModelBackup
         {
             Type typeParameterType = typeof(TViewModel);
 
