@@ -23,7 +23,7 @@ namespace _TALLEMEX.Abstractions.SerializeModelOffline
         {
             JsonProperty property = base.CreateProperty(member, memberSerialization);
             if (ignoreProps.Contains(property.PropertyName))
-                property.ShouldSerialize = _ => false;
+                property.Ignored = true;
             return property;
         }
     }
