@@ -8,7 +8,7 @@ namespace _TALLEMEX.UI.Controls
 {
     public class QrCodeControl
     {
-        public static CustomScanPage CaptureQRCODE(CustomScanPage scanPage, string Titulo, BarcodeFormat readerCodeFormat)
+        public static CustomScanPage CaptureQRCODE(CustomScanPage scanPage, string Titulo = "", BarcodeFormat readerCodeFormat = BarcodeFormat.QR_CODE)
         {
             if (scanPage == null)
             {
@@ -25,7 +25,7 @@ namespace _TALLEMEX.UI.Controls
 
             return scanPage;
         }
-        public static ZXingScannerPage CaptureQRCODE(ZXingScannerPage scanPage, string Titulo, BarcodeFormat readerCodeFormat)
+        public static ZXingScannerPage CaptureQRCODE(ZXingScannerPage scanPage, string Titulo = "", BarcodeFormat readerCodeFormat = BarcodeFormat.QR_CODE)
         {
             if (scanPage == null)
             {
