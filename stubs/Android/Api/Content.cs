@@ -17,7 +17,11 @@ namespace Java.IO
     }
 }
 
-namespace Java.Util { }
+namespace Java.Util
+{
+    // The app only imports this namespace.
+    internal static class Namespace { }
+}
 
 namespace Android.Util
 {

@@ -16,10 +16,7 @@ namespace Xamarin.Forms
     {
         public ExportRendererAttribute(Type handler, Type target) : base(handler, target) { }
     }
-}
 
-namespace Xamarin.Forms.Platform.Android
-{
     public static class Forms
     {
         public static bool IsInitialized { get; private set; }
@@ -28,13 +25,16 @@ namespace Xamarin.Forms.Platform.Android
         public static void Init(Context activity, global::Android.OS.Bundle bundle)
         {
             Context = activity;
-            Headless.Install();
+            Xamarin.Forms.Platform.Android.Headless.Install();
             if (!IsInitialized)
                 Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
             IsInitialized = true;
         }
     }
+}
 
+namespace Xamarin.Forms.Platform.Android
+{
     public class FormsAppCompatActivity : global::Android.App.Activity
     {
         public static int ToolbarResource { get; set; }

@@ -185,7 +185,11 @@ namespace Android.Webkit
     }
 }
 
-namespace Android.Media { }
+namespace Android.Media
+{
+    // The app only imports this namespace.
+    internal static class Namespace { }
+}
 
 namespace Android.Support.V7.Widget
 {

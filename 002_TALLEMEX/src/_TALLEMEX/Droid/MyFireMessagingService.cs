@@ -22,7 +22,7 @@ using _TALLEMEX.Abstractions;
 
 namespace _TALLEMEX.Droid
 {
-    [Service]
+    [Android.App.Service]
     [IntentFilter(new[] { "com.google.firebase.MESSAGING_EVENT" })]
     public class MyFireMessagingService : FirebaseMessagingService
     {

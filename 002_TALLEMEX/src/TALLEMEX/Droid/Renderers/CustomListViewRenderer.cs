@@ -20,7 +20,7 @@ namespace _TALLEMEX.Droid.Renderers
 
 			if (Control != null)
 			{
-                Control.SetSelector(TALLEMEX.Droid.Resource.Layout.empty_selector);
+                Control.SetSelector(_TALLEMEX.Droid.Resource.Layout.empty_selector);
             }
 		}
 	}
