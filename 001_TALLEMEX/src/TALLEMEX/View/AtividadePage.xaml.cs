@@ -1,7 +1,6 @@
 using _TALLEMEX.Models;
 using _TALLEMEX.UI.Controls;
 using _TALLEMEX.ViewModels;
-using _TALLEMEX.View.RegisterPerson;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -42,6 +42,7 @@ namespace _TALLEMEX.ViewModels
        string lastUpdateList;
        string colorAtualizacao;
        string textoBotao;
+       Xamarin.Forms.Color colorButton;
 
        bool boolIsDetailSelected;
        DateTimeOffset dataAtualizacao;

@@ -82,7 +82,7 @@ namespace _TALLEMEX.View
 
         #region Eventos
 
-        private async Task ButtonMedium_Clicked_1AgendaAcompanhante(object sender, EventArgs e)
+        private async void ButtonMedium_Clicked_1AgendaAcompanhante(object sender, EventArgs e)
         {
             // A click that arrives while LoadingValues is true does nothing, so two quick clicks
             // cannot start two pops or reloads.

@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using _TALLEMEX.Model;
 using _TALLEMEX.ViewModels;
 
 namespace _TALLEMEX.View

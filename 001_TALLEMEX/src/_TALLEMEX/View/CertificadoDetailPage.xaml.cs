@@ -1,4 +1,3 @@
-using _TALLEMEX.Extensions;
 using _TALLEMEX.ViewModels;
 
 namespace _TALLEMEX.View

@@ -1,13 +1,11 @@
 using _TALLEMEX.Models;
 using _TALLEMEX.Service;
-using _TALLEMEX.Tools;
 using _TALLEMEX.UI.Controls;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 using System;
 using System.Linq;
-using _TALLEMEX.UI.Popups;
 using System.Collections.Generic;
 using System.Windows.Input;
 using Xamarin.Forms;

@@ -17,7 +17,6 @@ using Xamarin.Forms;
 using System.Runtime.CompilerServices;
 using System.Collections.ObjectModel;
 using System.Linq;
-using _TALLEMEX.UI.Login;
 
 namespace _TALLEMEX.UI.Menu
 {

@@ -15,7 +15,6 @@ using System.Runtime.CompilerServices;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using System.Linq;
-using _TALLEMEX.UI.Login;
 using _TALLEMEX.Services;
 
 namespace _TALLEMEX.UI.Menu
