@@ -45,6 +45,7 @@ namespace FFImageLoading.Forms
 
         public List<ITransformation> Transformations { get; set; } = new List<ITransformation>();
         public bool DownsampleToViewSize { get; set; }
+        [TypeConverter(typeof(LoadingPriorityConverter))]
         public LoadingPriority LoadingPriority { get; set; }
         public CacheType? CacheType { get; set; }
         public int RetryCount { get; set; }
@@ -102,6 +103,15 @@ namespace FFImageLoading.Forms
                 default:
                     throw new NotSupportedException("Only file and stream sources can be read here.");
             }
+        }
+    }
+
+    /// <summary>Reads a priority by name or by number (XAML sets both).</summary>
+    public class LoadingPriorityConverter : TypeConverter
+    {
+        public override object ConvertFromInvariantString(string value)
+        {
+            return int.TryParse(value, out var number) ? (LoadingPriority)number : (LoadingPriority)Enum.Parse(typeof(LoadingPriority), value);
         }
     }
 
