@@ -1,1 +1,94 @@
-System.Console.WriteLine("TALLEMEX device stand-in: not ready yet");
+/*
+ * Stand-in for the phone: starts the app as Android does (the launcher activity's OnCreate), then
+ * shows the visible page as numbered text and takes a person's commands from standard input (a
+ * piped file replays a run). The app-data folder is TALLEMEX_DATA, the server TALLEMEX_API.
+ */
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xamarin.Forms.Platform.Android;
+
+const string Help = "tap N | type N text | back | answer yes/no/<button>/<text> | push key=value ... | notifications | open N (a notification) | wait [seconds] | quit";
+
+Environment.SetEnvironmentVariable("TALLEMEX_DATA", Environment.GetEnvironmentVariable("TALLEMEX_DATA") ?? System.IO.Path.GetFullPath("tallemex-device-data"));
+Environment.SetEnvironmentVariable("TALLEMEX_API", Environment.GetEnvironmentVariable("TALLEMEX_API") ?? "http://127.0.0.1:5080");
+Console.WriteLine($"TALLEMEX device stand-in. App data: {Environment.GetEnvironmentVariable("TALLEMEX_DATA")}, server: {Environment.GetEnvironmentVariable("TALLEMEX_API")}");
+Console.WriteLine(Help);
+
+// The app's package: its assembly is loaded as the system loads the APK.
+System.Reflection.Assembly.Load("TALLEMEX.Droid");
+Run(() => Android.App.Application.Launch());
+Show();
+
+string line;
+while ((line = Console.ReadLine()) != null)
+{
+    line = line.Trim();
+    if (line.Length == 0 || line.StartsWith("#")) continue;
+    if (Console.IsInputRedirected) Console.WriteLine("> " + line);
+    var parts = line.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+    var cmd = parts[0].ToLowerInvariant();
+    if (cmd == "quit" || cmd == "exit") break;
+    Run(() =>
+    {
+        switch (cmd)
+        {
+            case "tap": Pick(parts).Tap(); break;
+            case "type": Pick(parts).Type(parts.Length > 2 ? parts[2] : ""); break;
+            case "back": (Android.App.Application.Current ?? throw new InvalidOperationException("the app is in the background")).OnBackPressed(); break;
+            case "answer": Answer(line.Substring(6).Trim()); break;
+            case "push":
+                var data = Regex.Matches(line.Substring(4), @"(\w+)=(.*?)(?=\s+\w+=|$)").ToDictionary(m => m.Groups[1].Value, m => m.Groups[2].Value.Trim());
+                Firebase.Messaging.FirebaseMessagingService.Deliver(data);
+                break;
+            case "notifications": Notifications(); return;
+            case "open":
+                var note = Android.App.NotificationManager.FromContext(Android.App.Application.Context).GetActiveNotifications()[int.Parse(parts[1]) - 1];
+                note.Notification.ContentIntent.Send();
+                break;
+            case "wait":
+                Headless.RunUntilIdle();
+                if (parts.Length > 1) Headless.AdvanceTime(TimeSpan.FromSeconds(double.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture)));
+                break;
+            default: Console.WriteLine(Help); return;
+        }
+        Headless.RunUntilIdle();
+        Show();
+    });
+}
+
+static void Run(Action action)
+{
+    try { action(); }
+    catch (Exception e) { Console.WriteLine("! " + (e is AggregateException a ? a.InnerException : e)); }
+}
+
+static Item Pick(string[] parts)
+{
+    var items = Items.OnScreen();
+    if (parts.Length < 2 || !int.TryParse(parts[1], out var n) || n < 1 || n > items.Count) throw new ArgumentException("no item with that number");
+    return items[n - 1];
+}
+
+static void Answer(string text) => (Screen.Dialogs.LastOrDefault() ?? throw new InvalidOperationException("no dialog is open")).Answer(text);
+
+static void Notifications()
+{
+    var active = Android.App.NotificationManager.FromContext(Android.App.Application.Context).GetActiveNotifications();
+    if (active.Length == 0) Console.WriteLine("(no notifications)");
+    for (int i = 0; i < active.Length; i++)
+    {
+        var extras = active[i].Notification.Extras;
+        Console.WriteLine($"  n{i + 1}. #{active[i].Id} {extras.GetString(Android.App.Notification.ExtraTitle)}: {extras.GetString(Android.App.Notification.ExtraText)}");
+    }
+}
+
+static void Show()
+{
+    Console.WriteLine(new string('-', 60));
+    if (Android.App.Application.Current == null) { Console.WriteLine("(the app is not on the screen)"); return; }
+    var items = Items.OnScreen();
+    for (int i = 0; i < items.Count; i++)
+        Console.WriteLine($"{i + 1,3}. {items[i].Kind,-9} {items[i].Text}");
+}

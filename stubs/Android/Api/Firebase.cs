@@ -2,7 +2,9 @@
  * Stand-in for Firebase Cloud Messaging's Android service and for Plugin.CurrentActivity: the
  * service receives the data of a push message; the current activity is the one Init was given.
  */
+using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Firebase.Messaging
 {
@@ -16,6 +18,18 @@ namespace Firebase.Messaging
     {
         public virtual void OnMessageReceived(RemoteMessage message) { }
         public virtual void OnNewToken(string token) { }
+
+        /// <summary>What the device does when a push for the app arrives: starts the app's service that filters
+        /// com.google.firebase.MESSAGING_EVENT and hands it the message.</summary>
+        public static void Deliver(IDictionary<string, string> data)
+        {
+            var type = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(a => a.GetTypes())
+                .First(t => typeof(FirebaseMessagingService).IsAssignableFrom(t) && t.GetCustomAttributes(typeof(Android.App.IntentFilterAttribute), false)
+                    .OfType<Android.App.IntentFilterAttribute>().Any(f => f.Actions.Contains("com.google.firebase.MESSAGING_EVENT")));
+            var service = (FirebaseMessagingService)Activator.CreateInstance(type);
+            service.OnCreate();
+            service.OnMessageReceived(new RemoteMessage(data));
+        }
     }
 }
 

@@ -16,10 +16,19 @@ namespace Xamarin.Forms.Platform.Android
     /// <summary>A dialog on the screen: an alert (Accept/Cancel), an action sheet (Buttons) or a prompt.</summary>
     public class Dialog
     {
-        public string Title, Message, Accept, Cancel, Destruction;
+        public string Kind, Title, Message, Accept, Cancel, Destruction;
         public string[] Buttons = new string[0];
         internal Action<object> Reply;
-        /// <summary>Closes the dialog: true/false for an alert, the button text for an action sheet, the text for a prompt.</summary>
+        /// <summary>Closes the dialog as a person would by a button or text: an alert takes true for its accept button
+        /// (or yes/ok), an action sheet the button text, a prompt the text (null when cancelled).</summary>
+        public void Answer(string text)
+        {
+            if (Kind == "alert") Answer((object)(string.Equals(text, Accept, StringComparison.OrdinalIgnoreCase) || text is "yes" or "ok" or "true"));
+            else if (Kind == "sheet") Answer((object)(new[] { Destruction, Cancel }.Concat(Buttons).FirstOrDefault(b => string.Equals(b, text, StringComparison.OrdinalIgnoreCase)) ?? text));
+            else Answer((object)(string.Equals(text, Cancel, StringComparison.OrdinalIgnoreCase) ? null : text));
+        }
+
+        /// <summary>Closes the dialog with that result (bool for an alert, string for the others).</summary>
         public void Answer(object value)
         {
             Screen.Dialogs.Remove(this);
@@ -51,11 +60,11 @@ namespace Xamarin.Forms.Platform.Android
             MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(subscriber, Page.ActionSheetSignalName);
             MessagingCenter.Unsubscribe<Page, PromptArguments>(subscriber, Page.PromptSignalName);
             MessagingCenter.Subscribe<Page, AlertArguments>(subscriber, Page.AlertSignalName, (p, a) =>
-                Show(new Dialog { Title = a.Title, Message = a.Message, Accept = a.Accept, Cancel = a.Cancel, Reply = v => a.SetResult(v is bool b && b) }));
+                Show(new Dialog { Kind = "alert", Title = a.Title, Message = a.Message, Accept = a.Accept, Cancel = a.Cancel, Reply = v => a.SetResult(v is bool b && b) }));
             MessagingCenter.Subscribe<Page, ActionSheetArguments>(subscriber, Page.ActionSheetSignalName, (p, a) =>
-                Show(new Dialog { Title = a.Title, Cancel = a.Cancel, Destruction = a.Destruction, Buttons = (a.Buttons ?? new string[0]).ToArray(), Reply = v => a.SetResult(v as string) }));
+                Show(new Dialog { Kind = "sheet", Title = a.Title, Cancel = a.Cancel, Destruction = a.Destruction, Buttons = (a.Buttons ?? new string[0]).ToArray(), Reply = v => a.SetResult(v as string) }));
             MessagingCenter.Subscribe<Page, PromptArguments>(subscriber, Page.PromptSignalName, (p, a) =>
-                Show(new Dialog { Title = a.Title, Message = a.Message, Accept = a.Accept, Cancel = a.Cancel, Reply = v => a.SetResult(v as string) }));
+                Show(new Dialog { Kind = "prompt", Title = a.Title, Message = a.Message, Accept = a.Accept, Cancel = a.Cancel, Reply = v => a.SetResult(v as string) }));
         }
 
         static void Show(Dialog dialog)

@@ -6,6 +6,9 @@ using Android.Graphics.Drawables;
 using Android.Widget;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ResolutionGroupName("Caeno")]
+[assembly: Xamarin.Forms.ExportEffect(typeof(_TALLEMEX.Droid.Effects.BorderlessEntryEffectImpl), "BorderlessEntryEffect")]
+
 namespace _TALLEMEX.Droid.Effects
 {
     public class BorderlessEntryEffectImpl : PlatformEffect

@@ -1,0 +1,63 @@
+using System;
+using System.IO;
+using System.Linq;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+
+namespace TALLEMEX.Tests
+{
+    /// <summary>The phone for a test: starts the app as the device does (MainActivity.OnCreate) on a fresh app-data folder.</summary>
+    public sealed class Phone : IDisposable
+    {
+        public string DataDir { get; }
+
+        Phone(string api)
+        {
+            DataDir = Path.Combine(Path.GetTempPath(), "tallemex-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(DataDir);
+            Environment.SetEnvironmentVariable("TALLEMEX_DATA", DataDir);
+            Environment.SetEnvironmentVariable("TALLEMEX_API", api ?? "http://127.0.0.1:9");
+            System.Reflection.Assembly.Load("TALLEMEX.Droid");
+            Android.App.Application.Launch();
+        }
+
+        /// <summary>Starts the app; api is the server's address (a stubs/Server started by the test), none by default.</summary>
+        public static Phone Start(string api = null) => new Phone(api);
+
+        /// <summary>Starts the app again on the same folder, as after the process was killed.</summary>
+        public void Restart() => Android.App.Application.Launch();
+
+        public Page Page => Screen.CurrentPage;
+        public Dialog Dialog => Screen.Dialogs.LastOrDefault();
+        public System.Collections.Generic.List<Item> Items => Xamarin.Forms.Platform.Android.Items.OnScreen();
+
+        /// <summary>The first item on the screen whose text (or placeholder) contains the text; fails when none does.</summary>
+        public Item Find(string text) => Items.FirstOrDefault(i => i.Text != null && i.Text.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0)
+            ?? throw new InvalidOperationException($"'{text}' is not on the screen:\n{this}");
+
+        public bool Shows(string text) => Items.Any(i => i.Text != null && i.Text.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0);
+
+        public Phone Tap(string text) { Find(text).Tap(); return this; }
+        public Phone Type(string textOrPlaceholder, string value) { Items.First(i => i.CanType && i.Text.IndexOf(textOrPlaceholder, StringComparison.OrdinalIgnoreCase) >= 0).Type(value); return this; }
+        public Phone Answer(string button) { (Dialog ?? throw new InvalidOperationException("no dialog is open:\n" + this)).Answer(button); return this; }
+        public Phone Back() { Android.App.Application.Current.OnBackPressed(); return this; }
+
+        /// <summary>Pumps the main thread until the condition holds (work on the network included); fails after the timeout.</summary>
+        public Phone WaitFor(Func<bool> condition, int seconds = 10)
+        {
+            if (!Headless.RunUntil(condition, TimeSpan.FromSeconds(seconds))) throw new TimeoutException("Condition not met; the screen:\n" + this);
+            return this;
+        }
+
+        public Phone WaitFor(string text, int seconds = 10) => WaitFor(() => Shows(text), seconds);
+        public Phone Pump() { Headless.RunUntilIdle(); return this; }
+
+        public override string ToString() => string.Join("\n", Items.Select((i, n) => $"{n + 1}. {i}"));
+
+        public void Dispose()
+        {
+            Android.App.Application.Current?.Finish();
+            try { Directory.Delete(DataDir, true); } catch (IOException) { }
+        }
+    }
+}
