@@ -47,8 +47,8 @@ namespace Xamarin.Forms.Platform.Android
         public static List<Dialog> Dialogs { get; } = new List<Dialog>();
         /// <summary>Answers given in advance to the next dialogs (bool, button text or prompt text).</summary>
         public static Queue<object> Answers { get; } = new Queue<object>();
-        /// <summary>The popup stack (Rg.Plugins.Popup), bottom first; set by whoever reads it.</summary>
-        public static Func<IEnumerable<Page>> Popups = () => Enumerable.Empty<Page>();
+        /// <summary>The popup stack (Rg.Plugins.Popup), bottom first.</summary>
+        static IEnumerable<Page> Popups() => Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack;
 
         internal static void Install()
         {
@@ -118,7 +118,7 @@ namespace Xamarin.Forms.Platform.Android
             return list;
         }
 
-        /// <summary>Sends Appearing/Disappearing to the pages that entered or left the visible chain (popups included).</summary>
+        /// <summary>Sends Appearing/Disappearing to the pages that entered or left the visible chain (the popup stack sends its own).</summary>
         public static void Refresh()
         {
             if (refreshing || App == null) return;
@@ -127,7 +127,8 @@ namespace Xamarin.Forms.Platform.Android
             {
                 for (int n = 0; n < 20; n++)
                 {
-                    var now = MainChain().Concat(Popups()).ToList();
+                    foreach (var p in Popups()) Enable(p);
+                    var now = MainChain();
                     if (now.SequenceEqual(chain)) break;
                     var old = chain;
                     chain = now;
