@@ -84,7 +84,7 @@ namespace Xamarin.Forms.Platform.Android
         static void Walk(Element element, List<Item> list)
         {
             if (element is VisualElement v && !v.IsVisible) return;
-            var taps = (element as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().ToList();
+            var taps = (element as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().ToList() ?? new List<TapGestureRecognizer>();
             var start = list.Count;
             switch (element)
             {
