@@ -9,7 +9,8 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Xamarin.Forms.Platform.Android;
 
-const string Help = "tap N | type N text | back | answer yes/no/<button>/<text> | push key=value ... | notifications | open N (a notification) | wait [seconds] | quit";
+const string Help = "tap N | type N text | back | answer yes/no/<button>/<text> | photo PATH|none (camera/gallery) | scan TEXT (QR) | network on|off\n"
+    + "push key=value ... | fetch USER (the server's pending pushes) | notifications | open N (a notification) | wait [seconds] | quit";
 
 Environment.SetEnvironmentVariable("TALLEMEX_DATA", Environment.GetEnvironmentVariable("TALLEMEX_DATA") ?? System.IO.Path.GetFullPath("tallemex-device-data"));
 Environment.SetEnvironmentVariable("TALLEMEX_API", Environment.GetEnvironmentVariable("TALLEMEX_API") ?? "http://127.0.0.1:5080");
@@ -42,6 +43,16 @@ while ((line = Console.ReadLine()) != null)
                 var data = Regex.Matches(line.Substring(4), @"(\w+)=(.*?)(?=\s+\w+=|$)").ToDictionary(m => m.Groups[1].Value, m => m.Groups[2].Value.Trim());
                 Firebase.Messaging.FirebaseMessagingService.Deliver(data);
                 break;
+            case "fetch":
+                var json = new System.Net.Http.HttpClient().GetStringAsync($"{Environment.GetEnvironmentVariable("TALLEMEX_API")}/push/pending?user={parts[1]}").Result;
+                var pushes = System.Text.Json.JsonDocument.Parse(json).RootElement.GetProperty("pushes").EnumerateArray().ToList();
+                Console.WriteLine($"{pushes.Count} push(es)");
+                foreach (var p in pushes)
+                    Firebase.Messaging.FirebaseMessagingService.Deliver(p.EnumerateObject().ToDictionary(x => x.Name, x => x.Value.ValueKind == System.Text.Json.JsonValueKind.String ? x.Value.GetString() : x.Value.ToString()));
+                break;
+            case "photo": Plugin.Media.CrossMedia.Photo = parts[1] == "none" ? null : System.IO.Path.GetFullPath(parts[1]); return;
+            case "scan": Console.WriteLine($"{ZXing.Net.Mobile.Forms.ZXingScannerView.Scan(line.Substring(5).Trim())} scanner(s) read it"); break;
+            case "network": Xamarin.Essentials.Connectivity.NetworkAccess = parts[1] == "off" ? Xamarin.Essentials.NetworkAccess.None : Xamarin.Essentials.NetworkAccess.Internet; return;
             case "notifications": Notifications(); return;
             case "open":
                 var note = Android.App.NotificationManager.FromContext(Android.App.Application.Context).GetActiveNotifications()[int.Parse(parts[1]) - 1];
