@@ -7,9 +7,7 @@
 using System;
 using System.Threading.Tasks;
 using _TALLEMEX.Service;
-using _TALLEMEX.UI.Actions;
 using _TALLEMEX.View;
-using _TALLEMEX.ViewModels.Extensions;
 using Xamarin.Forms;
 
 namespace _TALLEMEX.ViewModels

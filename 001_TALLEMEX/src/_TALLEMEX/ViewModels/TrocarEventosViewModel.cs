@@ -278,7 +278,7 @@ namespace _TALLEMEX.ViewModels
 
                 if (SelectedEvent.codigoevento == 666999)
                 {
-                    await PushAsync<TransparenciaViewModel>($"https://events.example/controladora/semanaconhecimento/paramlog/{HubService.UserDetail.codigousuario}/webview/mobile");
+                    await PushAsync<TransparenciaViewModel>($"https://events.example/controladora/semanaconhecimento/paramlog/{HubService.UserDetail.codigousuario}/webview/mobile", false);
                 }
                 else
                 {
