@@ -7,5 +7,7 @@ namespace _TALLEMEX.Models
 {
     public class InformacoesEvento : ModelBackup
     {
+        public string descricao { get; set; }
+        public string informacaotexto { get; set; }
     }
 }
