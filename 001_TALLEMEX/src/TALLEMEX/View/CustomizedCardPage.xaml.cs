@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using _TALLEMEX.Modal;
 using _TALLEMEX.UI.Controls;
 using _TALLEMEX.ViewModels;
 using Plugin.Multilingual;

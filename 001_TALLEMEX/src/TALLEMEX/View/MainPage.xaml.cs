@@ -1,4 +1,3 @@
-using _TALLEMEX.Interfaces;
 using _TALLEMEX.Models;
 using _TALLEMEX.Service;
 using _TALLEMEX.UI.Controls;

@@ -1,7 +1,3 @@
-using _TALLEMEX.Controller;
-using _TALLEMEX.Model;
-using _TALLEMEX.Resources;
-using _TALLEMEX.Utils;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

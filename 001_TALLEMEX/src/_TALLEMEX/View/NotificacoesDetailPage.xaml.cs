@@ -1,12 +1,7 @@
 using System;
 using System.Linq;
-using _TALLEMEX.Resources;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using _TALLEMEX.Conexao.JSON;
-using _TALLEMEX.Resources.Class;
-using _TALLEMEX.Entities.Model;
-using _TALLEMEX.View.Events;
 using _TALLEMEX.ViewModels;
 
 namespace _TALLEMEX.View

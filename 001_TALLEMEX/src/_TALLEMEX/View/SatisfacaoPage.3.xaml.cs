@@ -1,8 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using _TALLEMEX.Resources;
-using _TALLEMEX.ViewModel;
 
 namespace _TALLEMEX.View
 {

@@ -1,9 +1,6 @@
-using _TALLEMEX.Model;
-using _TALLEMEX.Sevice;
 using _TALLEMEX.UI.Behaviors;
 using _TALLEMEX.UI.Controls;
 using _TALLEMEX.UI.Effects;
-using _TALLEMEX.ViewModel;
 using ZXing.Mobile;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

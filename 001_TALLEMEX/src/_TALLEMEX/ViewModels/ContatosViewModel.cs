@@ -7,14 +7,12 @@ using Xamarin.Forms;
 using System.Linq;
 using System.Collections.Generic;
 using System;
-using _TALLEMEX.Core;
 using System.Collections.ObjectModel;
 using _TALLEMEX.UI.Util;
 using _TALLEMEX.View;
 using Plugin.Permissions.Abstractions;
 using Plugin.Permissions;
 using Rg.Plugins.Popup.Extensions;
-using _TALLEMEX.Interfaces;
 
 namespace _TALLEMEX.ViewModels
 {

@@ -20,7 +20,6 @@ using System.Windows.Input;
 using _TALLEMEX.Models;
 using _TALLEMEX.UI.Util;
 using _TALLEMEX.View;
-using _TALLEMEX.View.Master;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
 using Xamarin.Forms;

@@ -6,7 +6,6 @@ using ZXing;
 using Xamarin.Forms;
 using System.Net.Sockets;
 using Xamarin.Essentials;
-using System.Diagnostics;
 
 namespace _TALLEMEX.ViewModels
 {

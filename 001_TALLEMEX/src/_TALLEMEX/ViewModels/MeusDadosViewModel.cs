@@ -8,7 +8,6 @@ using Newtonsoft.Json;
 using _TALLEMEX.UI.Util;
 using _TALLEMEX.Abstractions;
 using static _TALLEMEX.ViewModels.InformacoesViewModel;
-using static _TALLEMEX.View.DetailPage2;
 using System.Timers;
 using _TALLEMEX.Services;
 

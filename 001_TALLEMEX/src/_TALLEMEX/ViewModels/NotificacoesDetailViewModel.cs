@@ -11,14 +11,10 @@ using _TALLEMEX.Models;
 using _TALLEMEX.UI.Util;
 using _TALLEMEX.Service;
 using Rg.Plugins.Popup.Services;
-using _TALLEMEX.UI.Util.Invoke;
 using System.Text.RegularExpressions;
-using _TALLEMEX.UI.Pages.Popups;
 using _TALLEMEX.Abstractions;
 using _TALLEMEX.UI.Controls;
 using System.Resources;
-using _TALLEMEX.Resources;
-using _TALLEMEX.Services.Email;
 
 namespace _TALLEMEX.ViewModels
 {

@@ -10,7 +10,6 @@ using _TALLEMEX.View;
 using Xamarin.Forms;
 using System.Runtime.CompilerServices;
 using System.Collections.ObjectModel;
-using _TALLEMEX.UI.Login;
 
 
 namespace _TALLEMEX.UI.Menu
