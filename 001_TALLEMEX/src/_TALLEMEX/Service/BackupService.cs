@@ -5,7 +5,6 @@ using System.Linq;
 using _TALLEMEX.Abstractions;
 using _TALLEMEX.Abstractions.SerializeModelOffline;
 using _TALLEMEX.Models;
-using _TALLEMEX.ViewModels;
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
