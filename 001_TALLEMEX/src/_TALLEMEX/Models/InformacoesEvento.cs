@@ -1,5 +1,5 @@
 /*
- * The event's "sobre" reply.
+ * The event's "sobre" reply: its description and its information text (HTML).
  */
 using _TALLEMEX.Service;
 
@@ -7,5 +7,7 @@ namespace _TALLEMEX.Models
 {
     public class InformacoesEvento : ModelBackup
     {
+        public string descricao { get; set; }
+        public string informacaotexto { get; set; }
     }
 }

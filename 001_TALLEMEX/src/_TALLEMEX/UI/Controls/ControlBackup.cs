@@ -10,7 +10,7 @@ namespace _TALLEMEX.UI.Controls
 {
     public class ControlBackup
     {
-        public async Task WriteBackupUserDetailApp(Login login)
+        public async Task WriteBackupUserDetailApp(Models.Login login)
         {
             var hubService = new HubApiService() { UserDetail = login };
             await hubService.GetDadosPessoaisAsync();
