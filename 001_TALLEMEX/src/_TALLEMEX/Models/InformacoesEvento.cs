@@ -1,5 +1,5 @@
 /*
- * The event's "sobre" reply.
+ * The event's "sobre" reply: its description and its information text (HTML).
  */
 using _TALLEMEX.Service;
 
