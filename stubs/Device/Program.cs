@@ -13,8 +13,10 @@ const string Help = "tap N | type N text | back | answer yes/no/<button>/<text> 
     + "push key=value ... | fetch USER (the server's pending pushes) | notifications | open N (a notification) | wait [seconds] | quit";
 
 Environment.SetEnvironmentVariable("TALLEMEX_DATA", Environment.GetEnvironmentVariable("TALLEMEX_DATA") ?? System.IO.Path.GetFullPath("tallemex-device-data"));
-Environment.SetEnvironmentVariable("TALLEMEX_API", Environment.GetEnvironmentVariable("TALLEMEX_API") ?? "http://127.0.0.1:5080");
-Console.WriteLine($"TALLEMEX device stand-in. App data: {Environment.GetEnvironmentVariable("TALLEMEX_DATA")}, server: {Environment.GetEnvironmentVariable("TALLEMEX_API")}");
+var server = (Environment.GetEnvironmentVariable("TALLEMEX_API") ?? "http://127.0.0.1:5080").TrimEnd('/');
+if (server.EndsWith("/api")) server = server[..^4];
+Serve(server);
+Console.WriteLine($"TALLEMEX device stand-in. App data: {Environment.GetEnvironmentVariable("TALLEMEX_DATA")}, server: {server}");
 Console.WriteLine(Help);
 
 // The app's package: its assembly is loaded as the system loads the APK.
@@ -44,7 +46,7 @@ while ((line = Console.ReadLine()) != null)
                 Firebase.Messaging.FirebaseMessagingService.Deliver(data);
                 break;
             case "fetch":
-                var json = new System.Net.Http.HttpClient().GetStringAsync($"{Environment.GetEnvironmentVariable("TALLEMEX_API")}/push/pending?user={parts[1]}").Result;
+                var json = new System.Net.Http.HttpClient().GetStringAsync($"{server}/push/pending?user={parts[1]}").Result;
                 var pushes = System.Text.Json.JsonDocument.Parse(json).RootElement.GetProperty("pushes").EnumerateArray().ToList();
                 Console.WriteLine($"{pushes.Count} push(es)");
                 foreach (var p in pushes)
@@ -67,6 +69,14 @@ while ((line = Console.ReadLine()) != null)
         Headless.RunUntilIdle();
         Show();
     });
+}
+
+// The app's server settings (Constants) all point at the one server stand-in.
+static void Serve(string host)
+{
+    Environment.SetEnvironmentVariable("TALLEMEX_API", host + "/api/");
+    Environment.SetEnvironmentVariable("TALLEMEX_HUB", host + "/");
+    Environment.SetEnvironmentVariable("TALLEMEX_SMS", host);
 }
 
 static void Run(Action action)

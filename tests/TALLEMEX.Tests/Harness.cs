@@ -16,7 +16,10 @@ namespace TALLEMEX.Tests
             DataDir = Path.Combine(Path.GetTempPath(), "tallemex-test-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(DataDir);
             Environment.SetEnvironmentVariable("TALLEMEX_DATA", DataDir);
-            Environment.SetEnvironmentVariable("TALLEMEX_API", api ?? "http://127.0.0.1:9");
+            api = (api ?? "http://127.0.0.1:9").TrimEnd('/');
+            Environment.SetEnvironmentVariable("TALLEMEX_API", api + "/api/");
+            Environment.SetEnvironmentVariable("TALLEMEX_HUB", api + "/");
+            Environment.SetEnvironmentVariable("TALLEMEX_SMS", api);
             System.Reflection.Assembly.Load("TALLEMEX.Droid");
             Android.App.Application.Launch();
         }
