@@ -66,7 +66,6 @@ namespace Android.App
         public Intent Intent { get; set; }
         public Views.Window Window { get; } = new Views.Window();
         public bool IsFinishing { get; private set; }
-        internal Dictionary<int, Views.View> Views { get; } = new Dictionary<int, Views.View>();
 
         protected virtual void OnCreate(Bundle savedInstanceState) { }
         protected virtual void OnStart() { }
@@ -77,7 +76,18 @@ namespace Android.App
         public bool MoveTaskToBack(bool nonRoot) { OnPause(); Application.Current = null; return true; }
         public void Finish() { IsFinishing = true; if (Application.Current == this) Application.Current = null; }
         public void FinishAffinity() => Finish();
-        public Views.View FindViewById(int id) => Views.TryGetValue(id, out var v) ? v : null;
+        readonly Views.ViewGroup content = new Views.ViewGroup(Application.Context);
+        public void SetContentView(Views.View view) => content.AddView(view);
+        /// <summary>The view with that id in the activity's content.</summary>
+        public Views.View FindViewById(int id) => Find(content, id);
+        static Views.View Find(Views.View view, int id)
+        {
+            if (view.Id == id) return view;
+            if (view is Views.ViewGroup group)
+                for (int i = 0; i < group.ChildCount; i++)
+                    if (Find(group.GetChildAt(i), id) is Views.View found) return found;
+            return null;
+        }
         internal void Start() { OnStart(); OnResume(); }
         internal void Create(Bundle b) => OnCreate(b);
     }

@@ -69,15 +69,16 @@ namespace Android.Content.Res
         /// <summary>The id of a resource of the app (its generated Resource class) by type and name; 0 when none.</summary>
         public int GetIdentifier(string name, string defType, string defPackage)
         {
-            foreach (var a in AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic))
-                foreach (var t in a.GetTypes().Where(t => t.Name == "Resource" && t.IsClass))
-                {
-                    var kind = t.GetNestedTypes().FirstOrDefault(n => n.Name.Equals(defType, StringComparison.OrdinalIgnoreCase));
-                    var field = kind?.GetField(name);
-                    if (field != null) return (int)field.GetValue(null);
-                }
-            return 0;
+            var field = Kinds(defType).Select(k => k.GetField(name)).FirstOrDefault(f => f != null);
+            return field == null ? 0 : (int)field.GetValue(null);
         }
+
+        /// <summary>The name of the app's resource with that id.</summary>
+        public string GetName(int id, string defType) => Kinds(defType).SelectMany(k => k.GetFields()).First(f => (int)f.GetValue(null) == id).Name;
+
+        static IEnumerable<Type> Kinds(string defType) => AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic)
+            .SelectMany(a => a.GetTypes().Where(t => t.Name == "Resource" && t.IsClass))
+            .Select(t => t.GetNestedTypes().FirstOrDefault(n => n.Name.Equals(defType, StringComparison.OrdinalIgnoreCase))).Where(k => k != null);
 
         public Graphics.Drawables.Drawable GetDrawable(int id) => new Graphics.Drawables.BitmapDrawable(this, new Graphics.Bitmap(id, 1, 1));
     }
@@ -123,6 +124,13 @@ namespace Android.Content
             service.OnStartCommand(intent, 0, 1);
             return new ComponentName();
         }
+
+        /// <summary>The name of the app's resource with that id.</summary>
+        public string GetName(int id, string defType) => Kinds(defType).SelectMany(k => k.GetFields()).First(f => (int)f.GetValue(null) == id).Name;
+
+        static IEnumerable<Type> Kinds(string defType) => AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic)
+            .SelectMany(a => a.GetTypes().Where(t => t.Name == "Resource" && t.IsClass))
+            .Select(t => t.GetNestedTypes().FirstOrDefault(n => n.Name.Equals(defType, StringComparison.OrdinalIgnoreCase))).Where(k => k != null);
 
         public Graphics.Drawables.Drawable GetDrawable(int id) => Resources.GetDrawable(id);
     }

@@ -6,6 +6,7 @@
  */
 using System;
 using System.ComponentModel;
+using System.Linq;
 using Android.Content;
 using Xamarin.Forms.Internals;
 
@@ -46,8 +47,32 @@ namespace Xamarin.Forms.Platform.Android
         {
             Application = application ?? throw new ArgumentNullException(nameof(application));
             Application.SetCurrentApplication(application);
+            if (ToolbarResource != 0) SetContentView(Inflate(ToolbarResource));
             Screen.Start(application);
             Headless.RunPending();
+        }
+
+        /// <summary>Builds a layout of the app's resources (Resources/layout/NAME.axml or .xml beside the app) as views; ids from the app's Resource class.</summary>
+        global::Android.Views.View Inflate(int layout)
+        {
+            var name = Resources.GetName(layout, "layout");
+            var dir = System.IO.Path.Combine(AppContext.BaseDirectory, "Resources", "layout");
+            var file = new[] { name + ".axml", name + ".xml" }.Select(f => System.IO.Path.Combine(dir, f)).FirstOrDefault(System.IO.File.Exists)
+                ?? throw new InvalidOperationException("Layout not found: " + name);
+            return Build(System.Xml.Linq.XElement.Load(file));
+        }
+
+        global::Android.Views.View Build(System.Xml.Linq.XElement node)
+        {
+            var kind = node.Name.LocalName;
+            global::Android.Views.View view = kind.EndsWith("Toolbar") ? new global::Android.Support.V7.Widget.Toolbar(this)
+                : kind.EndsWith("ImageView") ? new global::Android.Support.V7.Widget.AppCompatImageView(this)
+                : kind.EndsWith("ImageButton") ? new global::Android.Widget.ImageButton(this)
+                : node.HasElements ? new global::Android.Views.ViewGroup(this) : new global::Android.Views.View(this);
+            var id = (string)node.Attribute(System.Xml.Linq.XName.Get("id", "http://schemas.android.com/apk/res/android"));
+            if (id != null) view.Id = Resources.GetIdentifier(id.Substring(id.IndexOf('/') + 1), "id", PackageName);
+            foreach (var child in node.Elements()) ((global::Android.Views.ViewGroup)view).AddView(Build(child));
+            return view;
         }
 
         /// <summary>The back button: the visible page gets it; when nothing handles it the app goes to the background.</summary>
@@ -64,12 +89,37 @@ namespace Xamarin.Forms.Platform.Android
         public TElement NewElement { get; }
     }
 
-    public class VisualElementRenderer<TElement> : global::Android.Views.ViewGroup where TElement : VisualElement
+    /// <summary>What the platform drives on a renderer: given its element, laid out, released.</summary>
+    internal interface IRenderer
+    {
+        void SetElement(VisualElement element);
+        void LayOut();
+        void Release();
+    }
+
+    public class VisualElementRenderer<TElement> : global::Android.Views.ViewGroup, IRenderer where TElement : VisualElement
     {
         public VisualElementRenderer(Context context) : base(context) { }
         public TElement Element { get; private set; }
         protected virtual void OnElementChanged(ElementChangedEventArgs<TElement> e) { }
         protected virtual void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e) { }
+
+        void IRenderer.SetElement(VisualElement element)
+        {
+            var old = Element;
+            if (old != null) old.PropertyChanged -= OnElementPropertyChanged;
+            Element = (TElement)element;
+            Element.PropertyChanged += OnElementPropertyChanged;
+            OnElementChanged(new ElementChangedEventArgs<TElement>(old, Element));
+        }
+
+        void IRenderer.LayOut() => OnLayout(true, 0, 0, 1080, 1920);
+
+        void IRenderer.Release()
+        {
+            if (Element != null) Element.PropertyChanged -= OnElementPropertyChanged;
+            Dispose(true);
+        }
     }
 
     public class ViewRenderer<TView, TNativeView> : VisualElementRenderer<TView> where TView : View where TNativeView : global::Android.Views.View

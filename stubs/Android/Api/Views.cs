@@ -200,7 +200,8 @@ namespace Android.Support.V7.Widget
     public class Toolbar : ViewGroup
     {
         public Toolbar(Context context) : base(context) { }
-        public IMenu Menu { get; set; }
+        /// <summary>The menu the platform fills from the visible page's toolbar items.</summary>
+        public IMenu Menu { get; } = new Xamarin.Forms.Platform.Android.ToolbarMenu();
     }
 }
 

@@ -67,9 +67,9 @@ namespace Xamarin.Forms.Platform.Android
             var flyout = chain.OfType<FlyoutPage>().LastOrDefault();
             if (flyout != null && !flyout.IsPresented)
                 list.Add(new Item { Kind = "menu", Text = "≡", Target = flyout, OnTap = () => flyout.IsPresented = true });
-            foreach (var t in chain.SelectMany(p => p.ToolbarItems).Distinct())
+            foreach (var t in chain.SelectMany(p => p.ToolbarItems).Distinct().OrderBy(t => t.Priority))
                 if (t.IsEnabled)
-                    list.Add(new Item { Kind = "toolbar", Text = t.Text ?? t.AutomationId ?? (t.IconImageSource as FileImageSource)?.File, Target = t, OnTap = () => ((IMenuItemController)t).Activate() });
+                    list.Add(new Item { Kind = "toolbar", Text = (t.Text ?? t.AutomationId ?? ImageName(t.IconImageSource)) + Badge(t), Target = t, OnTap = () => ((IMenuItemController)t).Activate() });
             if (flyout != null && flyout.IsPresented)
             {
                 list.Add(new Item { Kind = "menu", Text = flyout.Flyout.Title, Target = flyout.Flyout });
@@ -77,6 +77,14 @@ namespace Xamarin.Forms.Platform.Android
             }
             Walk(page, list);
             return list;
+        }
+
+        /// <summary>The count a badge drawn over the toolbar icon shows (the layer on top with a visible Text).</summary>
+        static string Badge(ToolbarItem item)
+        {
+            var top = (ToolbarMenu.Icon(item) as global::Android.Graphics.Drawables.LayerDrawable)?.Layers.LastOrDefault();
+            var text = top?.GetType().GetProperty("Text")?.GetValue(top) as string;
+            return string.IsNullOrEmpty(text) || top.GetType().GetProperty("Visible")?.GetValue(top) as bool? == false ? "" : $" ({text})";
         }
 
         static string ImageName(ImageSource source) => (source as FileImageSource)?.File ?? (source as UriImageSource)?.Uri?.ToString();

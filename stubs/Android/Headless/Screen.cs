@@ -37,6 +37,31 @@ namespace Xamarin.Forms.Platform.Android
         }
     }
 
+    /// <summary>The toolbar's menu: one item per toolbar item of the visible pages; an icon set on it stays with its toolbar item.</summary>
+    public class ToolbarMenu : global::Android.Views.IMenu
+    {
+        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<ToolbarItem, global::Android.Graphics.Drawables.Drawable> icons =
+            new System.Runtime.CompilerServices.ConditionalWeakTable<ToolbarItem, global::Android.Graphics.Drawables.Drawable>();
+
+        static List<ToolbarItem> Items() => Screen.Chain().SelectMany(p => p.ToolbarItems).Distinct().OrderBy(t => t.Priority).ToList();
+        public int Size() => Items().Count;
+        public global::Android.Views.IMenuItem GetItem(int index) => new MenuItem(Items()[index]);
+
+        /// <summary>The icon drawn for the toolbar item (a badge lies over it once set).</summary>
+        public static global::Android.Graphics.Drawables.Drawable Icon(ToolbarItem item) =>
+            icons.TryGetValue(item, out var icon) ? icon : item.IconImageSource == null ? null
+            : new global::Android.Graphics.Drawables.BitmapDrawable(null, new global::Android.Graphics.Bitmap(0, 1, 1));
+
+        class MenuItem : global::Android.Views.IMenuItem
+        {
+            readonly ToolbarItem item;
+            public MenuItem(ToolbarItem item) { this.item = item; }
+            public string TitleFormatted => item.Text;
+            public global::Android.Graphics.Drawables.Drawable Icon => ToolbarMenu.Icon(item);
+            public global::Android.Views.IMenuItem SetIcon(global::Android.Graphics.Drawables.Drawable icon) { icons.AddOrUpdate(item, icon); return this; }
+        }
+    }
+
     public static class Screen
     {
         static readonly object subscriber = new object();
@@ -96,6 +121,9 @@ namespace Xamarin.Forms.Platform.Android
         /// <summary>The top popup page, if any.</summary>
         public static Page TopPopup => Popups().LastOrDefault();
 
+        /// <summary>The visible pages, the outermost first.</summary>
+        public static List<Page> Chain() => MainChain();
+
         static List<Page> MainChain()
         {
             var list = new List<Page>();
@@ -132,11 +160,37 @@ namespace Xamarin.Forms.Platform.Android
                     if (now.SequenceEqual(chain)) break;
                     var old = chain;
                     chain = now;
-                    foreach (var p in old.Where(p => !now.Contains(p)).Reverse()) p.SendDisappearing();
-                    foreach (var p in now.Where(p => !old.Contains(p))) { Enable(p); p.SendAppearing(); }
+                    foreach (var p in old.Where(p => !now.Contains(p)).Reverse())
+                    {
+                        p.SendDisappearing();
+                        if (p.Parent == null || (p.Parent is NavigationPage nav && !nav.Navigation.NavigationStack.Contains(p))) Release(p);
+                    }
+                    foreach (var p in now.Where(p => !old.Contains(p))) { Enable(p); p.SendAppearing(); Render(p); }
                 }
             }
             finally { refreshing = false; }
+        }
+
+        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Page, IRenderer> renderers = new System.Runtime.CompilerServices.ConditionalWeakTable<Page, IRenderer>();
+
+        /// <summary>As the platform does for a page it shows: its renderer (the app's exported one) gets the page, then a layout pass.</summary>
+        static void Render(Page page)
+        {
+            if (page is NavigationPage || page is FlyoutPage || page is TabbedPage || page is CarouselPage) return;
+            if (!renderers.TryGetValue(page, out var renderer))
+            {
+                var type = Registrar.Registered.GetHandlerType(page.GetType());
+                if (type == null || !typeof(IRenderer).IsAssignableFrom(type)) return;
+                renderer = (IRenderer)Activator.CreateInstance(type, Forms.Context);
+                renderers.Add(page, renderer);
+                renderer.SetElement(page);
+            }
+            renderer.LayOut();
+        }
+
+        static void Release(Page page)
+        {
+            if (renderers.TryGetValue(page, out var renderer)) { renderers.Remove(page); renderer.Release(); }
         }
 
         /// <summary>The hardware back button as the platform handles it when the activity passes it on: the top modal or
