@@ -4,7 +4,7 @@ using Android.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
-[assembly: ExportRenderer(typeof(ListView), typeof(CustomListViewRenderer))]
+[assembly: ExportRenderer(typeof(_TALLEMEX.UI.Controls.CustomListView), typeof(CustomListViewRenderer))]
 
 namespace _TALLEMEX.Droid.Renderers
 {

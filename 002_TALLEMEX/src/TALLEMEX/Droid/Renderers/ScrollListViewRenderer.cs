@@ -8,7 +8,7 @@ using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
-[assembly: ExportRenderer(typeof(ListView), typeof(ScrollListViewRenderer))]
+[assembly: ExportRenderer(typeof(ScrollListView), typeof(ScrollListViewRenderer))]
 
 namespace _TALLEMEX.Droid.Renderers
 {

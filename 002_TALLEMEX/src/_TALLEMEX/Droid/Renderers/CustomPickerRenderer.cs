@@ -13,6 +13,7 @@ using Xamarin.Forms.Platform.Android;
 using _TALLEMEX.Droid.Renderers;
 using _TALLEMEX.UI.Controls;
 
+[assembly: ExportRenderer(typeof(CustomPickerIcon), typeof(CustomPickerRenderer))]
 
 namespace _TALLEMEX.Droid.Renderers
 {
