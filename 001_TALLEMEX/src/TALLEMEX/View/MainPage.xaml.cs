@@ -1,4 +1,3 @@
-using _TALLEMEX.Interfaces;
 using _TALLEMEX.Models;
 using _TALLEMEX.Service;
 using _TALLEMEX.UI.Controls;
@@ -53,7 +52,7 @@ namespace _TALLEMEX.View
             Master = PageMaster;
 
             serviceBackup = new BackupService();
-            eventos = serviceBackup.ReadLastBackup<Eventos>();
+            eventos = serviceBackup.ReadLastBackup<Eventos>(true);
             isModalNavigation = false;
 
             var masterPageBinding = PageMaster.BindingContext as MasterViewModel;

@@ -6,7 +6,6 @@ using _TALLEMEX.Models;
 using _TALLEMEX.Service;
 using Xamarin.Forms;
 using _TALLEMEX.Abstractions;
-using _TALLEMEX.DataAccess;
 using _TALLEMEX.UI.Controls;
 
 namespace _TALLEMEX.ViewModels

@@ -1,5 +1,4 @@
 using _TALLEMEX.Abstractions;
-using _TALLEMEX.InjectionsComponents;
 using _TALLEMEX.Models;
 using _TALLEMEX.Services;
 using _TALLEMEX.UI.Menu;

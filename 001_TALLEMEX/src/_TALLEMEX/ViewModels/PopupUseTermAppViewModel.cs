@@ -61,7 +61,7 @@ namespace _TALLEMEX.ViewModels
         {
             Constants constant = new Constants();
 
-            var LanguageSelectionApp = serviceBackup.ReadLastBackup<LanguageSelecionApp>();
+            var LanguageSelectionApp = serviceBackup.ReadLastBackup<LanguageSelecionApp>(true);
             Url = constant.BaseEndpoint.Replace("api/", "") + "public/resources/images/userterm/UserTerm-" + LanguageSelectionApp.FirstOrDefault(x => x.IsSelected).LanguageSelected+ ".pdf";
 
             LoadingValues = true;
