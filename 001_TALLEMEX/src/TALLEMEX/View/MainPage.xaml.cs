@@ -52,7 +52,7 @@ namespace _TALLEMEX.View
             Master = PageMaster;
 
             serviceBackup = new BackupService();
-            eventos = serviceBackup.ReadLastBackup<Eventos>();
+            eventos = serviceBackup.ReadLastBackup<Eventos>(true);
             isModalNavigation = false;
 
             var masterPageBinding = PageMaster.BindingContext as MasterViewModel;
