@@ -92,7 +92,7 @@ namespace _TALLEMEX.ViewModels
 
         public string GetLinkMobile()
         {
-            string UrlBase = "https://app.tallemex.example/";
+            string UrlBase = Environment.GetEnvironmentVariable("TALLEMEX_WEB") ?? "https://app.tallemex.example/";
 
             string urlAutenticacao;
             string cHex = UrlBase + "eventos/exportarcertificado/";
