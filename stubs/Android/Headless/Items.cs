@@ -128,6 +128,9 @@ namespace Xamarin.Forms.Platform.Android
                 case Image image:
                     if (taps.Count > 0) list.Add(new Item { Kind = "image", Text = ImageName(image.Source), Target = image });
                     break;
+                case WebView web:
+                    list.Add(new Item { Kind = "web", Text = Screen.Url(web.Source), Target = web });
+                    break;
                 case ListView listView:
                     Rows(listView, list);
                     return;
@@ -135,15 +138,16 @@ namespace Xamarin.Forms.Platform.Android
                     Collection(items, list);
                     return;
             }
+            var own = list.Count > start;
+            foreach (var child in Children(element)) Walk(child, list);
             if (taps.Count > 0)
             {
-                if (list.Count == start) list.Add(new Item { Kind = "tap", Text = "", Target = element });
+                if (!own) list.Insert(start, new Item { Kind = "tap", Text = "", Target = element });
                 var first = list[start];
                 if (first.OnTap == null) first.OnTap = () => taps.ForEach(t => t.SendTapped((View)element));
                 if (first.Kind == "label" || first.Kind == "image") first.Kind += "*";
                 if (list.Count > start + 1 && first.Kind == "tap") first.Text = string.Join(" ", list.Skip(start + 1).Select(i => i.Text));
             }
-            foreach (var child in Children(element)) Walk(child, list);
         }
 
         static string Display(Picker picker, object item)
@@ -157,7 +161,7 @@ namespace Xamarin.Forms.Platform.Android
         {
             switch (element)
             {
-                case ContentPage page: return new Element[] { page.Content };
+                case ContentPage page when page.ControlTemplate == null: return new Element[] { page.Content };
                 case ContentView view: return new Element[] { view.Content };
                 case ScrollView scroll: return new Element[] { scroll.Content };
                 case Layout<View> layout: return layout.Children;

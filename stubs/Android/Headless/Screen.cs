@@ -87,7 +87,35 @@ namespace Xamarin.Forms.Platform.Android
         static void Enable(VisualElement element)
         {
             foreach (var v in new[] { element }.Concat(element.Descendants().OfType<VisualElement>()))
+            {
                 ((IVisualElementController)v).IsPlatformEnabled = true;
+                if (v is WebView web && !Loaded.TryGetValue(web, out _))
+                {
+                    Loaded.Add(web, null);
+                    web.PropertyChanged += (s, e) => { if (e.PropertyName == WebView.SourceProperty.PropertyName) Load(web); };
+                    Load(web);
+                }
+            }
+        }
+
+        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<WebView, object> Loaded = new System.Runtime.CompilerServices.ConditionalWeakTable<WebView, object>();
+
+        /// <summary>What a web view shows: its address, or the base address of the HTML it was given.</summary>
+        public static string Url(WebViewSource source) => (source as UrlWebViewSource)?.Url ?? (source is HtmlWebViewSource html ? $"html ({html.Html?.Length ?? 0} chars) at {html.BaseUrl}" : null);
+
+        /// <summary>A web view on screen loads its source as the phone's browser engine reports it (nothing is fetched): an address is
+        /// first offered to the Navigating handlers, which may cancel it, then Navigated is raised.</summary>
+        static void Load(WebView web)
+        {
+            var url = Url(web.Source);
+            if (url == null) return;
+            if (web.Source is UrlWebViewSource)
+            {
+                var navigating = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, web.Source, url);
+                ((IWebViewController)web).SendNavigating(navigating);
+                if (navigating.Cancel) return;
+            }
+            ((IWebViewController)web).SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, web.Source, url, WebNavigationResult.Success));
         }
 
         /// <summary>The page the person sees, popups excluded: the top modal or MainPage, down its current pages.</summary>
