@@ -105,7 +105,7 @@ namespace _TALLEMEX.ViewModels
                 // unlike the three below it does not depend on IsEnabled.
                 if ((result = showQRCODESystem) == null)
                 {
-                    result = (showQRCODESystem = new Command(async delegate
+                    result = (showQRCODESystem = new Command(async () =>
                     {
                         await ExecuteshowQRCODESystemCommand();
                     }));
@@ -121,7 +121,7 @@ namespace _TALLEMEX.ViewModels
                 ICommand result;
                 if ((result = showDetailPatrocinador) == null)
                 {
-                    result = (showDetailPatrocinador = new Command(async delegate
+                    result = (showDetailPatrocinador = new Command(async () =>
                     {
                         await ExecuteshowDetailPatrocinadorCommand();
                     }, () => IsEnabled));
@@ -137,7 +137,7 @@ namespace _TALLEMEX.ViewModels
                 ICommand result;
                 if ((result = showDisplayInfoFraterno) == null)
                 {
-                    result = (showDisplayInfoFraterno = new Command(async delegate
+                    result = (showDisplayInfoFraterno = new Command(async () =>
                     {
                         await ExecuteshowDisplayInfoFraternoCommand();
                     }, () => IsEnabled));
@@ -153,7 +153,7 @@ namespace _TALLEMEX.ViewModels
                 ICommand result;
                 if ((result = showDisplayInfoMultiplo) == null)
                 {
-                    result = (showDisplayInfoMultiplo = new Command(async delegate
+                    result = (showDisplayInfoMultiplo = new Command(async () =>
                     {
                         await ExecuteshowDisplayInfoMultiploCommand();
                     }, () => IsEnabled));
