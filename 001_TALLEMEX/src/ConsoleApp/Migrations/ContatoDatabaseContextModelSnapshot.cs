@@ -4,7 +4,7 @@ using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.EntityFrameworkCore.Metadata;
 using Microsoft.EntityFrameworkCore.Migrations;
 
-namespace ConsoleApp.Migrations
+namespace _TALLEMEX.ConsoleApp.Migrations
 {
     [DbContext(typeof(_TALLEMEX.Models.ContatoDatabaseContext))]
     class ContatoDatabaseContextModelSnapshot : ModelSnapshot

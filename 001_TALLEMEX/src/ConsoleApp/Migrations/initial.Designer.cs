@@ -5,7 +5,7 @@ using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.EntityFrameworkCore.Migrations;
 using Microsoft.EntityFrameworkCore.Storage.Internal;
 
-namespace ConsoleApp.Migrations
+namespace _TALLEMEX.ConsoleApp.Migrations
 {
     [DbContext(typeof(ContatoDatabaseContext))]
     [Migration("20190510144749_initial")]
