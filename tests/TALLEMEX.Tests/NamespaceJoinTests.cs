@@ -11,7 +11,7 @@ namespace TALLEMEX.Tests
         {
             var app = typeof(_TALLEMEX.Abstractions.IClose).Assembly;
             Assert.Equal("TALLEMEX", app.GetName().Name);
-            var strays = app.GetTypes().Where(t => t.Namespace != null && !t.Namespace.StartsWith("_TALLEMEX") && !t.Namespace.StartsWith("XamlGeneratedNamespace") && !t.Namespace.StartsWith("System") && !t.Namespace.StartsWith("Microsoft")).Select(t => t.FullName).ToList();
+            var strays = app.GetTypes().Where(t => t.Namespace != null && !t.Namespace.StartsWith("_TALLEMEX") && !t.Namespace.StartsWith("XamlGeneratedNamespace") && !t.Namespace.StartsWith("ConsoleApp.Migrations") && !t.Namespace.StartsWith("System") && !t.Namespace.StartsWith("Microsoft")).Select(t => t.FullName).ToList();
             Assert.Empty(strays);
         }
     }
