@@ -31,10 +31,27 @@ namespace _TALLEMEX
             }
         }
 
-        public readonly string UrlBaseDefault = Environment.GetEnvironmentVariable("TALLEMEX_API") ?? "https://rest.tallemex.example/api/";
-        private readonly string HubApifenbeLiaBaseDefault = Environment.GetEnvironmentVariable("TALLEMEX_HUB") ?? "https://fenbeliaapi.example/";
-        public static string MessageSignalR = (Environment.GetEnvironmentVariable("TALLEMEX_HUB") ?? "https://fenbeliaapi.example/") + "chatHub";
-        public static readonly string SMS_ENDPOINT = Environment.GetEnvironmentVariable("TALLEMEX_SMS") ?? "http://api.directcallsoft.com";
+        public readonly string UrlBaseDefault = FromEnvironment("/api/", "https://rest.tallemex.example/api/", "TALLEMEX_API");
+        private readonly string HubApifenbeLiaBaseDefault = FromEnvironment("/", "https://fenbeliaapi.example/", "TALLEMEX_HUB", "TALLEMEX_API");
+        public static string MessageSignalR => FromEnvironment("/chatHub", "https://fenbeliaapi.example/chatHub", "TALLEMEX_HUB", "TALLEMEX_API");
+        public static string SMS_ENDPOINT => FromEnvironment("", "http://api.directcallsoft.com", "TALLEMEX_SMS", "TALLEMEX_API");
+
+        /// <summary>
+        /// A server default: the first of the environment settings that is set (a server address such
+        /// as http://127.0.0.1:5080) with the path appended, else the built-in address. Logout
+        /// clears Application.Properties, so the override lives here rather than in the properties;
+        /// it is read at each use, so a test may point the app at its own server.
+        /// </summary>
+        static string FromEnvironment(string path, string builtIn, params string[] settings)
+        {
+            foreach (var setting in settings)
+            {
+                var address = Environment.GetEnvironmentVariable(setting);
+                if (!string.IsNullOrEmpty(address))
+                    return address.TrimEnd('/') + path;
+            }
+            return builtIn;
+        }
 
         #region Setting Constants
 
