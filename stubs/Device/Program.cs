@@ -24,9 +24,18 @@ System.Reflection.Assembly.Load("TALLEMEX.Droid");
 Run(() => Android.App.Application.Launch());
 Show();
 
-string line;
-while ((line = Console.ReadLine()) != null)
+// Input is read aside so the screen keeps updating while the app works (an answer from the server, a timer).
+var input = new System.Collections.Concurrent.BlockingCollection<string>();
+System.Threading.Tasks.Task.Run(() => { string l; while ((l = Console.ReadLine()) != null) input.Add(l); input.CompleteAdding(); });
+var shown = Screenshot();
+while (!input.IsCompleted)
 {
+    if (!input.TryTake(out var line, 50))
+    {
+        Run(Headless.RunPending);
+        if (Screenshot() != shown) Show();
+        continue;
+    }
     line = line.Trim();
     if (line.Length == 0 || line.StartsWith("#")) continue;
     if (Console.IsInputRedirected) Console.WriteLine("> " + line);
@@ -105,11 +114,15 @@ static void Notifications()
     }
 }
 
-static void Show()
+string Screenshot()
 {
-    Console.WriteLine(new string('-', 60));
-    if (Android.App.Application.Current == null) { Console.WriteLine("(the app is not on the screen)"); return; }
+    if (Android.App.Application.Current == null) return "(the app is not on the screen)";
     var items = Items.OnScreen();
-    for (int i = 0; i < items.Count; i++)
-        Console.WriteLine($"{i + 1,3}. {items[i].Kind,-9} {items[i].Text}");
+    return string.Join("\n", items.Select((item, i) => $"{i + 1,3}. {item.Kind,-9} {item.Text}"));
+}
+
+void Show()
+{
+    shown = Screenshot();
+    Console.WriteLine(new string('-', 60) + "\n" + shown);
 }
