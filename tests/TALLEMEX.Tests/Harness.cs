@@ -9,14 +9,30 @@ namespace TALLEMEX.Tests
     /// <summary>The phone for a test: starts the app as the device does (MainActivity.OnCreate) on a fresh app-data folder.</summary>
     public sealed class Phone : IDisposable
     {
-        public string DataDir { get; }
+        // One port for the whole run: the app keeps some server settings in statics (Constants.MessageSignalR).
+        static readonly int port = FreePort();
+        Microsoft.AspNetCore.Builder.WebApplication server;
 
-        Phone(string api)
+        public string DataDir { get; }
+        /// <summary>The server stand-in's address when the phone was started with one.</summary>
+        public string Api { get; }
+
+        static int FreePort()
         {
+            var l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            l.Start();
+            var p = ((System.Net.IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return p;
+        }
+
+        Phone(bool withServer)
+        {
+            var api = $"http://127.0.0.1:{port}";
+            if (withServer) { server = TALLEMEX.Server.ServerApp.Start(api); Api = api; }
             DataDir = Path.Combine(Path.GetTempPath(), "tallemex-test-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(DataDir);
             Environment.SetEnvironmentVariable("TALLEMEX_DATA", DataDir);
-            api = (api ?? "http://127.0.0.1:9").TrimEnd('/');
             Environment.SetEnvironmentVariable("TALLEMEX_API", api + "/api/");
             Environment.SetEnvironmentVariable("TALLEMEX_HUB", api + "/");
             Environment.SetEnvironmentVariable("TALLEMEX_SMS", api);
@@ -24,8 +40,8 @@ namespace TALLEMEX.Tests
             Android.App.Application.Launch();
         }
 
-        /// <summary>Starts the app; api is the server's address (a stubs/Server started by the test), none by default.</summary>
-        public static Phone Start(string api = null) => new Phone(api);
+        /// <summary>Starts the app, with a fresh server stand-in (seed data) unless told otherwise (then nothing answers).</summary>
+        public static Phone Start(bool withServer = true) => new Phone(withServer);
 
         /// <summary>Starts the app again on the same folder, as after the process was killed.</summary>
         public void Restart() => Android.App.Application.Launch();
@@ -60,6 +76,8 @@ namespace TALLEMEX.Tests
         public void Dispose()
         {
             Android.App.Application.Current?.Finish();
+            server?.StopAsync().GetAwaiter().GetResult();
+            (server as IDisposable)?.Dispose();
             try { Directory.Delete(DataDir, true); } catch (IOException) { }
         }
     }
