@@ -102,7 +102,7 @@ namespace Xamarin.Forms.Platform.Android
                     break;
                 case Entry entry:
                     list.Add(new Item { Kind = entry.IsPassword ? "password" : "entry", Text = $"{entry.Text} ({entry.Placeholder})", Target = entry,
-                        OnType = s => { entry.Text = s; }, OnTap = entry.SendCompleted });
+                        OnType = s => entry.Text = s });
                     break;
                 case Editor editor:
                     list.Add(new Item { Kind = "editor", Text = $"{editor.Text} ({editor.Placeholder})", Target = editor, OnType = s => editor.Text = s });
