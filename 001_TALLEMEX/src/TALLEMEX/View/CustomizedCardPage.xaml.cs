@@ -16,6 +16,7 @@ namespace _TALLEMEX.View
         private CustomizedCardViewModel ViewModel => BindingContext as CustomizedCardViewModel;
         public Frame CustomWhiteFrame;
         public Frame CustomBlackFrame;
+        private List<Color> colorCard;
         public CustomizedCardPage()
         {
             InitializeComponent();

@@ -1,6 +1,7 @@
 using _TALLEMEX.Models;
 using _TALLEMEX.Services;
 using _TALLEMEX.View;
+using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Services;
 using System;
 using System.Threading.Tasks;

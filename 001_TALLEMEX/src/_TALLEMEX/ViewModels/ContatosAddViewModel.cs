@@ -53,7 +53,7 @@ namespace _TALLEMEX.ViewModels
                 Console.WriteLine("ËRRO POPPOPUP OK =>" + e.Message);
                 return;
             }
-            await PushAsync<ParticipantesAgrupadosViewModel>(param1: EventoAtual);
+            await PushAsync<ParticipantesAgrupadosViewModel>(EventoAtual);
         }
 
         private async Task QrCode()
@@ -144,7 +144,7 @@ namespace _TALLEMEX.ViewModels
                                             var confirm = await DisplayAlertApp("Aviso", replyResult, "Cancelar", "Ok");
                                             if (confirm == true)
                                             {
-                                                await PushAsync<ConfigVisitCardViewModel>(param1: resultPegaToken);
+                                                await PushAsync<ConfigVisitCardViewModel>(resultPegaToken);
                                             }
                                         }
                                         else

@@ -163,7 +163,7 @@ namespace _TALLEMEX.ViewModels
             Backupsevento = new ControlBackup();
 
             /*Recebendo eventos da lista de backup*/
-            var eventosBackup = serviceBackup.ReadLastBackup<Eventos>();
+            var eventosBackup = serviceBackup.ReadLastBackup<Eventos>(true);
             if (eventosBackup != null)
             {
                 eventoAtual = eventosBackup.FirstOrDefault(x => x.codigoevento.ToString() == notifySelected.CodigoEvento);
@@ -174,7 +174,7 @@ namespace _TALLEMEX.ViewModels
             }
 
             TitleNotify = true;
-            var eventosRead = (serviceBackup.ReadLastBackup<Eventos>() ?? Enumerable.Empty<Eventos>()).ToList();
+            var eventosRead = (serviceBackup.ReadLastBackup<Eventos>(true) ?? Enumerable.Empty<Eventos>()).ToList();
             var evento = eventosRead.Where(x => x.codigoevento.ToString() == notifySelected.CodigoEvento).FirstOrDefault();
             if (evento != null)
             {
@@ -217,7 +217,7 @@ namespace _TALLEMEX.ViewModels
             if (main != null)
             {
                 /*RECEBENDO EVENTOS SALVOS*/
-                var eventos = this.serviceBackup.ReadLastBackup<Eventos>();
+                var eventos = this.serviceBackup.ReadLastBackup<Eventos>(true);
                 if (eventos != null && eventos.Count() > 0)
                 {
                     //fim da chamada para buscar eventos na api(caso o usuario clique no acesso rapido,pode ser que nao tenha mais eventos cadastrados
@@ -413,7 +413,7 @@ namespace _TALLEMEX.ViewModels
                         await HubService.PostMarkupNotificationFromMyList(NotificationDetail.IdMsg.ToString());
                         NotificationDetail.VerificaAbertura = false;
                     }
-                    var notifyList = serviceBackup.ReadLastBackup<NotificationsModel>();
+                    var notifyList = serviceBackup.ReadLastBackup<NotificationsModel>(true);
                     NotificationDetail.VerificaAbertura = false;
                     if (notifyList != null && notifyList.Any())
                     {
@@ -646,7 +646,7 @@ namespace _TALLEMEX.ViewModels
                         if (events == null || events.Count() <= 0)
                         {
                             //Recebendo eventos da lista de backup
-                            events = serviceBackup.ReadLastBackup<Eventos>();
+                            events = serviceBackup.ReadLastBackup<Eventos>(true);
                         }
 
                         if (events != null && events.Count() >= 0)

@@ -1,6 +1,7 @@
 /*
- * A rounded frame with a centred white caption that runs Command when tapped.
+ * A rounded frame with a centred white caption that runs Command and raises Clicked when tapped.
  */
+using System;
 using System.Windows.Input;
 using Xamarin.Forms;
 
@@ -26,6 +27,8 @@ namespace _TALLEMEX.UI.Controls
             set { SetValue(CommandProperty, value); }
         }
 
+        public event EventHandler Clicked;
+
         public ButtonMedium()
         {
             CornerRadius = 10;
@@ -43,6 +46,7 @@ namespace _TALLEMEX.UI.Controls
 
             var tap = new TapGestureRecognizer();
             tap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding(nameof(Command), source: this));
+            tap.Tapped += (sender, e) => Clicked?.Invoke(this, EventArgs.Empty);
             GestureRecognizers.Add(tap);
         }
     }

@@ -58,8 +58,8 @@ namespace _TALLEMEX.UI.Controls
 
         public string SourceString
         {
-            get { return (string)GetValue(SourceProperty);  }
-            set { SetValue(SourceProperty, value);  }
+            get { return (string)GetValue(SourceStringProperty);  }
+            set { SetValue(SourceStringProperty, value);  }
         }
 
         /// <summary>
@@ -84,7 +84,7 @@ namespace _TALLEMEX.UI.Controls
         public static readonly BindableProperty TextTroba =
             BindableProperty.Create("TrobaIs", typeof(bool), typeof(Button), null, defaultBindingMode: BindingMode.OneWay);
 
-        public static readonly BindableProperty SourceProperty =
+        public static readonly BindableProperty SourceStringProperty =
             BindableProperty.Create("SourceString", typeof(string), typeof(SvgCachedImage), null, BindingMode.OneWay);
 
         public TranslateExtension translate = new TranslateExtension();
