@@ -6,6 +6,7 @@ namespace _TALLEMEX.Models
 {
     public class Itens
     {
+        public int codigoitem { get; set; }
         public int tipopergunta { get; set; }
         public string tituloitem { get; set; }
         public string TituloPergunta { get; set; }

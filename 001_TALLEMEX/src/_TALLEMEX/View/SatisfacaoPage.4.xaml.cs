@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml;
 
 namespace _TALLEMEX.View
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SatisfacaoPage : BasePage
     {
         private DataTemplate CreateRespostaDescritivaTemplate()

@@ -7,6 +7,8 @@ namespace _TALLEMEX.View {
         
         private sealed partial class SatisfacaoItemTemplate {
             
+            internal object[] parentValues;
+            
             internal object LoadDataTemplate() {
                 var cell = new ViewCell();
                 NameScope.SetNameScope(cell, new NameScope());
