@@ -122,6 +122,9 @@ namespace Xamarin.Forms.Platform.Android
                 case Switch sw:
                     list.Add(new Item { Kind = "switch", Text = sw.IsToggled ? "on" : "off", Target = sw, OnTap = () => sw.IsToggled = !sw.IsToggled });
                     break;
+                case RadioButton radio:
+                    list.Add(new Item { Kind = "radio", Text = $"{radio.GroupName} {(radio.IsChecked ? "(x)" : "( )")}", Target = radio, OnTap = () => radio.IsChecked = !radio.IsChecked });
+                    return;
                 case CheckBox box:
                     list.Add(new Item { Kind = "check", Text = box.IsChecked ? "[x]" : "[ ]", Target = box, OnTap = () => box.IsChecked = !box.IsChecked });
                     break;

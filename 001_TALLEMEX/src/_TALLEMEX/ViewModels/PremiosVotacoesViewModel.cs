@@ -72,7 +72,7 @@ namespace _TALLEMEX.ViewModels
             }
             else
             {
-               var languageSelectionApp = serviceBackup.ReadLastBackup<LanguageSelecionApp>()?.FirstOrDefault(x => x.IsSelected);
+               var languageSelectionApp = serviceBackup.ReadLastBackup<LanguageSelecionApp>(true)?.FirstOrDefault(x => x.IsSelected);
                 if (languageSelectionApp != null && 
                     languageSelectionApp.LanguageSelected.Contains("es"))
                 {

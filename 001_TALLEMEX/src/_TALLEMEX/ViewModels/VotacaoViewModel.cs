@@ -25,6 +25,7 @@ namespace _TALLEMEX.ViewModels
             VotacaoSelecionada = votacaoselecionada;
             ShowMessageConfirmCommand = new Command(ExecuteMessageConfirmCommand);
             FecharCommand = new Command(Fechar);
+            ListaVotos = new Dictionary<int, string>();
             MensagemVotos = "Selecionar " + VotacaoSelecionada.quantidadeexigidavotos.ToString() + " candidato(s).";
         }
 
