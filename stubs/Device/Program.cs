@@ -14,8 +14,7 @@ const string Help = "tap N | type N text | back | answer yes/no/<button>/<text> 
 
 Environment.SetEnvironmentVariable("TALLEMEX_DATA", Environment.GetEnvironmentVariable("TALLEMEX_DATA") ?? System.IO.Path.GetFullPath("tallemex-device-data"));
 var server = (Environment.GetEnvironmentVariable("TALLEMEX_API") ?? "http://127.0.0.1:5080").TrimEnd('/');
-if (server.EndsWith("/api")) server = server[..^4];
-Serve(server);
+Environment.SetEnvironmentVariable("TALLEMEX_API", server);
 Console.WriteLine($"TALLEMEX device stand-in. App data: {Environment.GetEnvironmentVariable("TALLEMEX_DATA")}, server: {server}");
 Console.WriteLine(Help);
 
@@ -78,14 +77,6 @@ while (!input.IsCompleted)
         Headless.RunUntilIdle();
         Show();
     });
-}
-
-// The app's server settings (Constants) all point at the one server stand-in.
-static void Serve(string host)
-{
-    Environment.SetEnvironmentVariable("TALLEMEX_API", host + "/api/");
-    Environment.SetEnvironmentVariable("TALLEMEX_HUB", host + "/");
-    Environment.SetEnvironmentVariable("TALLEMEX_SMS", host);
 }
 
 static void Run(Action action)

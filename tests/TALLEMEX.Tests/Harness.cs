@@ -9,7 +9,7 @@ namespace TALLEMEX.Tests
     /// <summary>The phone for a test: starts the app as the device does (MainActivity.OnCreate) on a fresh app-data folder.</summary>
     public sealed class Phone : IDisposable
     {
-        // One port for the whole run: the app keeps some server settings in statics (Constants.MessageSignalR).
+        // One port for the whole run, so an address the app kept stays right for the next test.
         static readonly int port = FreePort();
         Microsoft.AspNetCore.Builder.WebApplication server;
 
@@ -33,9 +33,7 @@ namespace TALLEMEX.Tests
             DataDir = Path.Combine(Path.GetTempPath(), "tallemex-test-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(DataDir);
             Environment.SetEnvironmentVariable("TALLEMEX_DATA", DataDir);
-            Environment.SetEnvironmentVariable("TALLEMEX_API", api + "/api/");
-            Environment.SetEnvironmentVariable("TALLEMEX_HUB", api + "/");
-            Environment.SetEnvironmentVariable("TALLEMEX_SMS", api);
+            Environment.SetEnvironmentVariable("TALLEMEX_API", api);
             System.Reflection.Assembly.Load("TALLEMEX.Droid");
             Android.App.Application.Launch();
         }
