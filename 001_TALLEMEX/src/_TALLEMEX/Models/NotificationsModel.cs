@@ -20,6 +20,8 @@ namespace _TALLEMEX.Models
         public string urlLink { get; set; }
         public string urlImg { get; set; }
         public string usersremove { get; set; }
+        public string userssend { get; set; }
+        public string dataatt { get; set; }
         public bool VerificaAbertura { get; set; }
         public int AppWidth { get; set; }
         public double RelativeListNotification { get; set; }

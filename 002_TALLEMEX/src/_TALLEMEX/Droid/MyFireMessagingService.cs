@@ -250,7 +250,7 @@ namespace _TALLEMEX.Droid
 
                 BackupService backupService = new BackupService();
 
-                var list = backupService.ReadLastBackup<NotificationsModel>();
+                var list = backupService.ReadLastBackup<NotificationsModel>(true);
 
                 ObservableCollection<NotificationsModel> notificationslist = new ObservableCollection<NotificationsModel>();
 
