@@ -13,8 +13,10 @@ const string Help = "tap N | type N text | back | answer yes/no/<button>/<text> 
     + "push key=value ... | fetch USER (the server's pending pushes) | notifications | open N (a notification) | wait [seconds] | quit";
 
 Environment.SetEnvironmentVariable("TALLEMEX_DATA", Environment.GetEnvironmentVariable("TALLEMEX_DATA") ?? System.IO.Path.GetFullPath("tallemex-device-data"));
-Environment.SetEnvironmentVariable("TALLEMEX_API", Environment.GetEnvironmentVariable("TALLEMEX_API") ?? "http://127.0.0.1:5080");
-Console.WriteLine($"TALLEMEX device stand-in. App data: {Environment.GetEnvironmentVariable("TALLEMEX_DATA")}, server: {Environment.GetEnvironmentVariable("TALLEMEX_API")}");
+var server = (Environment.GetEnvironmentVariable("TALLEMEX_API") ?? "http://127.0.0.1:5080").TrimEnd('/');
+if (server.EndsWith("/api")) server = server[..^4];
+Serve(server);
+Console.WriteLine($"TALLEMEX device stand-in. App data: {Environment.GetEnvironmentVariable("TALLEMEX_DATA")}, server: {server}");
 Console.WriteLine(Help);
 
 // The app's package: its assembly is loaded as the system loads the APK.
@@ -22,9 +24,18 @@ System.Reflection.Assembly.Load("TALLEMEX.Droid");
 Run(() => Android.App.Application.Launch());
 Show();
 
-string line;
-while ((line = Console.ReadLine()) != null)
+// Input is read aside so the screen keeps updating while the app works (an answer from the server, a timer).
+var input = new System.Collections.Concurrent.BlockingCollection<string>();
+System.Threading.Tasks.Task.Run(() => { string l; while ((l = Console.ReadLine()) != null) input.Add(l); input.CompleteAdding(); });
+var shown = Screenshot();
+while (!input.IsCompleted)
 {
+    if (!input.TryTake(out var line, 50))
+    {
+        Run(Headless.RunPending);
+        if (Screenshot() != shown) Show();
+        continue;
+    }
     line = line.Trim();
     if (line.Length == 0 || line.StartsWith("#")) continue;
     if (Console.IsInputRedirected) Console.WriteLine("> " + line);
@@ -44,7 +55,7 @@ while ((line = Console.ReadLine()) != null)
                 Firebase.Messaging.FirebaseMessagingService.Deliver(data);
                 break;
             case "fetch":
-                var json = new System.Net.Http.HttpClient().GetStringAsync($"{Environment.GetEnvironmentVariable("TALLEMEX_API")}/push/pending?user={parts[1]}").Result;
+                var json = new System.Net.Http.HttpClient().GetStringAsync($"{server}/push/pending?user={parts[1]}").Result;
                 var pushes = System.Text.Json.JsonDocument.Parse(json).RootElement.GetProperty("pushes").EnumerateArray().ToList();
                 Console.WriteLine($"{pushes.Count} push(es)");
                 foreach (var p in pushes)
@@ -67,6 +78,14 @@ while ((line = Console.ReadLine()) != null)
         Headless.RunUntilIdle();
         Show();
     });
+}
+
+// The app's server settings (Constants) all point at the one server stand-in.
+static void Serve(string host)
+{
+    Environment.SetEnvironmentVariable("TALLEMEX_API", host + "/api/");
+    Environment.SetEnvironmentVariable("TALLEMEX_HUB", host + "/");
+    Environment.SetEnvironmentVariable("TALLEMEX_SMS", host);
 }
 
 static void Run(Action action)
@@ -95,11 +114,15 @@ static void Notifications()
     }
 }
 
-static void Show()
+string Screenshot()
 {
-    Console.WriteLine(new string('-', 60));
-    if (Android.App.Application.Current == null) { Console.WriteLine("(the app is not on the screen)"); return; }
+    if (Android.App.Application.Current == null) return "(the app is not on the screen)";
     var items = Items.OnScreen();
-    for (int i = 0; i < items.Count; i++)
-        Console.WriteLine($"{i + 1,3}. {items[i].Kind,-9} {items[i].Text}");
+    return string.Join("\n", items.Select((item, i) => $"{i + 1,3}. {item.Kind,-9} {item.Text}"));
+}
+
+void Show()
+{
+    shown = Screenshot();
+    Console.WriteLine(new string('-', 60) + "\n" + shown);
 }

@@ -67,9 +67,9 @@ namespace Xamarin.Forms.Platform.Android
             var flyout = chain.OfType<FlyoutPage>().LastOrDefault();
             if (flyout != null && !flyout.IsPresented)
                 list.Add(new Item { Kind = "menu", Text = "≡", Target = flyout, OnTap = () => flyout.IsPresented = true });
-            foreach (var t in chain.SelectMany(p => p.ToolbarItems).Distinct())
+            foreach (var t in chain.SelectMany(p => p.ToolbarItems).Distinct().OrderBy(t => t.Priority))
                 if (t.IsEnabled)
-                    list.Add(new Item { Kind = "toolbar", Text = t.Text ?? t.AutomationId ?? (t.IconImageSource as FileImageSource)?.File, Target = t, OnTap = () => ((IMenuItemController)t).Activate() });
+                    list.Add(new Item { Kind = "toolbar", Text = (t.Text ?? t.AutomationId ?? ImageName(t.IconImageSource)) + Badge(t), Target = t, OnTap = () => ((IMenuItemController)t).Activate() });
             if (flyout != null && flyout.IsPresented)
             {
                 list.Add(new Item { Kind = "menu", Text = flyout.Flyout.Title, Target = flyout.Flyout });
@@ -77,6 +77,14 @@ namespace Xamarin.Forms.Platform.Android
             }
             Walk(page, list);
             return list;
+        }
+
+        /// <summary>The count a badge drawn over the toolbar icon shows (the layer on top with a visible Text).</summary>
+        static string Badge(ToolbarItem item)
+        {
+            var top = (ToolbarMenu.Icon(item) as global::Android.Graphics.Drawables.LayerDrawable)?.Layers.LastOrDefault();
+            var text = top?.GetType().GetProperty("Text")?.GetValue(top) as string;
+            return string.IsNullOrEmpty(text) || top.GetType().GetProperty("Visible")?.GetValue(top) as bool? == false ? "" : $" ({text})";
         }
 
         static string ImageName(ImageSource source) => (source as FileImageSource)?.File ?? (source as UriImageSource)?.Uri?.ToString();
@@ -94,7 +102,7 @@ namespace Xamarin.Forms.Platform.Android
                     break;
                 case Entry entry:
                     list.Add(new Item { Kind = entry.IsPassword ? "password" : "entry", Text = $"{entry.Text} ({entry.Placeholder})", Target = entry,
-                        OnType = s => { entry.Text = s; }, OnTap = entry.SendCompleted });
+                        OnType = s => entry.Text = s });
                     break;
                 case Editor editor:
                     list.Add(new Item { Kind = "editor", Text = $"{editor.Text} ({editor.Placeholder})", Target = editor, OnType = s => editor.Text = s });
@@ -114,6 +122,9 @@ namespace Xamarin.Forms.Platform.Android
                 case Switch sw:
                     list.Add(new Item { Kind = "switch", Text = sw.IsToggled ? "on" : "off", Target = sw, OnTap = () => sw.IsToggled = !sw.IsToggled });
                     break;
+                case RadioButton radio:
+                    list.Add(new Item { Kind = "radio", Text = $"{radio.GroupName} {(radio.IsChecked ? "(x)" : "( )")}", Target = radio, OnTap = () => radio.IsChecked = !radio.IsChecked });
+                    return;
                 case CheckBox box:
                     list.Add(new Item { Kind = "check", Text = box.IsChecked ? "[x]" : "[ ]", Target = box, OnTap = () => box.IsChecked = !box.IsChecked });
                     break;
@@ -128,6 +139,9 @@ namespace Xamarin.Forms.Platform.Android
                 case Image image:
                     if (taps.Count > 0) list.Add(new Item { Kind = "image", Text = ImageName(image.Source), Target = image });
                     break;
+                case WebView web:
+                    list.Add(new Item { Kind = "web", Text = Screen.Url(web.Source), Target = web });
+                    break;
                 case ListView listView:
                     Rows(listView, list);
                     return;
@@ -135,15 +149,16 @@ namespace Xamarin.Forms.Platform.Android
                     Collection(items, list);
                     return;
             }
+            var own = list.Count > start;
+            foreach (var child in Children(element)) Walk(child, list);
             if (taps.Count > 0)
             {
-                if (list.Count == start) list.Add(new Item { Kind = "tap", Text = "", Target = element });
+                if (!own) list.Insert(start, new Item { Kind = "tap", Text = "", Target = element });
                 var first = list[start];
                 if (first.OnTap == null) first.OnTap = () => taps.ForEach(t => t.SendTapped((View)element));
                 if (first.Kind == "label" || first.Kind == "image") first.Kind += "*";
                 if (list.Count > start + 1 && first.Kind == "tap") first.Text = string.Join(" ", list.Skip(start + 1).Select(i => i.Text));
             }
-            foreach (var child in Children(element)) Walk(child, list);
         }
 
         static string Display(Picker picker, object item)
@@ -157,7 +172,7 @@ namespace Xamarin.Forms.Platform.Android
         {
             switch (element)
             {
-                case ContentPage page: return new Element[] { page.Content };
+                case ContentPage page when page.ControlTemplate == null: return new Element[] { page.Content };
                 case ContentView view: return new Element[] { view.Content };
                 case ScrollView scroll: return new Element[] { scroll.Content };
                 case Layout<View> layout: return layout.Children;

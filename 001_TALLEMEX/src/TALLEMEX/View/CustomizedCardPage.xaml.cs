@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using _TALLEMEX.Modal;
 using _TALLEMEX.UI.Controls;
 using _TALLEMEX.ViewModels;
 using Plugin.Multilingual;
@@ -17,6 +16,7 @@ namespace _TALLEMEX.View
         private CustomizedCardViewModel ViewModel => BindingContext as CustomizedCardViewModel;
         public Frame CustomWhiteFrame;
         public Frame CustomBlackFrame;
+        private List<Color> colorCard;
         public CustomizedCardPage()
         {
             InitializeComponent();

@@ -1,16 +1,12 @@
-using _TALLEMEX.Model;
-using _TALLEMEX.Sevice;
 using _TALLEMEX.UI.Behaviors;
 using _TALLEMEX.UI.Controls;
 using _TALLEMEX.UI.Effects;
-using _TALLEMEX.ViewModel;
 using ZXing.Mobile;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace _TALLEMEX.View
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SatisfacaoPage : BasePage
     {
         private DataTemplate CreateRespostaDescritivaTemplate()
