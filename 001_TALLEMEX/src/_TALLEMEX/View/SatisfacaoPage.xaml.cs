@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using _TALLEMEX.UI.Controls;
 using _TALLEMEX.ViewModels;
 using Xamarin.Forms;
@@ -21,6 +23,20 @@ namespace _TALLEMEX.View
             grupos.PerguntaTemplate = CreatePerguntaTemplate();
             grupos.Pergunta2Template = CreatePerguntaSemiBoldTemplate();
             BindingContext = ViewModel;
+        }
+
+        // Handlers of the XAML multiple-choice template, which the constructor replaces by the
+        // code-built checkbox rows: a tapped alternative is marked like a checkbox, and the button
+        // collapses or shows the texts beside it.
+        void ListaAlternativasTapped(object sender, ItemTappedEventArgs e)
+        {
+            ViewModel?.CheckBoxCommand.Execute(e.Item);
+        }
+
+        void RecolherAlternativas(object sender, EventArgs e)
+        {
+            foreach (var label in ((Grid)((Xamarin.Forms.View)sender).Parent).Children.OfType<Label>())
+                label.IsVisible = !label.IsVisible;
         }
     }
 }

@@ -22,7 +22,7 @@ namespace _TALLEMEX.ViewModels
 
         public SatisfacaoEnviadaViewModel()
         {
-            BaixarCertificadoCommand = new Command(async () => await PushAsync<CertificadoViewModel>());
+            BaixarCertificadoCommand = new Command(async () => await PushAsync<CertificadoViewModel>(EventoAtual));
             VoltarHomeCommand = new Command(async () => await PushAsync<DetailPage>(typeof(DetailPage), EventoAtual));
         }
 
