@@ -3,6 +3,7 @@ using System.Linq;
 using _TALLEMEX.Droid.Renderers;
 using Android.Views;
 using _TALLEMEX.UI.Controls;
+using _TALLEMEX.Models;
 using System.Collections;
 using System.Collections.Generic;
 using Xamarin.Forms;
