@@ -41,6 +41,8 @@ namespace Xamarin.Forms.Platform.Android
             DataDir = Environment.GetEnvironmentVariable("TALLEMEX_DATA");
             if (string.IsNullOrEmpty(DataDir)) DataDir = Path.Combine(Path.GetTempPath(), "tallemex-data");
             Directory.CreateDirectory(DataDir);
+            // Android's MyDocuments is the app's private folder too (the contact store's database5.db lives there)
+            Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", DataDir);
             mainThread = Thread.CurrentThread;
             while (queue.TryDequeue(out _)) { }
             lock (timers) timers.Clear();
