@@ -74,7 +74,7 @@ namespace TALLEMEX.Tests
         public void Dispose()
         {
             Android.App.Application.Current?.Finish();
-            server?.StopAsync().GetAwaiter().GetResult();
+            if (server != null) System.Threading.Tasks.Task.Run(() => server.StopAsync()).GetAwaiter().GetResult(); // off the headless main thread, which nothing pumps here
             (server as IDisposable)?.Dispose();
             try { Directory.Delete(DataDir, true); } catch (IOException) { }
         }
