@@ -136,7 +136,8 @@ namespace Xamarin.Forms.Platform.Android
                 {
                     case NavigationPage nav: page = nav.CurrentPage; break;
                     case FlyoutPage flyout:
-                        if (flyout.IsPresented && flyout.Flyout != null) list.Add(flyout.Flyout);
+                        // The drawer's page is attached with the flyout page, open or closed, as on the device: it appears once.
+                        if (flyout.Flyout != null) list.Add(flyout.Flyout);
                         page = flyout.Detail; break;
                     case TabbedPage tabs: page = tabs.CurrentPage; break;
                     case CarouselPage carousel: page = carousel.CurrentPage; break;

@@ -1,0 +1,245 @@
+using System;
+using System.Linq;
+using System.Text.Json.Nodes;
+using _TALLEMEX.View;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
+using TALLEMEX.Server;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+using Xunit;
+
+namespace TALLEMEX.Tests
+{
+    // Issue 8, jobs 14-31: the side menu, the home tiles and the event content, each from the app's start against the server stand-in.
+    public sealed class Jobs08Tests : IDisposable
+    {
+        readonly WebApplication server;
+        readonly string host;
+        readonly Store store;
+
+        public Jobs08Tests()
+        {
+            server = ServerApp.Start("http://127.0.0.1:0");
+            host = server.Urls.First();
+            store = server.Services.GetRequiredService<Store>();
+            Environment.SetEnvironmentVariable("TALLEMEX_WEB", host + "/");
+            store.Consents[501] = new JsonObject { ["codigousuario"] = 501, ["emailaccept"] = true, ["phoneaccept"] = true, ["exchangecardaccept"] = true };
+        }
+
+        public void Dispose() => server.StopAsync().Wait();
+
+        Phone SignIn()
+        {
+            var phone = Phone.Start(host + "/api/");
+            phone.WaitFor(() => phone.Page is LoginPage);
+            phone.Type("email@", "ana.souza@tallemex.test").Type("senha", "ana123");
+            phone.Items.First(i => i.CanTap && i.Text == "LOGIN").Tap();
+            phone.WaitFor(() => phone.Shows("Aceitar"), 20).Tap("Aceitar");
+            phone.WaitFor(() => (phone.Page is DetailPage || phone.Page is InformacoesPage) && !phone.Shows("Aceitar"), 20);
+            return phone;
+        }
+
+        static Phone Menu(Phone phone, string entry)
+        {
+            phone.Tap("≡").Tap(entry);
+            return phone.Pump();
+        }
+
+        static Phone On<TPage>(Phone phone, string text) where TPage : Page
+        {
+            phone.WaitFor(() => phone.Page is TPage && phone.Shows(text));
+            return phone;
+        }
+
+        JsonObject Ana => store.UserByConvidado(90001);
+
+        [Fact]
+        public void Job14_SideMenuOpensTheSections()
+        {
+            using var phone = SignIn();
+            phone.Tap("≡");
+            Assert.True(phone.Shows("Hospedagem & transfer") && phone.Shows("Certificado"));
+            phone.Tap("Notícias");
+            On<NoticiasPage>(phone, "Programação do segundo dia publicada");
+        }
+
+        [Fact]
+        public void Job15_HomeTilesAndQuickRating()
+        {
+            using var phone = SignIn();
+            On<DetailPage>(phone, "PARTICIPANTES");
+            phone.Tap("HOSPEDAGEM");
+            On<HospedagemPage>(phone, "Hotel Central");
+            Menu(phone, "Principal");
+            On<DetailPage>(phone, "Avalie o evento").Tap("Avalie o evento");
+            phone.WaitFor(() => phone.Page is SatisfacaoPage);
+        }
+
+        [Fact]
+        public void Job16_EventInformationBeforeTheEvent()
+        {
+            store.Event0["eventoAtivo"] = false;
+            using var phone = SignIn();
+            On<InformacoesPage>(phone, "Três dias de palestras");
+            Assert.True(phone.Shows("Credenciamento a partir das 8h"));
+        }
+
+        [Fact]
+        public void Job17_TechnicalActivitiesListDetailAndPdf()
+        {
+            using var phone = SignIn();
+            Menu(phone, "Informações Gerais");
+            On<AtividadesTecnicasPage>(phone, "Estratégia de TI").Tap("Estratégia de TI");
+            On<AtividadesTecnicasDetailPage>(phone, "Slides da palestra principal.");
+            phone.WaitFor(() => phone.Items.Any(i => i.Target is Button b && b.IsVisible && b.Command != null));
+            phone.Items.Last(i => i.Target is Button).Tap();
+            On<PdfPage>(phone, "pdfjs/web/viewer.html?file=" + host + "/public/resources/files/material.pdf");
+        }
+
+        [Fact]
+        public void Job18_GeneralInformationOfAnInsightEvent()
+        {
+            store.Event0["tipoevento"] = 3084;
+            using var phone = SignIn();
+            Menu(phone, "Informações Gerais");
+            On<InformacoesGeraisPage>(phone, "Marina Costa");
+        }
+
+        [Fact]
+        public void Job19_AgendaByDay()
+        {
+            using var phone = SignIn();
+            Menu(phone, "Agenda");
+            On<AgendaPage>(phone, "Keynote: o CIO como estrategista");
+        }
+
+        [Fact]
+        public void Job20_AgendaItemDetail()
+        {
+            using var phone = SignIn();
+            Menu(phone, "Agenda");
+            On<AgendaPage>(phone, "Keynote: o CIO como estrategista").Tap("Keynote: o CIO como estrategista");
+            On<AgendaDetailPage>(phone, "Palestra principal");
+        }
+
+        [Fact]
+        public void Job21_SwitchToTheCompanionAgenda()
+        {
+            using var phone = SignIn();
+            Menu(phone, "Agenda");
+            On<AgendaPage>(phone, "MINHA AGENDA").Tap("MINHA AGENDA");
+            phone.Tap("ACOMPANHANTE");
+            phone.WaitFor(() => phone.Shows("Passeio cultural") && !phone.Shows("Keynote"));
+        }
+
+        [Fact]
+        public void Job22_NewsListAndArticle()
+        {
+            using var phone = SignIn();
+            Menu(phone, "Notícias");
+            On<NoticiasPage>(phone, "Estacionamento conveniado").Tap("Estacionamento conveniado");
+            On<NoticiasDetailPage>(phone, "Estacionamento conveniado");
+            Assert.Contains("Apresente o crachá", ((HtmlWebViewSource)((WebView)phone.Items.First(i => i.Kind == "web").Target).Source).Html);
+        }
+
+        [Fact]
+        public void Job23_SuccessCases()
+        {
+            var aCase = store.Seed["materias"].AsArray().First(m => (bool)m["case"]);
+            using var phone = SignIn();
+            Menu(phone, "Cases de Sucesso");
+            On<CasesSucessoPage>(phone, (string)aCase["titulomateria"]).Tap((string)aCase["titulomateria"]);
+            phone.WaitFor(() => phone.Page is PdfPage || phone.Page is NoticiasDetailPage);
+        }
+
+        [Fact]
+        public void Job24_ActivitySignUpAndCancellation()
+        {
+            using var phone = SignIn();
+            Menu(phone, "Inscrição de Atividades");
+            On<AtividadePage>(phone, "Visita técnica ao data center");
+            phone.Items.First(i => i.CanTap && i.Target is View v && v.BindingContext is _TALLEMEX.Models.AtividadeDetails a && a.CodigoAtividade == 802).Tap();
+            phone.WaitFor(() => phone.Dialog != null).Answer("Sim");
+            phone.WaitFor(() => store.Inscritos[802].Contains(90001));
+            phone.WaitFor(() => phone.Items.Any(i => i.CanTap && i.Target is View v && v.BindingContext is _TALLEMEX.Models.AtividadeDetails a && a.CodigoAtividade == 802 && a.PresencaConvidado));
+            phone.Items.First(i => i.CanTap && i.Target is View v && v.BindingContext is _TALLEMEX.Models.AtividadeDetails a && a.CodigoAtividade == 802).Tap();
+            phone.WaitFor(() => phone.Dialog != null).Answer("Sim");
+            phone.WaitFor(() => !store.Inscritos[802].Contains(90001));
+        }
+
+        [Fact]
+        public void Job25_LodgingFlightsAndTransfer()
+        {
+            using var phone = SignIn();
+            Menu(phone, "Hospedagem & transfer");
+            On<HospedagemPage>(phone, "Hotel Central");
+            Assert.True(phone.Shows("Confins"));
+            phone.Tap("E-mail:");
+            Assert.StartsWith("mailto:", Headless.LastOpenedUri.ToString());
+        }
+
+        [Fact]
+        public void Job26_RegistrationWebPage()
+        {
+            store.Event0["eventoAtivo"] = false;
+            using var phone = SignIn();
+            Menu(phone, "Sua inscrição");
+            On<InscricaoPage>(phone, "/cio/90001/redir/inscricaomobile");
+            Assert.False(((_TALLEMEX.ViewModels.BaseViewModel)phone.Page.BindingContext).LoadingValues);
+        }
+
+        [Fact]
+        public void Job27_TransparencyWebPage()
+        {
+            using var phone = SignIn();
+            Menu(phone, "Transparência & Dados");
+            On<TransparenciaPage>(phone, "http://portal.example/controladora/cio/90001/redir/transparenciamobile");
+        }
+
+        [Fact]
+        public void Job28_Seating()
+        {
+            Ana["tipoconvidadocodigo"] = (int)_TALLEMEX.Models.Enums.TipoConvidadoEnum.Presidente;
+            using var phone = SignIn();
+            Menu(phone, "Ensalamento 4Interactings");
+            On<EnsalamentoPage>(phone, "Bruno Lima");
+        }
+
+        [Fact]
+        public void Job29_FraternoPoints()
+        {
+            store.Visitas.Add((90001, 301));
+            using var phone = SignIn();
+            phone.Tap("≡").Tap("Configurações");
+            phone.WaitFor("FRATERNO").Tap("FRATERNO");
+            On<FraternoPage>(phone, "10");
+        }
+
+        [Fact]
+        public void Job30_ParticipationCertificate()
+        {
+            store.Respostas[90001] = new System.Collections.Generic.Dictionary<string, string> { ["1"] = "5" };
+            foreach (var a in store.Seed["agenda"].AsArray()) a["DataInicio"] = Store.Iso(DateTime.Now.AddDays(-1));
+            using var phone = SignIn();
+            Menu(phone, "Certificado");
+            phone.WaitFor(() => phone.Page is CertificadoPage && phone.Items.Any(i => i.Text == "EMITIR CERTIFICADO" && i.CanTap));
+            phone.Tap("EMITIR CERTIFICADO");
+            phone.WaitFor(() => phone.Page is CertificadoDetailPage && phone.Shows("html ("));
+        }
+
+        [Fact]
+        public void Job31_ViewAndShareAPdf()
+        {
+            var shared = Xamarin.Essentials.Share.Shared.Count;
+            using var phone = SignIn();
+            Menu(phone, "Informações Gerais");
+            On<AtividadesTecnicasPage>(phone, "Estratégia de TI").Tap("Estratégia de TI");
+            phone.WaitFor(() => phone.Page is AtividadesTecnicasDetailPage && phone.Items.Any(i => i.Target is Button b && b.IsVisible && b.Command != null));
+            phone.Items.Last(i => i.Target is Button).Tap();
+            On<PdfPage>(phone, "material.pdf").Tap("\u2197");
+            phone.WaitFor(() => Xamarin.Essentials.Share.Shared.Count > shared);
+            Assert.EndsWith("material.pdf", Xamarin.Essentials.Share.Shared.Last());
+        }
+    }
+}
