@@ -45,6 +45,8 @@ namespace _TALLEMEX.Models
             modelBuilder.Entity<Contato>().Ignore(b => b.MensagensAgrupadas);
             modelBuilder.Entity<Contato>().Ignore(b => b.CodigoEvento);
             modelBuilder.Entity<Mensagem>().HasKey(c => c.IdMensagem);
+            // the ids come from the chat server: a message added to a stored contact is a new row (EF Core 3 would take it for an existing one)
+            modelBuilder.Entity<Mensagem>().Property(c => c.IdMensagem).ValueGeneratedNever();
             modelBuilder.Entity<Mensagem>().Ignore(b => b.BindingContext);
             modelBuilder.Entity<Mensagem>().Ignore(b => b.Dispatcher);
 
