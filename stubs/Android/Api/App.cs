@@ -56,6 +56,7 @@ namespace Android.App
             activity.Intent = intent ?? new Intent();
             Current = activity;
             activity.Create(null);
+            Firebase.Messaging.FirebaseMessagingService.IssueToken();
             activity.Start();
             return activity;
         }

@@ -46,6 +46,13 @@ namespace _TALLEMEX.Droid
 
         ObservableCollection<NotificationsModel> NotificationList { get; }
 
+        // Firebase hands the device's token here; MainViewModel.ExecutePushRegistrationAppUser registers it.
+        public override void OnNewToken(string token)
+        {
+            base.OnNewToken(token);
+            new BackupService().WriteLastBackup(new PushModel { TokenPush = token });
+        }
+
         bool isApplicationInTheBackground()
         {
             bool isInBackground;
