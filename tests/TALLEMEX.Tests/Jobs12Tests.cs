@@ -1,37 +1,97 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Net.Http;
+using System.Text.Json;
+using _TALLEMEX.Models;
+using _TALLEMEX.Models.LogModels;
+using _TALLEMEX.Service;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace TALLEMEX.Tests
 {
     public class Jobs12Tests
     {
-        readonly ITestOutputHelper output;
-        public Jobs12Tests(ITestOutputHelper output) { this.output = output; }
         static void Log(string s) => System.IO.File.AppendAllText("/tmp/j12scratch.log", s + "\n");
 
-        [Fact]
-        public void Scratch()
+        // Signs Ana in, accepts the terms and enables the card exchange: the main shell with its toolbar is on the screen.
+        static Phone SignIn()
         {
             var phone = Phone.Start();
+            phone.Type("mail", "ana.souza@tallemex.test").Type("senha", "ana123");
+            phone.Items.First(i => i.Text == "LOGIN").Tap();
+            phone.WaitFor(() => phone.Shows("Aceitar")).Tap("Aceitar");
+            phone.WaitFor(() => phone.Shows("HABILITAR TROCA")).Items.First(i => i.Kind == "tap" && i.Text.StartsWith("HABILITAR")).Tap();
+            phone.WaitFor(() => !(phone.Page is _TALLEMEX.View.CustomVisitCardPage)).Pump();
+            return phone;
+        }
+
+        // What the server's push relay keeps for the phone, handed to the app as the device hands a push (the phone stand-in's "fetch").
+        static int Fetch(Phone phone, string query)
+        {
+            var json = new HttpClient().GetStringAsync($"{phone.Api}/push/pending?{query}").Result;
+            var pushes = JsonDocument.Parse(json).RootElement.GetProperty("pushes").EnumerateArray().ToList();
+            foreach (var p in pushes)
+                Firebase.Messaging.FirebaseMessagingService.Deliver(p.EnumerateObject().ToDictionary(x => x.Name, x => x.Value.ToString()));
             phone.Pump();
-            Log(phone.ToString());
+            return pushes.Count;
+        }
+
+        static void Send(Phone phone, string json) =>
+            new HttpClient().PostAsync($"{phone.Api}/api/notifications", new StringContent(json, System.Text.Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
+
+        static Android.Service.Notification.StatusBarNotification[] Shown() =>
+            Android.App.NotificationManager.FromContext(Android.App.Application.Context).GetActiveNotifications();
+
+        // Jobs 57, 70: the bell carries the unread count; tapping it lists the user's notifications.
+        [Fact]
+        public void BellShowsTheUnreadCountAndOpensTheList()
+        {
+            using var phone = SignIn();
             try
             {
-                phone.Type("mail", "ana.souza@tallemex.test").Type("senha", "ana123"); phone.Items.First(i => i.Text == "LOGIN").Tap();
-                phone.Pump();
-                Log("----\n" + phone);
-                try { phone.WaitFor(() => phone.Page is Xamarin.Forms.MasterDetailPage || phone.Page?.Parent is Xamarin.Forms.NavigationPage, 15); } catch (Exception e) { Log(e.Message); }
-                Log("----\n" + phone + "\n" + phone.Page);
-                Log(string.Join(",", System.IO.Directory.GetFiles(phone.DataDir, "*", System.IO.SearchOption.AllDirectories)));
+                Log(phone.ToString());
+                phone.Tap("Notificação (1)");
+                phone.WaitFor("Bem-vinda ao evento");
+                Log(phone.ToString());
+                Assert.IsType<_TALLEMEX.View.NotificacaoPage>(phone.Page);
             }
-            catch (Exception e) { Log(e.ToString()); }
-            Log("disposing");
-            Android.App.Application.Current?.Finish();
-            Log("finished");
-            phone.Dispose();
-            Log("disposed");
+            catch (Exception e) { Log(e.ToString()); throw; }
+        }
+
+        // Jobs 69, 68, 61, 58: the token is registered at sign-in, a push for the user reaches the phone as a system
+        // notification, and tapping it opens the app on the notification, which is then read and its push cancelled.
+        [Fact]
+        public void PushReachesThePhoneAndOpensTheNotification()
+        {
+            using var phone = SignIn();
+            try
+            {
+                var token = new BackupService().ReadLastBackup<PushModel>().TokenPush;
+                Send(phone, "{\"userssends\":\"501\",\"titulont\":\"Sala nova\",\"submessagent\":\"Palestra mudou de sala\",\"message\":\"Agora na sala 3.\",\"typeofnotificationnt\":\"1\",\"AbrirPagina\":\"SEM DIRECIONAMENTO\",\"Eventname\":\"Encontro de Líderes de TI\",\"Eventcode\":\"2101\"}");
+                Assert.Equal(1, Fetch(phone, "token=" + token));
+                Log(phone.ToString());
+                var note = Assert.Single(Shown());
+                Log(note.Id + " " + note.Notification.Extras.GetString(Android.App.Notification.ExtraTitle));
+                Android.App.Application.Current.Finish();
+                note.Notification.ContentIntent.Send();
+                phone.WaitFor(() => phone.Page is _TALLEMEX.View.NotificacoesDetailPage).WaitFor("Agora na sala 3.");
+                Log(phone.ToString());
+                Assert.Empty(Shown());
+                Assert.True(phone.Shows("Notificação (1)"));
+            }
+            catch (Exception e) { Log(e.ToString()); throw; }
+        }
+
+        // Job 71: every page shown counts one more use of its name.
+        [Fact]
+        public void PagesCountTheirUse()
+        {
+            using var phone = SignIn();
+            phone.Tap("Notificação").WaitFor("Bem-vinda ao evento").Back().Pump().Tap("Notificação").WaitFor("Bem-vinda ao evento");
+            var uses = new BackupService().ReadLastBackup<UseAppModel>(true).ToList();
+            Log(string.Join(",", uses.Select(u => u.PageNameUsedThis + "=" + u.CountUsedThis)));
+            Assert.Equal(1, uses.Single(u => u.PageNameUsedThis == "NOTIFICACAOPAGE").CountUsedThis);
         }
     }
 }
