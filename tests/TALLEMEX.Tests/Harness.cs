@@ -54,7 +54,7 @@ namespace TALLEMEX.Tests
 
         public bool Shows(string text) => Items.Any(i => i.Text != null && i.Text.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0);
 
-        public Phone Tap(string text) { Find(text).Tap(); return this; }
+        public Phone Tap(string text) { (Items.FirstOrDefault(i => i.CanTap && i.Text != null && i.Text.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0) ?? Find(text)).Tap(); return this; }
         public Phone Type(string textOrPlaceholder, string value) { Items.First(i => i.CanType && i.Text.IndexOf(textOrPlaceholder, StringComparison.OrdinalIgnoreCase) >= 0).Type(value); return this; }
         public Phone Answer(string button) { (Dialog ?? throw new InvalidOperationException("no dialog is open:\n" + this)).Answer(button); return this; }
         public Phone Back() { Android.App.Application.Current.OnBackPressed(); return this; }
