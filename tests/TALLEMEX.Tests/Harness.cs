@@ -26,10 +26,11 @@ namespace TALLEMEX.Tests
             return p;
         }
 
-        Phone(bool withServer)
+        Phone(bool withServer, string api = null)
         {
-            var api = $"http://127.0.0.1:{port}";
-            if (withServer) { server = TALLEMEX.Server.ServerApp.Start(api); Api = api; }
+            api ??= $"http://127.0.0.1:{port}";
+            if (withServer) server = TALLEMEX.Server.ServerApp.Start(api);
+            Api = api;
             DataDir = Path.Combine(Path.GetTempPath(), "tallemex-test-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(DataDir);
             Environment.SetEnvironmentVariable("TALLEMEX_DATA", DataDir);
@@ -40,6 +41,9 @@ namespace TALLEMEX.Tests
 
         /// <summary>Starts the app, with a fresh server stand-in (seed data) unless told otherwise (then nothing answers).</summary>
         public static Phone Start(bool withServer = true) => new Phone(withServer);
+
+        /// <summary>Starts the app against a server the test started itself (its address).</summary>
+        public static Phone Start(string api) => new Phone(false, api);
 
         /// <summary>Starts the app again on the same folder, as after the process was killed.</summary>
         public void Restart() => Android.App.Application.Launch();
@@ -74,6 +78,8 @@ namespace TALLEMEX.Tests
         public void Dispose()
         {
             Android.App.Application.Current?.Finish();
+            // the ended app's MessagingCenter subscriptions would answer the next test's messages (Forms keeps them in a static)
+            typeof(MessagingCenter).GetMethod("ClearSubscribers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)?.Invoke(null, null);
             if (server != null) System.Threading.Tasks.Task.Run(() => server.StopAsync()).GetAwaiter().GetResult(); // off the headless main thread, which nothing pumps here
             (server as IDisposable)?.Dispose();
             try { Directory.Delete(DataDir, true); } catch (IOException) { }

@@ -27,11 +27,11 @@ namespace TALLEMEX.Tests
             store.Consents[501] = new JsonObject { ["codigousuario"] = 501, ["emailaccept"] = true, ["phoneaccept"] = true, ["exchangecardaccept"] = true };
         }
 
-        public void Dispose() => server.StopAsync().Wait();
+        public void Dispose() => System.Threading.Tasks.Task.Run(() => server.StopAsync()).Wait();
 
         Phone SignIn()
         {
-            var phone = Phone.Start(host + "/api/");
+            var phone = Phone.Start(host);
             phone.WaitFor(() => phone.Page is LoginPage);
             phone.Type("email@", "ana.souza@tallemex.test").Type("senha", "ana123");
             phone.Items.First(i => i.CanTap && i.Text == "LOGIN").Tap();
@@ -160,11 +160,11 @@ namespace TALLEMEX.Tests
             Menu(phone, "Inscrição de Atividades");
             On<AtividadePage>(phone, "Visita técnica ao data center");
             phone.Items.First(i => i.CanTap && i.Target is View v && v.BindingContext is _TALLEMEX.Models.AtividadeDetails a && a.CodigoAtividade == 802).Tap();
-            phone.WaitFor(() => phone.Dialog != null).Answer("Sim");
+            phone.WaitFor("Sim").Tap("Sim");
             phone.WaitFor(() => store.Inscritos[802].Contains(90001));
             phone.WaitFor(() => phone.Items.Any(i => i.CanTap && i.Target is View v && v.BindingContext is _TALLEMEX.Models.AtividadeDetails a && a.CodigoAtividade == 802 && a.PresencaConvidado));
             phone.Items.First(i => i.CanTap && i.Target is View v && v.BindingContext is _TALLEMEX.Models.AtividadeDetails a && a.CodigoAtividade == 802).Tap();
-            phone.WaitFor(() => phone.Dialog != null).Answer("Sim");
+            phone.WaitFor("Sim").Tap("Sim");
             phone.WaitFor(() => !store.Inscritos[802].Contains(90001));
         }
 

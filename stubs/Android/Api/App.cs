@@ -52,6 +52,8 @@ namespace Android.App
         {
             var type = intent?.Component ?? AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(a => a.GetTypes())
                 .First(t => t.GetCustomAttributes(typeof(ActivityAttribute), false).OfType<ActivityAttribute>().Any(x => x.MainLauncher));
+            // the phone's locale: the app's users are in Brazil (dates such as "19/12" are read in it)
+            System.Globalization.CultureInfo.DefaultThreadCurrentCulture = System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("pt-BR");
             var activity = (Activity)Activator.CreateInstance(type);
             activity.Intent = intent ?? new Intent();
             Current = activity;

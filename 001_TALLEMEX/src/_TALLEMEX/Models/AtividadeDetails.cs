@@ -13,8 +13,8 @@ namespace _TALLEMEX.Models
         public string Nome { get; set; }
         public string Local { get; set; }
         public string TipoAtividade { get; set; }
-        public string DataInicio { get; set; }
-        public string DataTermino { get; set; }
+        public DateTime DataInicio { get; set; }
+        public DateTime DataTermino { get; set; }
         public string DiaSemana { get; set; }
         public int NumeroMaxParticipantes { get; set; }
         public int TotalParticipantes { get; set; }
@@ -25,9 +25,9 @@ namespace _TALLEMEX.Models
         {
             get
             {
-                if (string.IsNullOrEmpty(DataInicio) || string.IsNullOrEmpty(DataTermino))
+                if (DataInicio == default || DataTermino == default)
                     return string.Empty;
-                return Convert.ToDateTime(DataInicio).ToString("HH:mm") + " - " + Convert.ToDateTime(DataTermino).ToString("HH:mm");
+                return DataInicio.ToString("HH:mm") + " - " + DataTermino.ToString("HH:mm");
             }
         }
     }
