@@ -12,8 +12,6 @@ namespace TALLEMEX.Tests
 {
     public class Jobs12Tests
     {
-        static void Log(string s) => System.IO.File.AppendAllText("/tmp/j12scratch.log", s + "\n");
-
         // Signs Ana in, accepts the terms and enables the card exchange: the main shell with its toolbar is on the screen.
         static Phone SignIn()
         {
@@ -48,15 +46,9 @@ namespace TALLEMEX.Tests
         public void BellShowsTheUnreadCountAndOpensTheList()
         {
             using var phone = SignIn();
-            try
-            {
-                Log(phone.ToString());
-                phone.Tap("Notificação (1)");
-                phone.WaitFor("Bem-vinda ao evento");
-                Log(phone.ToString());
-                Assert.IsType<_TALLEMEX.View.NotificacaoPage>(phone.Page);
-            }
-            catch (Exception e) { Log(e.ToString()); throw; }
+            phone.Tap("Notificação (1)");
+            phone.WaitFor("Bem-vinda ao evento");
+            Assert.IsType<_TALLEMEX.View.NotificacaoPage>(phone.Page);
         }
 
         // Jobs 69, 68, 61, 58: the token is registered at sign-in, a push for the user reaches the phone as a system
@@ -65,22 +57,15 @@ namespace TALLEMEX.Tests
         public void PushReachesThePhoneAndOpensTheNotification()
         {
             using var phone = SignIn();
-            try
-            {
-                var token = new BackupService().ReadLastBackup<PushModel>().TokenPush;
-                Send(phone, "{\"userssends\":\"501\",\"titulont\":\"Sala nova\",\"submessagent\":\"Palestra mudou de sala\",\"message\":\"Agora na sala 3.\",\"typeofnotificationnt\":\"1\",\"AbrirPagina\":\"SEM DIRECIONAMENTO\",\"Eventname\":\"Encontro de Líderes de TI\",\"Eventcode\":\"2101\"}");
-                Assert.Equal(1, Fetch(phone, "token=" + token));
-                Log(phone.ToString());
-                var note = Assert.Single(Shown());
-                Log(note.Id + " " + note.Notification.Extras.GetString(Android.App.Notification.ExtraTitle));
-                Android.App.Application.Current.Finish();
-                note.Notification.ContentIntent.Send();
-                phone.WaitFor(() => phone.Page is _TALLEMEX.View.NotificacoesDetailPage).WaitFor("Agora na sala 3.");
-                Log(phone.ToString());
-                Assert.Empty(Shown());
-                Assert.True(phone.Shows("Notificação (1)"));
-            }
-            catch (Exception e) { Log(e.ToString()); throw; }
+            var token = new BackupService().ReadLastBackup<PushModel>().TokenPush;
+            Send(phone, "{\"userssends\":\"501\",\"titulont\":\"Sala nova\",\"submessagent\":\"Palestra mudou de sala\",\"message\":\"Agora na sala 3.\",\"typeofnotificationnt\":\"1\",\"AbrirPagina\":\"SEM DIRECIONAMENTO\",\"Eventname\":\"Encontro de Líderes de TI\",\"Eventcode\":\"2101\"}");
+            Assert.Equal(1, Fetch(phone, "token=" + token));
+            var note = Assert.Single(Shown());
+            Android.App.Application.Current.Finish();
+            note.Notification.ContentIntent.Send();
+            phone.WaitFor(() => phone.Page is _TALLEMEX.View.NotificacoesDetailPage).WaitFor("Agora na sala 3.");
+            Assert.Empty(Shown());
+            Assert.True(phone.Shows("Notificação (1)"));
         }
 
         // Job 71: every page shown counts one more use of its name.
@@ -90,8 +75,41 @@ namespace TALLEMEX.Tests
             using var phone = SignIn();
             phone.Tap("Notificação").WaitFor("Bem-vinda ao evento").Back().Pump().Tap("Notificação").WaitFor("Bem-vinda ao evento");
             var uses = new BackupService().ReadLastBackup<UseAppModel>(true).ToList();
-            Log(string.Join(",", uses.Select(u => u.PageNameUsedThis + "=" + u.CountUsedThis)));
             Assert.Equal(1, uses.Single(u => u.PageNameUsedThis == "NOTIFICACAOPAGE").CountUsedThis);
+        }
+    
+        // Opens a notification the server sent to Ana as the user does: the push is fetched, its system notification tapped.
+        static void Open(Phone phone, string page, string link = "")
+        {
+            Send(phone, "{\"userssends\":\"501\",\"titulont\":\"Aviso\",\"submessagent\":\"Veja\",\"message\":\"Confira.\",\"typeofnotificationnt\":\"1\",\"AbrirPagina\":\"" + page
+                + "\",\"urlLink\":\"" + link + "\",\"Eventname\":\"Encontro de Líderes de TI\",\"Eventcode\":\"2101\"}");
+            Fetch(phone, "user=501");
+            Android.App.Application.Current?.Finish();
+            Shown().Last().Notification.ContentIntent.Send();
+            phone.WaitFor(() => phone.Page is _TALLEMEX.View.NotificacoesDetailPage).WaitFor("Confira.");
+        }
+
+        // Job 59: the action button "CLIQUE AQUI" opens the notification's link in the browser.
+        [Fact]
+        public void NotificationActionOpensTheLink()
+        {
+            using var phone = SignIn();
+            Open(phone, "CLIQUE AQUI", "https://example.org/programa");
+            phone.Tap("CLIQUE AQUI").Pump();
+            Assert.Equal("https://example.org/programa", Xamarin.Forms.Platform.Android.Headless.LastOpenedUri?.ToString());
+        }
+
+        // Job 62: a category turned off in the settings is kept by the server, which then holds back its pushes.
+        [Fact]
+        public void PreferenceTurnedOffStopsThePushes()
+        {
+            using var phone = SignIn();
+            phone.Tap("≡").Pump();
+            phone.Tap("Configurações").WaitFor("NOTIFICAÇÕES").Tap("NOTIFICAÇÕES").WaitFor(() => phone.Page is _TALLEMEX.View.CustomizedNotificationPage).Pump();
+            phone.Items.First(i => i.Kind == "switch").Tap();
+            phone.Pump();
+            Send(phone, "{\"userssends\":\"501\",\"titulont\":\"Aviso\",\"submessagent\":\"Veja\",\"message\":\"Confira.\",\"AbrirPagina\":\"SEM DIRECIONAMENTO\"}");
+            Assert.Equal(0, Fetch(phone, "user=501"));
         }
     }
 }
