@@ -64,8 +64,7 @@ namespace TALLEMEX.Tests
             Android.App.Application.Current.Finish();
             note.Notification.ContentIntent.Send();
             phone.WaitFor(() => phone.Page is _TALLEMEX.View.NotificacoesDetailPage).WaitFor("Agora na sala 3.");
-            Assert.Empty(Shown());
-            Assert.True(phone.Shows("Notificação (1)"));
+            phone.WaitFor(() => Shown().Length == 0).WaitFor("Notificação (1)");
         }
 
         // Job 71: every page shown counts one more use of its name.
@@ -89,14 +88,16 @@ namespace TALLEMEX.Tests
             phone.WaitFor(() => phone.Page is _TALLEMEX.View.NotificacoesDetailPage).WaitFor("Confira.");
         }
 
-        // Job 59: the action button "CLIQUE AQUI" opens the notification's link in the browser.
+        // Job 59: the action button opens the notification's link in the browser ("CLIQUE AQUI"), or the app page its label names.
         [Fact]
-        public void NotificationActionOpensTheLink()
+        public void NotificationActionOpensTheLinkOrThePage()
         {
             using var phone = SignIn();
             Open(phone, "CLIQUE AQUI", "https://example.org/programa");
-            phone.Tap("CLIQUE AQUI").Pump();
+            phone.WaitFor("CLIQUE AQUI").Tap("CLIQUE AQUI").Pump();
             Assert.Equal("https://example.org/programa", Xamarin.Forms.Platform.Android.Headless.LastOpenedUri?.ToString());
+            Open(phone, "Agenda");
+            phone.WaitFor("Agenda").Tap("Agenda").WaitFor(() => phone.Page is _TALLEMEX.View.AgendaPage);
         }
 
         // Job 62: a category turned off in the settings is kept by the server, which then holds back its pushes.
