@@ -256,7 +256,7 @@ namespace _TALLEMEX.ViewModels
                         Fraterno = await HubService.GetFraternoUserRankingAsync();
                     }
 
-                    await PushAsync<ConfiguracoesViewModel>(master, login, Fraterno?.pontos);
+                    await PushAsync<ConfiguracoesViewModel>(master, login, Fraterno?.pontos ?? 0);
                 }
             }
             loading = false;
