@@ -16,12 +16,16 @@ namespace TALLEMEX.Tests
         static Phone SignIn()
         {
             var phone = Phone.Start();
-            phone.Type("mail", "ana.souza@tallemex.test").Type("senha", "ana123");
-            phone.Items.First(i => i.Text == "LOGIN").Tap();
-            phone.WaitFor(() => phone.Shows("Aceitar")).Tap("Aceitar");
-            phone.WaitFor(() => phone.Shows("HABILITAR TROCA")).Items.First(i => i.Kind == "tap" && i.Text.StartsWith("HABILITAR")).Tap();
-            phone.WaitFor(() => !(phone.Page is _TALLEMEX.View.CustomVisitCardPage)).Pump();
-            return phone;
+            try
+            {
+                phone.WaitFor("Esqueci minha senha").Type("mail", "ana.souza@tallemex.test").Type("senha", "ana123");
+                phone.Items.First(i => i.Text == "LOGIN").Tap();
+                phone.WaitFor(() => phone.Shows("Aceitar")).Tap("Aceitar");
+                phone.WaitFor(() => phone.Shows("HABILITAR TROCA")).Items.First(i => i.Kind == "tap" && i.Text.StartsWith("HABILITAR")).Tap();
+                phone.WaitFor(() => !(phone.Page is _TALLEMEX.View.CustomVisitCardPage)).Pump();
+                return phone;
+            }
+            catch { phone.Dispose(); throw; }
         }
 
         // What the server's push relay keeps for the phone, handed to the app as the device hands a push (the phone stand-in's "fetch").
@@ -60,11 +64,12 @@ namespace TALLEMEX.Tests
             var token = new BackupService().ReadLastBackup<PushModel>().TokenPush;
             Send(phone, "{\"userssends\":\"501\",\"titulont\":\"Sala nova\",\"submessagent\":\"Palestra mudou de sala\",\"message\":\"Agora na sala 3.\",\"typeofnotificationnt\":\"1\",\"AbrirPagina\":\"SEM DIRECIONAMENTO\",\"Eventname\":\"Encontro de Líderes de TI\",\"Eventcode\":\"2101\"}");
             Assert.Equal(1, Fetch(phone, "token=" + token));
-            var note = Assert.Single(Shown());
+            Func<Android.Service.Notification.StatusBarNotification[]> sent = () => Shown().Where(n => n.Notification.Extras.GetString(Android.App.Notification.ExtraTitle) == "Sala nova").ToArray();
+            var note = Assert.Single(sent());
             Android.App.Application.Current.Finish();
             note.Notification.ContentIntent.Send();
             phone.WaitFor(() => phone.Page is _TALLEMEX.View.NotificacoesDetailPage).WaitFor("Agora na sala 3.");
-            phone.WaitFor(() => Shown().Length == 0).WaitFor("Notificação (1)");
+            phone.WaitFor(() => sent().Length == 0).WaitFor("Notificação (1)");
         }
 
         // Job 71: every page shown counts one more use of its name.
@@ -111,6 +116,24 @@ namespace TALLEMEX.Tests
             phone.Pump();
             Send(phone, "{\"userssends\":\"501\",\"titulont\":\"Aviso\",\"submessagent\":\"Veja\",\"message\":\"Confira.\",\"AbrirPagina\":\"SEM DIRECIONAMENTO\"}");
             Assert.Equal(0, Fetch(phone, "user=501"));
+        }
+    
+        // Job 60: accepting a card-exchange request from its notification completes the exchange and tells the inviter.
+        [Fact]
+        public void AcceptingACardRequestTellsTheInviter()
+        {
+            using var phone = SignIn();
+            var http = new HttpClient();
+            var login = JsonDocument.Parse(http.PostAsync($"{phone.Api}/api/login", new FormUrlEncodedContent(new Dictionary<string, string> { ["emailUsuario"] = "bruno.lima@tallemex.test", ["senhaUsuario"] = "bruno123" })).Result.Content.ReadAsStringAsync().Result);
+            http.DefaultRequestHeaders.Add("Authorization", "Bearer " + login.RootElement.GetProperty("Token").GetString());
+            http.PostAsync($"{phone.Api}/api/cartoes", new FormUrlEncodedContent(new Dictionary<string, string> { ["codigousuariodestinatario"] = "501" })).Result.EnsureSuccessStatusCode();
+            Send(phone, "{\"userssends\":\"501\",\"titulont\":\"90002\",\"submessagent\":\"Bruno quer trocar cartões\",\"message\":\"Confira.\",\"typeofnotificationnt\":\"0\",\"AbrirPagina\":\"ACEITAR\",\"usersremove\":\"502\",\"Eventname\":\"Encontro de Líderes de TI\",\"Eventcode\":\"2101\"}");
+            Fetch(phone, "user=501");
+            Android.App.Application.Current?.Finish();
+            Shown().Last().Notification.ContentIntent.Send();
+            phone.WaitFor(() => phone.Page is _TALLEMEX.View.NotificacoesDetailPage).WaitFor("ACEITAR");
+            phone.Tap("ACEITAR").WaitFor("O contato foi aceito").Tap("OK").Pump();
+            Assert.Equal(1, Fetch(phone, "user=502"));
         }
     }
 }
