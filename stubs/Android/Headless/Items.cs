@@ -143,7 +143,9 @@ namespace Xamarin.Forms.Platform.Android
                     list.Add(new Item { Kind = "web", Text = Screen.Url(web.Source), Target = web });
                     break;
                 case ListView listView:
+                    if (listView.Header is View header) Walk(header, list);
                     Rows(listView, list);
+                    if (listView.Footer is View footer) Walk(footer, list);
                     return;
                 case ItemsView items:
                     Collection(items, list);
@@ -189,7 +191,9 @@ namespace Xamarin.Forms.Platform.Android
                 for (int g = 0; g < templated.Count; g++)
                 {
                     var group = templated.GetGroup(g);
-                    list.Add(new Item { Kind = "group", Text = group.HeaderContent is TextCell h ? h.Text : group.Name, Target = group.HeaderContent });
+                    var header = new List<Item>();
+                    if (group.HeaderContent is ViewCell) Walk(group.HeaderContent, header);
+                    list.Add(new Item { Kind = "group", Text = group.HeaderContent is TextCell h ? h.Text : header.Count > 0 ? string.Join(" · ", header.Select(i => i.Text)) : group.Name, Target = group.HeaderContent });
                     for (int i = 0; i < group.Count; i++) Row(listView, group[i], g, i, list);
                 }
             }

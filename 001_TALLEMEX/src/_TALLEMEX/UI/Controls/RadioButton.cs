@@ -1,7 +1,8 @@
 /*
  * A list of choices, one row per item of ItemsSource showing the item's DisplayPath property.
  * Tapping a row selects it, up to SelectedItemNumber rows, or unselects it. Selected items are
- * kept in SelectedItemList (the view model's dictionary), keyed as in ItemsSource.
+ * kept in SelectedItemList (the view model's dictionary), keyed as in ItemsSource. Style is the
+ * rows' label style.
  */
 using System.Collections;
 using Xamarin.Forms;
@@ -24,6 +25,15 @@ namespace _TALLEMEX.UI.Controls
 
         public static readonly BindableProperty SelectedItemNumberProperty =
             BindableProperty.Create("SelectedItemNumber", typeof(int), typeof(RadioButton), 1);
+
+        public static new readonly BindableProperty StyleProperty =
+            BindableProperty.Create("Style", typeof(Style), typeof(RadioButton), null, propertyChanged: (b, o, n) => ((RadioButton)b).Build());
+
+        public new Style Style
+        {
+            get { return (Style)GetValue(StyleProperty); }
+            set { SetValue(StyleProperty, value); }
+        }
 
         public IEnumerable ItemsSource
         {
@@ -68,7 +78,7 @@ namespace _TALLEMEX.UI.Controls
                 var row = new StackLayout
                 {
                     Orientation = StackOrientation.Horizontal,
-                    Children = { image, new Label { Text = text?.ToString(), VerticalOptions = LayoutOptions.Center } }
+                    Children = { image, new Label { Text = text?.ToString(), Style = Style, VerticalOptions = LayoutOptions.Center } }
                 };
                 var tap = new TapGestureRecognizer();
                 tap.Tapped += (s, e) =>
