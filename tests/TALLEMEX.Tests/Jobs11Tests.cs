@@ -1,0 +1,119 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Threading.Tasks;
+using _TALLEMEX.Models;
+using _TALLEMEX.Service;
+using Microsoft.AspNetCore.SignalR.Client;
+using Xunit;
+
+namespace TALLEMEX.Tests
+{
+    // Jobs 50-56 (issue 11): contacts, card requests and chat, from the start through MainActivity against the server stand-in.
+    // Bruno (502) and Carla (503) are contacts with one unread message from Carla.
+    public class Jobs11Tests : IDisposable
+    {
+        // a new phone is a new process: no chat client of this test's user is left for the next one
+        public void Dispose()
+        {
+            var chat = MessageService.GetInstance();
+            if (chat == null) return;
+            Task.Run(() => chat.Disconnect()).GetAwaiter().GetResult();
+            chat.ClearInstance();
+        }
+
+        static Phone SignIn(string email, string senha)
+        {
+            var phone = Phone.Start();
+            try
+            {
+                phone.WaitFor(() => phone.Items.Any(i => i.CanType)).Type("email", email).Type("senha", senha).Items.First(i => i.Text == "LOGIN").Tap();
+                phone.WaitFor("Li e aceito").Tap("Aceitar");
+                return phone.WaitFor(() => phone.Page is _TALLEMEX.View.DetailPage && !phone.Shows("Aceitar"), 20);
+            }
+            catch
+            {
+                phone.Dispose();
+                throw;
+            }
+        }
+
+        // The other person, on the server's own chat hub (runs off the phone's main thread).
+        static HubConnection Other(Phone phone, string email, string senha, List<string> received)
+        {
+            return Task.Run(async () =>
+            {
+                var login = Newtonsoft.Json.Linq.JObject.Parse(await (await new HttpClient().PostAsync(phone.Api + "/api/login", new FormUrlEncodedContent(
+                    new Dictionary<string, string> { ["emailUsuario"] = email, ["senhaUsuario"] = senha }))).Content.ReadAsStringAsync());
+                var hub = new HubConnectionBuilder().WithUrl(phone.Api + "/chatHub", o => o.AccessTokenProvider = () => Task.FromResult((string)login["Token"])).Build();
+                hub.On<System.Text.Json.JsonElement>("ReceiveMessage", m => { lock (received) received.Add(m.GetProperty("Texto").GetString()); });
+                await hub.StartAsync();
+                return hub;
+            }).GetAwaiter().GetResult();
+        }
+
+        static List<Mensagem> Stored(int codigousuario) =>
+            Task.Run(async () => (await new ContatoDatabaseHelper<ContatoDatabaseContext>().GetContatosAsync(codigousuario)).SelectMany(c => c.Mensagens).ToList()).GetAwaiter().GetResult();
+
+        [Fact]
+        public void Job50_ContactsListAndSearch()
+        {
+            using (var phone = SignIn("bruno.lima@tallemex.test", "bruno123"))
+            {
+                phone.Tap("≡").WaitFor("Contatos").Tap("Contatos").WaitFor("Carla Mendes");
+                Assert.IsType<_TALLEMEX.View.ContatosPage>(phone.Page);
+                ((_TALLEMEX.ViewModels.ContatosViewModel)phone.Page.BindingContext).SearchText = "zzz";
+                phone.Pump();
+                Assert.False(phone.Shows("Carla Mendes"));
+            }
+        }
+
+        [Fact]
+        public void Job53_AddsAContactByQrCode()
+        {
+            using (var phone = SignIn("bruno.lima@tallemex.test", "bruno123"))
+            {
+                phone.Tap("≡").WaitFor("Contatos").Tap("Contatos").WaitFor("Carla Mendes");
+                phone.Tap("add").WaitFor("VIA QRCODE").Tap("VIA QRCODE").Pump();
+                ZXing.Net.Mobile.Forms.ZXingScannerView.Scan("https://tallemex.example/card/90001");
+                phone.WaitFor("TROCA SOLICITADA").Tap("Ok");
+            }
+        }
+
+        [Fact]
+        public void Job54_ConversationsWithUnreadCount()
+        {
+            using (var phone = SignIn("bruno.lima@tallemex.test", "bruno123"))
+            {
+                phone.WaitFor(() => MessageService.GetInstance().ListaContatosBackup.Count > 0);
+                phone.Tap("Mensagem").WaitFor("Carla Mendes");
+                Assert.IsType<_TALLEMEX.View.MensagemContatoPage>(phone.Page);
+                Assert.True(phone.Shows("Olá Bruno, vamos conversar no stand?"));
+                Assert.True(phone.Shows("Mensagem (1)"));
+            }
+        }
+
+        [Fact]
+        public void Job55_ChatSendsReceivesAndMarksRead()
+        {
+            using (var phone = SignIn("bruno.lima@tallemex.test", "bruno123"))
+            {
+                var received = new List<string>();
+                var carla = Other(phone, "carla.mendes@tallemex.test", "carla123", received);
+                phone.Tap("Mensagem").WaitFor("Carla Mendes").Tap("Carla Mendes").WaitFor(() => phone.Page is _TALLEMEX.View.MensagemPage);
+                // the chat marks the unread messages read as it opens (one hub call each): type once that is done
+                var chat = (_TALLEMEX.ViewModels.MensagemViewModel)phone.Page.BindingContext;
+                phone.WaitFor(() => chat.Contato.Mensagens.All(m => m.Lida) && !chat.LoadingValues);
+                phone.Type("", "Oi Carla, combinado!").Tap("send_mesage").WaitFor(() => { lock (received) return received.Contains("Oi Carla, combinado!"); });
+
+                Task.Run(() => carla.InvokeAsync<int>("SendMessage", 502, "Até já, Bruno", "Carla")).GetAwaiter().GetResult();
+                phone.WaitFor("Até já, Bruno");
+                phone.WaitFor(() => Stored(502).Any(m => m.Texto == "Até já, Bruno" && m.Lida));
+                Assert.Contains(Stored(502), m => m.Texto == "Oi Carla, combinado!" && m.IsSender && m.Status == "enviada");
+                Task.Run(() => carla.DisposeAsync().AsTask()).GetAwaiter().GetResult();
+            }
+        }
+
+    }
+}
