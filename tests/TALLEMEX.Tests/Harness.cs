@@ -16,6 +16,8 @@ namespace TALLEMEX.Tests
         public string DataDir { get; }
         /// <summary>The server stand-in's address when the phone was started with one.</summary>
         public string Api { get; }
+        /// <summary>The server stand-in's data, for a test to set up its input.</summary>
+        public TALLEMEX.Server.Store Store => (TALLEMEX.Server.Store)server?.Services.GetService(typeof(TALLEMEX.Server.Store));
 
         static int FreePort()
         {
@@ -77,6 +79,8 @@ namespace TALLEMEX.Tests
 
         public void Dispose()
         {
+            if (Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Count > 0) Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAllAsync(false);
+            Screen.Dialogs.Clear();
             Android.App.Application.Current?.Finish();
             // the ended app's MessagingCenter subscriptions would answer the next test's messages (Forms keeps them in a static)
             typeof(MessagingCenter).GetMethod("ClearSubscribers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)?.Invoke(null, null);
