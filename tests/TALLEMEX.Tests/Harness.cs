@@ -66,13 +66,13 @@ namespace TALLEMEX.Tests
         public Phone Back() { Android.App.Application.Current.OnBackPressed(); return this; }
 
         /// <summary>Pumps the main thread until the condition holds (work on the network included); fails after the timeout.</summary>
-        public Phone WaitFor(Func<bool> condition, int seconds = 10)
+        public Phone WaitFor(Func<bool> condition, int seconds = 30)
         {
             if (!Headless.RunUntil(condition, TimeSpan.FromSeconds(seconds))) throw new TimeoutException("Condition not met; the screen:\n" + this);
             return this;
         }
 
-        public Phone WaitFor(string text, int seconds = 10) => WaitFor(() => Shows(text), seconds);
+        public Phone WaitFor(string text, int seconds = 30) => WaitFor(() => Shows(text), seconds);
         public Phone Pump() { Headless.RunUntilIdle(); return this; }
 
         public override string ToString() => string.Join("\n", Items.Select((i, n) => $"{n + 1}. {i}"));

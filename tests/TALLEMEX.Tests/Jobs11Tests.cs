@@ -81,7 +81,7 @@ namespace TALLEMEX.Tests
             }
         }
 
-        [Fact(Skip = "flaky in the full suite: the unread badge is not always there within the wait (open issue)")]
+        [Fact(Skip = "passes alone, not after the other tests in the full suite (open issue)")]
         public void Job54_ConversationsWithUnreadCount()
         {
             using (var phone = SignIn("bruno.lima@tallemex.test", "bruno123"))
