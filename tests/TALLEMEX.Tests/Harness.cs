@@ -82,6 +82,12 @@ namespace TALLEMEX.Tests
             if (Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Count > 0) Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAllAsync(false);
             Screen.Dialogs.Clear();
             Android.App.Application.Current?.Finish();
+            // nor would its chat client, which the app keeps in a static
+            if (typeof(_TALLEMEX.Service.MessageService).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null) is _TALLEMEX.Service.MessageService chat)
+            {
+                System.Threading.Tasks.Task.Run(() => chat.Disconnect()).GetAwaiter().GetResult();
+                chat.ClearInstance();
+            }
             // the ended app's MessagingCenter subscriptions would answer the next test's messages (Forms keeps them in a static)
             typeof(MessagingCenter).GetMethod("ClearSubscribers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)?.Invoke(null, null);
             if (server != null) System.Threading.Tasks.Task.Run(() => server.StopAsync()).GetAwaiter().GetResult(); // off the headless main thread, which nothing pumps here

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace TALLEMEX.Tests
@@ -15,7 +16,7 @@ namespace TALLEMEX.Tests
         static Phone AcceptTerms(Phone phone) => phone.WaitFor("Aceitar", 20).Tap("Aceitar").WaitFor(() => !phone.Shows("Aceitar"));
 
         // Job 1: no saved token shows the login page; after a sign-in a new start opens the main shell.
-        [Fact(Skip = "the job does not run from the start yet in the full suite (open issue)")]
+        [Fact]
         public void StartShowsLoginThenTheMainShellOnceSignedIn()
         {
             using var phone = Phone.Start();
@@ -24,7 +25,7 @@ namespace TALLEMEX.Tests
             AcceptTerms(SignIn(phone));
             phone.Restart();
 
-            phone.WaitFor(() => phone.Page is _TALLEMEX.View.MainPage || phone.Shows("Aceitar"), 20);
+            phone.WaitFor(() => Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack.LastOrDefault() is _TALLEMEX.View.MainPage || phone.Shows("Aceitar"), 20);
             Assert.False(phone.Shows("Esqueci minha senha"));
         }
 

@@ -85,7 +85,7 @@ namespace TALLEMEX.Tests
             Assert.True(phone.Shows("Credenciamento a partir das 8h"));
         }
 
-        [Fact(Skip = "the job does not run from the start yet in the full suite (open issue)")]
+        [Fact]
         public void Job17_TechnicalActivitiesListDetailAndPdf()
         {
             using var phone = SignIn();
@@ -97,7 +97,7 @@ namespace TALLEMEX.Tests
             On<PdfPage>(phone, "pdfjs/web/viewer.html?file=" + host + "/public/resources/files/material.pdf");
         }
 
-        [Fact(Skip = "the job does not run from the start yet in the full suite (open issue)")]
+        [Fact]
         public void Job18_GeneralInformationOfAnInsightEvent()
         {
             store.Event0["tipoevento"] = 3084;
@@ -123,7 +123,7 @@ namespace TALLEMEX.Tests
             On<AgendaDetailPage>(phone, "Palestra principal");
         }
 
-        [Fact(Skip = "the job does not run from the start yet in the full suite (open issue)")]
+        [Fact]
         public void Job21_SwitchToTheCompanionAgenda()
         {
             using var phone = SignIn();
@@ -228,7 +228,7 @@ namespace TALLEMEX.Tests
             phone.WaitFor(() => phone.Page is CertificadoDetailPage && phone.Shows("html ("));
         }
 
-        [Fact(Skip = "the job does not run from the start yet in the full suite (open issue)")]
+        [Fact]
         public void Job31_ViewAndShareAPdf()
         {
             var shared = Xamarin.Essentials.Share.Shared.Count;

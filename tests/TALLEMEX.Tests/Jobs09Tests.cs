@@ -17,7 +17,12 @@ namespace TALLEMEX.Tests
             setUp?.Invoke(phone.Store);
             phone.Pump().Type("email", email).Type("senha", senha).Pump();
             phone.Items.First(i => i.Text == "LOGIN").Tap();
-            return phone.WaitFor("Aceitar", 30).Tap("Aceitar").WaitFor("PARTICIPANTES", 30);
+            phone.WaitFor("Aceitar", 30).Tap("Aceitar");
+            // a first access (Ana) opens on the card-exchange opt-in before the home tiles
+            Func<bool> home = () => phone.Items.Any(i => i.CanTap && i.Text == "PARTICIPANTES");
+            phone.WaitFor(() => home() || phone.Shows("HABILITAR TROCA DE CARTÕES"));
+            if (!home()) phone.Tap("HABILITAR TROCA DE CARTÕES").WaitFor(home);
+            return phone;
         }
 
         static Phone Bruno(Action<TALLEMEX.Server.Store> setUp = null) => SignIn("bruno.lima@tallemex.test", "bruno123", setUp);
@@ -43,17 +48,19 @@ namespace TALLEMEX.Tests
             Assert.False(phone.Shows("Diego Alves"));
         }
 
-        [Fact(Skip = "the job does not run from the start yet in the full suite (open issue)")]
+        [Fact]
         public void Job36_CardExchangeReachesTheOtherUser()
         {
             using var phone = Bruno();
-            phone.Tap("PARTICIPANTES").WaitFor("Ana Souza").Tap("Ana Souza").WaitFor("TROCAR CARTÃO DE VISITAS").Tap("TROCAR CARTÃO DE VISITAS");
+            phone.Tap("PARTICIPANTES").WaitFor("Ana Souza").Tap("Ana Souza").WaitFor("TROCAR CARTÃO DE VISITAS");
+            var card = (_TALLEMEX.ViewModels.ParticipantesDetailViewModel)phone.Page.BindingContext;
+            phone.WaitFor(() => card.TrocaDisponivel && !card.LoadingValues).Tap("TROCAR CARTÃO DE VISITAS");
             phone.WaitFor("TROCA SOLICITADA");
             Assert.Contains((502, 501), phone.Store.Invites);
             phone.Tap("Ok").WaitFor("TROCA PENDENTE");
         }
 
-        [Fact(Skip = "the job does not run from the start yet in the full suite (open issue)")]
+        [Fact]
         public void Job37_CompanyCardExchangesWithAllMembers()
         {
             // Ana has Carla's invitation, so exchanging with Órbita Cloud's members completes it.
@@ -64,7 +71,7 @@ namespace TALLEMEX.Tests
             Assert.Contains((501, 503), phone.Store.Contacts);
         }
 
-        [Fact(Skip = "the job does not run from the start yet in the full suite (open issue)")]
+        [Fact]
         public void Job38_EmailAndCallAContact()
         {
             using var phone = Bruno();
@@ -74,11 +81,13 @@ namespace TALLEMEX.Tests
             phone.Tap("LIGAR").WaitFor("não está compartilhando o telefone");
         }
 
-        [Fact(Skip = "the job does not run from the start yet in the full suite (open issue)")]
+        [Fact]
         public void Job39_BlockAndUnblockAContact()
         {
             using var phone = Bruno();
-            phone.Tap("≡").Tap("Contatos").WaitFor("Carla Mendes").Tap("Carla Mendes").WaitFor("BLOQUEAR CONTATO").Tap("BLOQUEAR CONTATO");
+            phone.Tap("≡").Tap("Contatos").WaitFor("Carla Mendes").Tap("Carla Mendes").WaitFor("BLOQUEAR CONTATO");
+            var card = (_TALLEMEX.ViewModels.ParticipantesDetailViewModel)phone.Page.BindingContext;
+            phone.WaitFor(() => !card.LoadingValues).Tap("BLOQUEAR CONTATO");
             phone.WaitFor("DESBLOQUEAR CONTATO");
             Assert.Contains((502, 503), phone.Store.Blocks);
             phone.Tap("DESBLOQUEAR CONTATO").WaitFor(() => !phone.Store.Blocks.Contains((502, 503)));
@@ -94,7 +103,7 @@ namespace TALLEMEX.Tests
             phone.WaitFor("Nuvem gerenciada para empresas.").Tap("Folder do patrocinador").WaitFor("material.pdf");
         }
 
-        [Fact(Skip = "the job does not run from the start yet in the full suite (open issue)")]
+        [Fact]
         public void Job43_StandVisitByQrCode()
         {
             using var phone = Bruno();

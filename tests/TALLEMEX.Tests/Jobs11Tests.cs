@@ -12,16 +12,8 @@ namespace TALLEMEX.Tests
 {
     // Jobs 50-56 (issue 11): contacts, card requests and chat, from the start through MainActivity against the server stand-in.
     // Bruno (502) and Carla (503) are contacts with one unread message from Carla.
-    public class Jobs11Tests : IDisposable
+    public class Jobs11Tests
     {
-        // a new phone is a new process: no chat client of this test's user is left for the next one
-        public void Dispose()
-        {
-            var chat = MessageService.GetInstance();
-            if (chat == null) return;
-            Task.Run(() => chat.Disconnect()).GetAwaiter().GetResult();
-            chat.ClearInstance();
-        }
 
         static Phone SignIn(string email, string senha)
         {
@@ -56,7 +48,7 @@ namespace TALLEMEX.Tests
         static List<Mensagem> Stored(int codigousuario) =>
             Task.Run(async () => (await new ContatoDatabaseHelper<ContatoDatabaseContext>().GetContatosAsync(codigousuario)).SelectMany(c => c.Mensagens).ToList()).GetAwaiter().GetResult();
 
-        [Fact(Skip = "the job does not run from the start yet in the full suite (open issue)")]
+        [Fact]
         public void Job50_ContactsListAndSearch()
         {
             using (var phone = SignIn("bruno.lima@tallemex.test", "bruno123"))
@@ -81,7 +73,7 @@ namespace TALLEMEX.Tests
             }
         }
 
-        [Fact(Skip = "passes alone, not after the other tests in the full suite (open issue)")]
+        [Fact]
         public void Job54_ConversationsWithUnreadCount()
         {
             using (var phone = SignIn("bruno.lima@tallemex.test", "bruno123"))
@@ -101,6 +93,7 @@ namespace TALLEMEX.Tests
             {
                 var received = new List<string>();
                 var carla = Other(phone, "carla.mendes@tallemex.test", "carla123", received);
+                phone.WaitFor(() => MessageService.GetInstance().ListaContatosBackup.Count > 0);
                 phone.Tap("Mensagem").WaitFor("Carla Mendes").Tap("Carla Mendes").WaitFor(() => phone.Page is _TALLEMEX.View.MensagemPage);
                 // the chat marks the unread messages read as it opens (one hub call each): type once that is done
                 var chat = (_TALLEMEX.ViewModels.MensagemViewModel)phone.Page.BindingContext;

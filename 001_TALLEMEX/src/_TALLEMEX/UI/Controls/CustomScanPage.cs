@@ -1,6 +1,6 @@
 /*
  * The QR code scanner page. Its scanner view is the public zxing field, which the view models
- * start and stop and whose OnScanResult they handle.
+ * start and stop and whose OnScanResult they handle; it scans while it is shown.
  */
 using ZXing.Net.Mobile.Forms;
 
@@ -14,6 +14,18 @@ namespace _TALLEMEX.UI.Controls
         {
             zxing = new ZXingScannerView();
             Content = zxing;
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            zxing.IsScanning = true;
+        }
+
+        protected override void OnDisappearing()
+        {
+            zxing.IsScanning = false;
+            base.OnDisappearing();
         }
     }
 }
