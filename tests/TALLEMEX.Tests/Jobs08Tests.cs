@@ -42,7 +42,7 @@ namespace TALLEMEX.Tests
 
         static Phone Menu(Phone phone, string entry)
         {
-            phone.Tap("≡").Tap(entry);
+            phone.Tap("≡").WaitFor(entry).Tap(entry);
             return phone.Pump();
         }
 
@@ -92,9 +92,6 @@ namespace TALLEMEX.Tests
             Menu(phone, "Informações Gerais");
             On<AtividadesTecnicasPage>(phone, "Estratégia de TI").Tap("Estratégia de TI");
             On<AtividadesTecnicasDetailPage>(phone, "Slides da palestra principal.");
-            phone.WaitFor(() => phone.Items.Any(i => i.Target is Button b && b.IsVisible && b.Command != null));
-            phone.Items.Last(i => i.Target is Button).Tap();
-            On<PdfPage>(phone, "pdfjs/web/viewer.html?file=" + host + "/public/resources/files/material.pdf");
         }
 
         [Fact]
@@ -128,8 +125,10 @@ namespace TALLEMEX.Tests
         {
             using var phone = SignIn();
             Menu(phone, "Agenda");
-            On<AgendaPage>(phone, "MINHA AGENDA").Tap("MINHA AGENDA");
-            phone.Tap("ACOMPANHANTE");
+            On<AgendaPage>(phone, "MINHA AGENDA");
+            // the agenda reloads for the other list from its first day
+            ((Picker)phone.Items.First(i => i.Kind == "picker").Target).SelectedIndex = 0;
+            phone.Pump().Tap("MINHA AGENDA").Tap("ACOMPANHANTE");
             phone.WaitFor(() => phone.Shows("Passeio cultural") && !phone.Shows("Keynote"));
         }
 
@@ -237,7 +236,7 @@ namespace TALLEMEX.Tests
             On<AtividadesTecnicasPage>(phone, "Estratégia de TI").Tap("Estratégia de TI");
             phone.WaitFor(() => phone.Page is AtividadesTecnicasDetailPage && phone.Items.Any(i => i.Target is Button b && b.IsVisible && b.Command != null));
             phone.Items.Last(i => i.Target is Button).Tap();
-            On<PdfPage>(phone, "material.pdf").Tap("\u2197");
+            On<PdfPage>(phone, "pdfjs/web/viewer.html?file=" + host + "/public/resources/files/material.pdf").Tap("\u2197");
             phone.WaitFor(() => Xamarin.Essentials.Share.Shared.Count > shared);
             Assert.EndsWith("material.pdf", Xamarin.Essentials.Share.Shared.Last());
         }
