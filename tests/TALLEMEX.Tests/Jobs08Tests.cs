@@ -111,6 +111,24 @@ namespace TALLEMEX.Tests
             On<AgendaPage>(phone, "Keynote: o CIO como estrategista");
         }
 
+        // Off-line the agenda comes from the backup of the last load and says so.
+        [Fact]
+        public void Job19_AgendaOfflineFromTheBackup()
+        {
+            using var phone = SignIn();
+            Menu(phone, "Agenda");
+            On<AgendaPage>(phone, "Keynote: o CIO como estrategista");
+            Xamarin.Essentials.Connectivity.NetworkAccess = Xamarin.Essentials.NetworkAccess.None;
+            try
+            {
+                Menu(phone, "Principal");
+                Menu(phone, "Agenda");
+                On<AgendaPage>(phone, "(Off-line)");
+                Assert.True(phone.Shows("Keynote: o CIO como estrategista"));
+            }
+            finally { Xamarin.Essentials.Connectivity.NetworkAccess = Xamarin.Essentials.NetworkAccess.Internet; }
+        }
+
         [Fact]
         public void Job20_AgendaItemDetail()
         {
@@ -239,6 +257,14 @@ namespace TALLEMEX.Tests
             On<PdfPage>(phone, "pdfjs/web/viewer.html?file=" + host + "/public/resources/files/material.pdf").Tap("\u2197");
             phone.WaitFor(() => Xamarin.Essentials.Share.Shared.Count > shared);
             Assert.EndsWith("material.pdf", Xamarin.Essentials.Share.Shared.Last());
+            // without the storage permission nothing more is shared and the user is told
+            Plugin.Permissions.CrossPermissions.Answer = Plugin.Permissions.Abstractions.PermissionStatus.Denied;
+            try
+            {
+                phone.Tap("\u2197").WaitFor("Permissão negada");
+                Assert.Equal(shared + 1, Xamarin.Essentials.Share.Shared.Count);
+            }
+            finally { Plugin.Permissions.CrossPermissions.Answer = Plugin.Permissions.Abstractions.PermissionStatus.Granted; }
         }
     }
 }
