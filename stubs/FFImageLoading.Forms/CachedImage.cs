@@ -1,6 +1,6 @@
 // Stand-in for FFImageLoading's CachedImage: an Image that reads its source off the main thread and
 // raises Success with the image's real size, or Error when the source cannot be read as an image.
-// File sources are looked up in StandIn.Folder (the app's drawables); nothing is drawn or cached.
+// File sources are looked up in StandIn.Folder (the app's drawables), web sources are downloaded; nothing is drawn or cached.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -94,6 +94,9 @@ namespace FFImageLoading.Forms
                     if (!File.Exists(path) && Path.GetExtension(path) == string.Empty)
                         path = Directory.EnumerateFiles(StandIn.Folder, file.File + ".*").FirstOrDefault() ?? path;
                     return File.OpenRead(path);
+                case UriImageSource uri:
+                    using (var client = new System.Net.Http.HttpClient())
+                        return new MemoryStream(await client.GetByteArrayAsync(uri.Uri));
                 case IStreamImageSource stream:
                     var s = await stream.GetStreamAsync(CancellationToken.None);
                     var copy = new MemoryStream();
@@ -101,7 +104,7 @@ namespace FFImageLoading.Forms
                     copy.Position = 0;
                     return copy;
                 default:
-                    throw new NotSupportedException("Only file and stream sources can be read here.");
+                    throw new NotSupportedException("Only file, web and stream sources can be read here.");
             }
         }
     }

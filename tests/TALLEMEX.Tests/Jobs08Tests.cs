@@ -158,6 +158,11 @@ namespace TALLEMEX.Tests
             On<NoticiasPage>(phone, "Estacionamento conveniado").Tap("Estacionamento conveniado");
             On<NoticiasDetailPage>(phone, "Estacionamento conveniado");
             Assert.Contains("Apresente o crachá", ((HtmlWebViewSource)((WebView)phone.Items.First(i => i.Kind == "web").Target).Source).Html);
+            // an article's picture takes the screen's width at its own proportions (1:1 here)
+            phone.Back();
+            On<NoticiasPage>(phone, "Programação do segundo dia publicada").Tap("Programação do segundo dia publicada");
+            var picture = phone.WaitFor(() => phone.Page is NoticiasDetailPage).Page.FindByName<FFImageLoading.Forms.CachedImage>("imagemNoticia");
+            phone.WaitFor(() => picture.HeightRequest == _TALLEMEX.App.ScreenWidth);
         }
 
         [Fact]
