@@ -36,6 +36,39 @@ namespace TALLEMEX.Tests
             phone.Pump();
         }
 
+        // Carla as a sponsor (guest type 1010): the sponsor tiles, with the download buttons.
+        static Phone Sponsor(Action<TALLEMEX.Server.Store> setUp = null) => SignIn("carla.mendes@tallemex.test", "carla123", s =>
+        {
+            s.UserByConvidado(90003)["tipoconvidadocodigo"] = 1010;
+            setUp?.Invoke(s);
+        });
+
+        // The text of every part of the .xlsx the app wrote (it must be a real workbook).
+        static string Workbook(string path)
+        {
+            using var zip = System.IO.Compression.ZipFile.OpenRead(path);
+            Assert.NotNull(zip.GetEntry("xl/workbook.xml"));
+            return string.Concat(zip.Entries.Select(e => new StreamReader(e.Open()).ReadToEnd()));
+        }
+
+        [Fact]
+        public void Job32_FlatParticipantsSearchAndFilterAtARelaxEvent()
+        {
+            using var phone = Bruno(s => { s.Event0["tipoevento"] = 3088; s.UserByConvidado(90004)["checkin"] = false; });
+            phone.Tap("PARTICIPANTES").WaitFor("Diego Alves");
+            Assert.IsType<_TALLEMEX.View.ParticipantesPage>(phone.Page);
+            // one who has not checked in has no card yet
+            phone.Tap("Diego Alves").WaitFor("ainda não chegou").Tap("OK").Pump();
+            phone.Type("Executivos de empresas parceiras", "Executivos de empresas parceiras").Pump();
+            Assert.True(phone.Shows("Carla Mendes"));
+            Assert.False(phone.Shows("Diego Alves"));
+            phone.Items.First(i => i.Kind == "entry").Type("orbita");
+            phone.Pump();
+            Assert.True(phone.Shows("Carla Mendes"));
+            phone.Items.First(i => i.Kind == "entry").Type("ana");
+            phone.Pump().WaitFor("Nenhum participante encontrado.");
+        }
+
         [Fact]
         public void Job33_GroupedParticipantsSearchAndFilter()
         {
@@ -46,6 +79,40 @@ namespace TALLEMEX.Tests
             phone.Pump();
             Assert.True(phone.Shows("Ana Souza"));
             Assert.False(phone.Shows("Diego Alves"));
+        }
+
+        [Fact]
+        public void Job35_SponsorExportsParticipantsToExcel()
+        {
+            using var phone = Sponsor();
+            phone.Tap("PARTICIPANTES").WaitFor("Ana Souza");
+            var shared = Xamarin.Essentials.Share.Shared.Count;
+            phone.Tap("download").WaitFor(() => Xamarin.Essentials.Share.Shared.Count > shared);
+            var file = Xamarin.Essentials.Share.Shared.Last();
+            Assert.StartsWith(phone.DataDir, file);
+            Assert.EndsWith(".xlsx", file);
+            Assert.Contains("Ana Souza", Workbook(file));
+        }
+
+        [Fact]
+        public void Job34_ConfirmedParticipantsFromANotification()
+        {
+            using var phone = Bruno();
+            var http = new System.Net.Http.HttpClient();
+            http.PostAsync(phone.Api + "/api/notifications", new System.Net.Http.StringContent("{\"userssends\":\"502\",\"titulont\":\"Aviso\",\"submessagent\":\"Veja\",\"message\":\"Confira.\",\"typeofnotificationnt\":\"1\","
+                + "\"AbrirPagina\":\"Participantes Confirmados\",\"Eventname\":\"Encontro de Líderes de TI\",\"Eventcode\":\"2101\"}", System.Text.Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
+            var pushes = System.Text.Json.JsonDocument.Parse(http.GetStringAsync(phone.Api + "/push/pending?user=502").Result).RootElement.GetProperty("pushes");
+            foreach (var p in pushes.EnumerateArray())
+                Firebase.Messaging.FirebaseMessagingService.Deliver(p.EnumerateObject().ToDictionary(x => x.Name, x => x.Value.ToString()));
+            phone.Pump();
+            Android.App.Application.Current.Finish();
+            Android.App.NotificationManager.FromContext(Android.App.Application.Context).GetActiveNotifications().Last().Notification.ContentIntent.Send();
+            phone.WaitFor("Participantes Confirmados").Tap("Participantes Confirmados");
+            phone.WaitFor(() => phone.Page is _TALLEMEX.View.ParticipantesConfirmadosPage && phone.Shows("Carla Mendes") && phone.Shows("Ana Souza"));
+            phone.Tap("Busca.png").WaitFor(() => phone.Items.Any(i => i.Kind == "entry")).Items.First(i => i.Kind == "entry").Type("orbita");
+            phone.Pump();
+            Assert.False(phone.Shows("Ana Souza"));
+            phone.Tap("Carla Mendes").WaitFor(() => phone.Page is _TALLEMEX.View.ParticipantesDetailPage);
         }
 
         [Fact]
@@ -91,6 +158,19 @@ namespace TALLEMEX.Tests
             phone.WaitFor("DESBLOQUEAR CONTATO");
             Assert.Contains((502, 503), phone.Store.Blocks);
             phone.Tap("DESBLOQUEAR CONTATO").WaitFor(() => !phone.Store.Blocks.Contains((502, 503)));
+        }
+
+        [Fact]
+        public void Job40_ParticipantReportAfterTheEvent()
+        {
+            using var phone = Sponsor(s => { foreach (var a in s.Seed["agenda"].AsArray()) a["DataTermino"] = TALLEMEX.Server.Store.Iso(DateTime.Now.AddDays(-1)); });
+            phone.Tap("Relatório de").WaitFor("Faça aqui o download");
+            phone.Tap("DOWNLOAD DO RELATÓRIO").WaitFor(() => phone.Store.OptinsRelatorio.Count == 1);
+            var file = Xamarin.Essentials.Share.Shared.Last();
+            Assert.StartsWith(phone.DataDir, file);
+            Assert.Contains("Ana Souza", Workbook(file));
+            phone.WaitFor("apenas uma vez por evento").Tap("Abrir").Pump();
+            Assert.Equal(file, Xamarin.Essentials.Launcher.Opened.Last());
         }
 
         [Fact]
