@@ -186,12 +186,16 @@ namespace TALLEMEX.Tests
         [Fact]
         public void Job43_StandVisitByQrCode()
         {
-            using var phone = Bruno();
+            // both stands count on the progress gauge
+            using var phone = Bruno(store => store.Seed["stands"][0]["possuimultiplo"] = true);
             phone.Tap("QR\nCODE").WaitFor("LEITOR DE QR CODE").Tap("LEITOR DE QR CODE").Pump();
             Assert.Equal(1, ZXing.Net.Mobile.Forms.ZXingScannerView.Scan("301"));
             phone.WaitFor(() => phone.Store.Visitas.Contains((90002, 301)));
             phone.Back().WaitFor("Pontos no Programa Fraterno");
             phone.WaitFor("10");
+            // the progress gauge counts the visit: one of the two, short of the goal
+            var gauge = ((_TALLEMEX.View.QrCodeScanPage)phone.Page).grafico;
+            phone.WaitFor(() => gauge.Chart?.Entries.Single().Value == 1);
         }
     }
 }
