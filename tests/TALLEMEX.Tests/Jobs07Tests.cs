@@ -53,5 +53,79 @@ namespace TALLEMEX.Tests
             phone.WaitFor("Esqueci minha senha", 20);
             Assert.False(File.Exists(Path.Combine(phone.DataDir, "data.backupLastLogin.CIO")));
         }
+    
+        static Phone Scan(Phone phone, string badge)
+        {
+            phone.WaitFor("Logar via Qr-Code").Tap("Logar via Qr-Code").WaitFor("CustomScanPage");
+            Assert.Equal(1, ZXing.Net.Mobile.Forms.ZXingScannerView.Scan(badge));
+            return phone;
+        }
+
+        static Phone TypeDigits(Phone phone, string code)
+        {
+            var boxes = phone.Items.Where(i => i.CanType).ToList();
+            for (int i = 0; i < code.Length; i++) boxes[i].Type(code[i].ToString());
+            return phone;
+        }
+
+        // Jobs 4 and 5: a scanned badge asks the last three digits of the mobile on record; a wrong answer is refused, the right one signs in.
+        [Fact]
+        public void QrSignInChecksTheLastDigitsOfTheMobile()
+        {
+            using var phone = Phone.Start();
+
+            Scan(phone, "90002").WaitFor("três últimos números de telefone");
+            TypeDigits(phone, "000").Tap("ENVIAR").WaitFor("não é um codigo válido").Tap("OK");
+            AcceptTerms(TypeDigits(phone, "678").Tap("ENVIAR"));
+
+            Assert.Equal(502, phone.Store.SessionOf(Xamarin.Forms.Application.Current.Properties["Token"] as string)?.Usuario);
+        }
+
+        // Job 4: a badge whose guest has no mobile on record gets the code's alert; back at the login the scanner reads the next badge.
+        [Fact]
+        public void QrSignInWithoutMobileAlertsAndScansAgain()
+        {
+            using var phone = Phone.Start();
+            phone.Store.UserByConvidado(90002)["celularusuario"] = "";
+
+            Scan(phone, "90002").WaitFor("não possui telefone celular").Tap("OK");
+            AcceptTerms(Scan(phone.Back(), "90004"));
+
+            Assert.Equal(90004, phone.Store.SessionOf(Xamarin.Forms.Application.Current.Properties["Token"] as string)?.Convidado);
+        }
+
+        static Phone RequestSms(Phone phone) => phone.WaitFor("Logar com número de celular").Tap("Logar com número de celular").WaitFor("(00) 00000-0000")
+            .Type("(00) 00000-0000", "11912345678").Tap("ENVIAR").WaitFor("Receberá um codigo via SMS").Tap("OK").WaitFor("código de confirmação recebido");
+
+        static System.Text.Json.Nodes.JsonObject LastSms(Phone phone) { lock (phone.Store.Lock) return phone.Store.SmsSent["11912345678"]; }
+
+        // Job 6: the mobile number gets a 4-digit code through the SMS gateway; back returns to the login, resend sends a new code, the code signs in.
+        [Fact]
+        public void SmsSignInWithBackAndResend()
+        {
+            using var phone = Phone.Start();
+
+            RequestSms(phone).Tap("Voltar ao login").WaitFor("Esqueci minha senha");
+            var first = LastSms(RequestSms(phone));
+            phone.Tap("Reenviar código").WaitFor("será reenviada").Tap("OK").WaitFor(() => LastSms(phone) != first);
+            AcceptTerms(TypeDigits(phone, (string)LastSms(phone)["codigo"]).Tap("ENVIAR"));
+
+            Assert.Equal(502, phone.Store.SessionOf(Xamarin.Forms.Application.Current.Properties["Token"] as string)?.Usuario);
+        }
+
+        static Phone Language(Phone phone, string name) { phone.Items.First(i => i.Kind == "picker").Type(name); return phone; }
+
+        // Job 8: the language picked on the login page translates it and the screens after it; Portuguese comes back the same way.
+        [Fact]
+        public void LanguageChoiceTranslatesTheScreens()
+        {
+            using var phone = Phone.Start();
+            phone.WaitFor("Esqueci minha senha");
+
+            Language(phone, "English (USA)").WaitFor("Forgot my password");
+            Language(phone, "Espanhol (Spain)").WaitFor("Olvidé mi contraseña").Tap("Ingresar con número").WaitFor("Volver al inicio de sesión");
+            phone.Tap("Volver al inicio").WaitFor("Olvidé mi contraseña");
+            Language(phone, "Português (Brasil)").WaitFor("Esqueci minha senha");
+        }
     }
 }

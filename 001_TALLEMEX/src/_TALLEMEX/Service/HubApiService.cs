@@ -1136,6 +1136,7 @@ namespace _TALLEMEX.Service
                         emailusuario = MeusDados.dados.emailusuario,
                         codigousuario = MeusDados.dados.codigousuario,
                         Token = MeusDados.access_token.Replace("\"", ""),
+                        datalogin = DateTime.Now,
                     };
 
 #pragma warning disable CS0618 // O tipo ou membro é obsoleto

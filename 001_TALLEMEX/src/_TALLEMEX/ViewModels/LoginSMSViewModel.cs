@@ -165,7 +165,7 @@ namespace _TALLEMEX.ViewModels
                     TranslateString.Text = "\nVerifique sua caixa de entrada e informe o código.";
                     var textoInformativo = TranslateString.traducao;
 
-                    if (await DisplayAlertApp("Aviso", textoAviso + "" + formatNumber + "." + textoInformativo, "Cancelar", "OK"))
+                    if (await DisplayAlertApp("Aviso", textoAviso + "" + formatNumber + "." + textoInformativo, "OK", "Cancelar"))
                     {
                         this.HubService = new HubApiService();
 

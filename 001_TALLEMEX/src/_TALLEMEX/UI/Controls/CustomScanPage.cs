@@ -19,6 +19,7 @@ namespace _TALLEMEX.UI.Controls
         protected override void OnAppearing()
         {
             base.OnAppearing();
+            zxing.IsAnalyzing = true;
             zxing.IsScanning = true;
         }
 
