@@ -51,7 +51,7 @@ namespace TALLEMEX.Tests
             SignIn(phone).WaitFor("Recusar", 20).Tap("Recusar");
 
             phone.WaitFor("Esqueci minha senha", 20);
-            Assert.False(File.Exists(Path.Combine(phone.DataDir, "data.backupLastLogin.CIO")));
+            Assert.False(File.Exists(Path.Combine(phone.DataDir, "backup", "data.backupLastLogin.CIO")));
         }
     
         static Phone Scan(Phone phone, string badge)

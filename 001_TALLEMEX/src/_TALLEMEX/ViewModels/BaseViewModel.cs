@@ -809,7 +809,7 @@ namespace _TALLEMEX.ViewModels
             }
             else
             {
-                if (Application.Current.MainPage.Navigation.NavigationStack.LastOrDefault() is Page currentPage)
+                if (Application.Current.MainPage.Navigation.NavigationStack.LastOrDefault() is BasePage currentPage)
                 {
                     await currentPage.Navigation.PushPopupAsync(displayAlertDialog);
                 }
@@ -832,7 +832,7 @@ namespace _TALLEMEX.ViewModels
             }
             else
             {
-                if (Application.Current.MainPage.Navigation.NavigationStack.LastOrDefault() is Page currentPage)
+                if (Application.Current.MainPage.Navigation.NavigationStack.LastOrDefault() is BasePage currentPage)
                 {
                     await currentPage.Navigation.PushPopupAsync(displayAlertDialog);
                 }
