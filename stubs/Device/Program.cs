@@ -9,7 +9,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Xamarin.Forms.Platform.Android;
 
-const string Help = "tap N | type N text | back | answer yes/no/<button>/<text> | photo PATH|none (camera/gallery) | scan TEXT (QR) | network on|off\n"
+const string Help = "tap N | type N text | back | home | resume | answer yes/no/<button>/<text> | photo PATH|none (camera/gallery) | scan TEXT (QR) | network on|off\n"
     + "push key=value ... | fetch USER (the server's pending pushes) | notifications | open N (a notification) | wait [seconds] | quit";
 
 Environment.SetEnvironmentVariable("TALLEMEX_DATA", Environment.GetEnvironmentVariable("TALLEMEX_DATA") ?? System.IO.Path.GetFullPath("tallemex-device-data"));
@@ -27,6 +27,7 @@ Show();
 var input = new System.Collections.Concurrent.BlockingCollection<string>();
 System.Threading.Tasks.Task.Run(() => { string l; while ((l = Console.ReadLine()) != null) input.Add(l); input.CompleteAdding(); });
 var shown = Screenshot();
+Android.App.Activity app = null; // the app's activity, kept while it is in the background
 while (!input.IsCompleted)
 {
     if (!input.TryTake(out var line, 50))
@@ -40,6 +41,7 @@ while (!input.IsCompleted)
     if (Console.IsInputRedirected) Console.WriteLine("> " + line);
     var parts = line.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
     var cmd = parts[0].ToLowerInvariant();
+    app = Android.App.Application.Current ?? app;
     if (cmd == "quit" || cmd == "exit") break;
     Run(() =>
     {
@@ -48,6 +50,8 @@ while (!input.IsCompleted)
             case "tap": Pick(parts).Tap(); break;
             case "type": Pick(parts).Type(parts.Length > 2 ? parts[2] : ""); break;
             case "back": (Android.App.Application.Current ?? throw new InvalidOperationException("the app is in the background")).OnBackPressed(); break;
+            case "home": app?.MoveTaskToBack(true); break;
+            case "resume": if (Android.App.Application.Current == null && app?.IsFinishing == false) app.BringToFront(); break;
             case "answer": Answer(line.Substring(6).Trim()); break;
             case "push":
                 var data = Regex.Matches(line.Substring(4), @"(\w+)=(.*?)(?=\s+\w+=|$)").ToDictionary(m => m.Groups[1].Value, m => m.Groups[2].Value.Trim());

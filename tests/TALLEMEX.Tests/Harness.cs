@@ -50,6 +50,15 @@ namespace TALLEMEX.Tests
         /// <summary>Starts the app again on the same folder, as after the process was killed.</summary>
         public void Restart() => Android.App.Application.Launch();
 
+        /// <summary>The app goes to the background and is opened again.</summary>
+        public Phone Resume()
+        {
+            var activity = Android.App.Application.Current;
+            activity.MoveTaskToBack(true);
+            activity.BringToFront();
+            return this;
+        }
+
         public Page Page => Screen.CurrentPage;
         public Dialog Dialog => Screen.Dialogs.LastOrDefault();
         public System.Collections.Generic.List<Item> Items => Xamarin.Forms.Platform.Android.Items.OnScreen();

@@ -48,7 +48,7 @@ namespace TALLEMEX.Tests
             phone.Tap("AGENDA").WaitFor("Esqueci minha senha", 20);
         }
 
-        // Job 11: the first signed-in start stores the server's version; a newer one then prompts at start.
+        // Job 11: the first signed-in start stores the server's version; a newer one then prompts on resume and at start.
         // "Fechar" closes the app and keeps the old version (so it prompts again); "Ok" opens the store and closes the app.
         [Fact]
         public void ANewerServerVersionPromptsToUpdate()
@@ -58,7 +58,7 @@ namespace TALLEMEX.Tests
             phone.WaitFor(() => File.ReadAllText(Backup(phone, "VersionAppModel")).Contains("\"versioncode\":1"));
             phone.Store.Seed["versionapp"]["versioncode"] = 2;
 
-            phone.Restart();
+            phone.Resume();
             phone.WaitFor("Nova versão", 20).Tap("Fechar").WaitFor(() => Android.App.Application.Current == null);
             var opened = Plugin.LatestVersion.CrossLatestVersion.StoreOpened;
             phone.Restart();

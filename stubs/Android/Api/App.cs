@@ -77,6 +77,8 @@ namespace Android.App
         public virtual void OnBackPressed() => MoveTaskToBack(true);
         public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, Content.PM.Permission[] grantResults) { }
         public bool MoveTaskToBack(bool nonRoot) { OnPause(); Application.Current = null; return true; }
+        /// <summary>The user opens the app again from the background: it comes to the front and resumes.</summary>
+        public void BringToFront() { Application.Current = this; Start(); }
         public void Finish() { IsFinishing = true; if (Application.Current == this) Application.Current = null; }
         public void FinishAffinity() => Finish();
         readonly Views.ViewGroup content = new Views.ViewGroup(Application.Context);

@@ -75,6 +75,23 @@ namespace Xamarin.Forms.Platform.Android
             return view;
         }
 
+        bool paused;
+
+        /// <summary>The app goes to sleep in the background and resumes when it comes back, as Forms' activity tells it.</summary>
+        protected override void OnPause()
+        {
+            paused = true;
+            Application?.SendSleep();
+        }
+
+        protected override void OnResume()
+        {
+            if (!paused) return;
+            paused = false;
+            Application?.SendResume();
+            Headless.RunPending();
+        }
+
         /// <summary>The back button: the visible page gets it; when nothing handles it the app goes to the background.</summary>
         public override void OnBackPressed()
         {
