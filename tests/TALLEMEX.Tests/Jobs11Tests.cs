@@ -62,6 +62,53 @@ namespace TALLEMEX.Tests
         }
 
         [Fact]
+        public void Job51_ExportsContactsToExcel()
+        {
+            using (var phone = SignIn("bruno.lima@tallemex.test", "bruno123"))
+            {
+                // the export does nothing while the page is still loading (its invites): tap once that is done
+                phone.Tap("≡").WaitFor("Contatos").Tap("Contatos").WaitFor(() => phone.Shows("Carla Mendes") && phone.Page.BindingContext is _TALLEMEX.ViewModels.ContatosViewModel { LoadingValues: false });
+                phone.Tap("EXPORTAR CONTATOS").WaitFor(() => Xamarin.Essentials.Share.Shared.Any(f => f.StartsWith(phone.DataDir)));
+                var path = Xamarin.Essentials.Share.Shared.Last(f => f.StartsWith(phone.DataDir));
+                Assert.EndsWith("Contatos.xlsx", path);
+                using (var xlsx = DocumentFormat.OpenXml.Packaging.SpreadsheetDocument.Open(path, false))
+                    Assert.Contains("Carla Mendes", xlsx.WorkbookPart.WorksheetParts.First().Worksheet.InnerText);
+            }
+        }
+
+        [Fact]
+        public void Job52_ContactRequestsIgnoreAcceptAndAcceptAll()
+        {
+            using (var phone = SignIn("bruno.lima@tallemex.test", "bruno123"))
+            {
+                // four invites to Bruno: Ana's and three more people's
+                var store = phone.Store;
+                lock (store.Lock)
+                {
+                    foreach (var cu in new[] { 504, 505, 506 })
+                    {
+                        var u = (System.Text.Json.Nodes.JsonObject)store.Users[0].DeepClone();
+                        u["codigousuario"] = cu; u["codigoconvidado"] = 90000 + cu; u["nomeusuario"] = "Pessoa " + cu;
+                        store.Users.Add(u);
+                    }
+                    foreach (var cu in new[] { 501, 504, 505, 506 }) store.Invites.Add((cu, 502));
+                }
+                phone.Tap("≡").WaitFor("Contatos").Tap("Contatos").WaitFor("PEDIDOS DE CONTATO").Tap("PEDIDOS DE CONTATO").WaitFor("ACEITAR TODOS");
+                phone.Tap("IGNORAR").WaitFor("Tem certeza").Tap("Sim");
+                var convites = (_TALLEMEX.ViewModels.ContatosConviteViewModel)phone.Page.BindingContext;
+                phone.WaitFor(() => !convites.IsLoading).Tap("ACEITAR TROCA").WaitFor("O contato foi aceito").Tap("OK");
+                phone.WaitFor(() => !convites.IsLoading).Tap("ACEITAR TODOS").WaitFor("Os contatos foram aceitos").Tap("OK");
+                phone.WaitFor(() => phone.Page is _TALLEMEX.View.ContatosPage).WaitFor("Pessoa 506");
+                Assert.All(new[] { 504, 505, 506 }, cu => Assert.Contains((502, cu), store.Contacts));
+                Assert.DoesNotContain((502, 501), store.Contacts);
+                Assert.Contains(store.Pending["504"], p => ((string)p["submessagent"]).Contains("aceitou seu convite"));
+                // Ana's invite stays on the server, ignored on the phone
+                phone.Back().Tap("≡").WaitFor("Contatos").Tap("Contatos").WaitFor("Pessoa 506");
+                Assert.False(phone.Shows("PEDIDOS DE CONTATO"));
+            }
+        }
+
+        [Fact]
         public void Job53_AddsAContactByQrCode()
         {
             using (var phone = SignIn("bruno.lima@tallemex.test", "bruno123"))
