@@ -15,9 +15,9 @@ namespace TALLEMEX.Tests
     public class Jobs11Tests
     {
 
-        static Phone SignIn(string email, string senha)
+        static Phone SignIn(string email, string senha, Phone phone = null)
         {
-            var phone = Phone.Start();
+            phone ??= Phone.Start();
             try
             {
                 phone.WaitFor(() => phone.Items.Any(i => i.CanType)).Type("email", email).Type("senha", senha).Items.First(i => i.Text == "LOGIN").Tap();
@@ -153,6 +153,39 @@ namespace TALLEMEX.Tests
                 Assert.Contains(Stored(502), m => m.Texto == "Oi Carla, combinado!" && m.IsSender && m.Status == "enviada");
                 Task.Run(() => carla.DisposeAsync().AsTask()).GetAwaiter().GetResult();
             }
+        }
+
+        [Fact]
+        public void Job56_MessageWithTheChatClosedIsNotifiedAndContactsStayOffline()
+        {
+            var server = TALLEMEX.Server.ServerApp.Start("http://127.0.0.1:0");
+            using (var phone = SignIn("bruno.lima@tallemex.test", "bruno123", Phone.Start(server.Urls.First())))
+            {
+                var carla = Other(phone, "carla.mendes@tallemex.test", "carla123", new List<string>());
+                // the push token is registered once the chat is connected
+                var store = (TALLEMEX.Server.Store)server.Services.GetService(typeof(TALLEMEX.Server.Store));
+                phone.WaitFor(() => { lock (store.Lock) return store.PushTokens.ContainsValue("502"); });
+                Task.Run(() => carla.InvokeAsync<int>("SendMessage", 502, "Chego às três", "Carla")).GetAwaiter().GetResult();
+                phone.WaitFor(() => Android.App.NotificationManager.FromContext(Android.App.Application.Context).GetActiveNotifications()
+                    .Any(n => n.Id == 503 && n.Notification.Extras.GetString(Android.App.Notification.ExtraText) == "Chego às três"));
+
+                // one more start online, which keeps the terms' opt-in on the phone (an offline start with none opens the terms)
+                phone.Restart();
+                phone.WaitFor(() => new BackupService().ReadLastBackup<UserTermAppModel>()?.id > 0);
+                // the process ends (its chat client with it) and starts again offline, the server gone
+                Task.Run(async () => { await carla.DisposeAsync(); await MessageService.GetInstance().Disconnect(); await server.StopAsync(); }).GetAwaiter().GetResult();
+                MessageService.GetInstance().ClearInstance();
+                Xamarin.Essentials.Connectivity.NetworkAccess = Xamarin.Essentials.NetworkAccess.None;
+                try
+                {
+                    phone.Restart();
+                    phone.WaitFor(() => MessageService.GetInstance()?.ListaContatosBackup.Count > 0);
+                    phone.Tap("Mensagem").WaitFor("Carla Mendes");
+                    Assert.True(phone.Shows("Chego às três"));
+                }
+                finally { Xamarin.Essentials.Connectivity.NetworkAccess = Xamarin.Essentials.NetworkAccess.Internet; }
+            }
+            (server as IDisposable).Dispose();
         }
 
     }
