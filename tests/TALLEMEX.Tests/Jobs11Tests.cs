@@ -15,9 +15,9 @@ namespace TALLEMEX.Tests
     public class Jobs11Tests
     {
 
-        static Phone SignIn(string email, string senha)
+        static Phone SignIn(string email, string senha, Phone phone = null)
         {
-            var phone = Phone.Start();
+            phone ??= Phone.Start();
             try
             {
                 phone.WaitFor(() => phone.Items.Any(i => i.CanType)).Type("email", email).Type("senha", senha).Items.First(i => i.Text == "LOGIN").Tap();
@@ -58,6 +58,53 @@ namespace TALLEMEX.Tests
                 ((_TALLEMEX.ViewModels.ContatosViewModel)phone.Page.BindingContext).SearchText = "zzz";
                 phone.Pump();
                 Assert.False(phone.Shows("Carla Mendes"));
+            }
+        }
+
+        [Fact]
+        public void Job51_ExportsContactsToExcel()
+        {
+            using (var phone = SignIn("bruno.lima@tallemex.test", "bruno123"))
+            {
+                // the export does nothing while the page is still loading (its invites): tap once that is done
+                phone.Tap("≡").WaitFor("Contatos").Tap("Contatos").WaitFor(() => phone.Shows("Carla Mendes") && phone.Page.BindingContext is _TALLEMEX.ViewModels.ContatosViewModel { LoadingValues: false });
+                phone.Tap("EXPORTAR CONTATOS").WaitFor(() => Xamarin.Essentials.Share.Shared.Any(f => f.StartsWith(phone.DataDir)));
+                var path = Xamarin.Essentials.Share.Shared.Last(f => f.StartsWith(phone.DataDir));
+                Assert.EndsWith("Contatos.xlsx", path);
+                using (var xlsx = DocumentFormat.OpenXml.Packaging.SpreadsheetDocument.Open(path, false))
+                    Assert.Contains("Carla Mendes", xlsx.WorkbookPart.WorksheetParts.First().Worksheet.InnerText);
+            }
+        }
+
+        [Fact]
+        public void Job52_ContactRequestsIgnoreAcceptAndAcceptAll()
+        {
+            using (var phone = SignIn("bruno.lima@tallemex.test", "bruno123"))
+            {
+                // four invites to Bruno: Ana's and three more people's
+                var store = phone.Store;
+                lock (store.Lock)
+                {
+                    foreach (var cu in new[] { 504, 505, 506 })
+                    {
+                        var u = (System.Text.Json.Nodes.JsonObject)store.Users[0].DeepClone();
+                        u["codigousuario"] = cu; u["codigoconvidado"] = 90000 + cu; u["nomeusuario"] = "Pessoa " + cu;
+                        store.Users.Add(u);
+                    }
+                    foreach (var cu in new[] { 501, 504, 505, 506 }) store.Invites.Add((cu, 502));
+                }
+                phone.Tap("≡").WaitFor("Contatos").Tap("Contatos").WaitFor("PEDIDOS DE CONTATO").Tap("PEDIDOS DE CONTATO").WaitFor("ACEITAR TODOS");
+                phone.Tap("IGNORAR").WaitFor("Tem certeza").Tap("Sim");
+                var convites = (_TALLEMEX.ViewModels.ContatosConviteViewModel)phone.Page.BindingContext;
+                phone.WaitFor(() => !convites.IsLoading).Tap("ACEITAR TROCA").WaitFor("O contato foi aceito").Tap("OK");
+                phone.WaitFor(() => !convites.IsLoading).Tap("ACEITAR TODOS").WaitFor("Os contatos foram aceitos").Tap("OK");
+                phone.WaitFor(() => phone.Page is _TALLEMEX.View.ContatosPage).WaitFor("Pessoa 506");
+                Assert.All(new[] { 504, 505, 506 }, cu => Assert.Contains((502, cu), store.Contacts));
+                Assert.DoesNotContain((502, 501), store.Contacts);
+                Assert.Contains(store.Pending["504"], p => ((string)p["submessagent"]).Contains("aceitou seu convite"));
+                // Ana's invite stays on the server, ignored on the phone
+                phone.Back().Tap("≡").WaitFor("Contatos").Tap("Contatos").WaitFor("Pessoa 506");
+                Assert.False(phone.Shows("PEDIDOS DE CONTATO"));
             }
         }
 
@@ -106,6 +153,39 @@ namespace TALLEMEX.Tests
                 Assert.Contains(Stored(502), m => m.Texto == "Oi Carla, combinado!" && m.IsSender && m.Status == "enviada");
                 Task.Run(() => carla.DisposeAsync().AsTask()).GetAwaiter().GetResult();
             }
+        }
+
+        [Fact]
+        public void Job56_MessageWithTheChatClosedIsNotifiedAndContactsStayOffline()
+        {
+            var server = TALLEMEX.Server.ServerApp.Start("http://127.0.0.1:0");
+            using (var phone = SignIn("bruno.lima@tallemex.test", "bruno123", Phone.Start(server.Urls.First())))
+            {
+                var carla = Other(phone, "carla.mendes@tallemex.test", "carla123", new List<string>());
+                // the push token is registered once the chat is connected
+                var store = (TALLEMEX.Server.Store)server.Services.GetService(typeof(TALLEMEX.Server.Store));
+                phone.WaitFor(() => { lock (store.Lock) return store.PushTokens.ContainsValue("502"); });
+                Task.Run(() => carla.InvokeAsync<int>("SendMessage", 502, "Chego às três", "Carla")).GetAwaiter().GetResult();
+                phone.WaitFor(() => Android.App.NotificationManager.FromContext(Android.App.Application.Context).GetActiveNotifications()
+                    .Any(n => n.Id == 503 && n.Notification.Extras.GetString(Android.App.Notification.ExtraText) == "Chego às três"));
+
+                // one more start online, which keeps the terms' opt-in on the phone (an offline start with none opens the terms)
+                phone.Restart();
+                phone.WaitFor(() => new BackupService().ReadLastBackup<UserTermAppModel>()?.id > 0);
+                // the process ends (its chat client with it) and starts again offline, the server gone
+                Task.Run(async () => { await carla.DisposeAsync(); await MessageService.GetInstance().Disconnect(); await server.StopAsync(); }).GetAwaiter().GetResult();
+                MessageService.GetInstance().ClearInstance();
+                Xamarin.Essentials.Connectivity.NetworkAccess = Xamarin.Essentials.NetworkAccess.None;
+                try
+                {
+                    phone.Restart();
+                    phone.WaitFor(() => MessageService.GetInstance()?.ListaContatosBackup.Count > 0);
+                    phone.Tap("Mensagem").WaitFor("Carla Mendes");
+                    Assert.True(phone.Shows("Chego às três"));
+                }
+                finally { Xamarin.Essentials.Connectivity.NetworkAccess = Xamarin.Essentials.NetworkAccess.Internet; }
+            }
+            (server as IDisposable).Dispose();
         }
 
     }
