@@ -48,7 +48,11 @@ namespace TALLEMEX.Tests
         public static Phone Start(string api) => new Phone(false, api);
 
         /// <summary>Starts the app again on the same folder, as after the process was killed.</summary>
-        public void Restart() => Android.App.Application.Launch();
+        public void Restart()
+        {
+            EndProcess();
+            Android.App.Application.Launch();
+        }
 
         /// <summary>The app goes to the background and is opened again.</summary>
         public Phone Resume()
@@ -88,20 +92,26 @@ namespace TALLEMEX.Tests
 
         public void Dispose()
         {
+            EndProcess();
+            if (server != null) System.Threading.Tasks.Task.Run(() => server.StopAsync()).GetAwaiter().GetResult(); // off the headless main thread, which nothing pumps here
+            (server as IDisposable)?.Dispose();
+            try { Directory.Delete(DataDir, true); } catch (IOException) { }
+        }
+
+        /// <summary>What ends with the app's process: its windows, its chat client and the statics Forms keeps.</summary>
+        void EndProcess()
+        {
             if (Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Count > 0) Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAllAsync(false);
             Screen.Dialogs.Clear();
             Android.App.Application.Current?.Finish();
-            // nor would its chat client, which the app keeps in a static
+            // its chat client, which the app keeps in a static
             if (typeof(_TALLEMEX.Service.MessageService).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null) is _TALLEMEX.Service.MessageService chat)
             {
                 System.Threading.Tasks.Task.Run(() => chat.Disconnect()).GetAwaiter().GetResult();
                 chat.ClearInstance();
             }
-            // the ended app's MessagingCenter subscriptions would answer the next test's messages (Forms keeps them in a static)
+            // and its MessagingCenter subscriptions, which would answer the next start's messages (Forms keeps them in a static)
             typeof(MessagingCenter).GetMethod("ClearSubscribers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)?.Invoke(null, null);
-            if (server != null) System.Threading.Tasks.Task.Run(() => server.StopAsync()).GetAwaiter().GetResult(); // off the headless main thread, which nothing pumps here
-            (server as IDisposable)?.Dispose();
-            try { Directory.Delete(DataDir, true); } catch (IOException) { }
         }
     }
 }

@@ -172,9 +172,8 @@ namespace TALLEMEX.Tests
                 // one more start online, which keeps the terms' opt-in on the phone (an offline start with none opens the terms)
                 phone.Restart();
                 phone.WaitFor(() => new BackupService().ReadLastBackup<UserTermAppModel>()?.id > 0);
-                // the process ends (its chat client with it) and starts again offline, the server gone
-                Task.Run(async () => { await carla.DisposeAsync(); await MessageService.GetInstance().Disconnect(); await server.StopAsync(); }).GetAwaiter().GetResult();
-                MessageService.GetInstance().ClearInstance();
+                // the app starts again offline, the server gone
+                Task.Run(async () => { await carla.DisposeAsync(); await server.StopAsync(); }).GetAwaiter().GetResult();
                 Xamarin.Essentials.Connectivity.NetworkAccess = Xamarin.Essentials.NetworkAccess.None;
                 try
                 {
