@@ -199,6 +199,8 @@ namespace TALLEMEX.Tests
             Assert.True(phone.Shows("Confins"));
             phone.Tap("E-mail:");
             Assert.StartsWith("mailto:", Headless.LastOpenedUri.ToString());
+            phone.Tap("Telefone:");
+            Assert.Equal("+551130000000", Xamarin.Essentials.PhoneDialer.Dialed.Last());
         }
 
         [Fact]
