@@ -42,6 +42,18 @@ namespace TALLEMEX.Tests
             Assert.False(phone.Shows("Esqueci minha senha"));
         }
 
+        // Job 7: password recovery; an address the server does not know gets the code's warning.
+        [Fact]
+        public void PasswordRecoveryForAKnownAddressOnly()
+        {
+            using var phone = Phone.Start();
+            phone.WaitFor("Esqueci minha senha").Tap("Esqueci minha senha").WaitFor("RECUPERAR SENHA");
+
+            phone.Type("email@", "ninguem@tallemex.test").Tap("RECUPERAR SENHA").WaitFor("Não foi encontrado este e-mail");
+            phone.Type("email@", "ana.souza@tallemex.test").Tap("RECUPERAR SENHA").WaitFor("Uma nova senha");
+            Assert.False(phone.Shows("RECUPERAR SENHA"));
+        }
+
         // Job 9: refusing the terms of use signs the user out to the login page.
         [Fact]
         public void RefusingTheTermsLogsOut()
