@@ -112,5 +112,16 @@ namespace TALLEMEX.Tests
                 phone.WaitFor(() => phone.Page is _TALLEMEX.View.SatisfacaoEnviadaPage);
             }
         }
+
+        // A survey without questions is shown as unavailable.
+        [Fact]
+        public void SurveyWithoutQuestionsIsUnavailable()
+        {
+            using (var phone = Home())
+            {
+                phone.Store.Seed["pesquisa"]["perguntas"] = new System.Text.Json.Nodes.JsonArray();
+                phone.Tap("Avalie o evento").WaitFor(() => phone.Page is _TALLEMEX.View.SatisfacaoIndisponivelPage);
+            }
+        }
     }
 }
