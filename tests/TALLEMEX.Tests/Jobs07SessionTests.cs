@@ -11,13 +11,9 @@ namespace TALLEMEX.Tests
     public class Jobs07SessionTests
     {
         // Bruno has his card-exchange choice on record: after the terms he lands on the home page.
-        static Phone SignIn(Phone phone, string email = "bruno.lima@tallemex.test", string password = "bruno123")
-        {
-            phone.WaitFor("LOGIN").Type("email@", email).Type("sua senha", password).Tap("LOGIN");
-            return phone;
-        }
+        static Phone SignIn(Phone phone) => Jobs07Tests.SignIn(phone, "bruno.lima@tallemex.test", "bruno123");
 
-        static Phone AcceptTerms(Phone phone) => phone.WaitFor("Aceitar", 20).Tap("Aceitar").WaitFor(() => !phone.Shows("Aceitar"));
+        static Phone AcceptTerms(Phone phone) => Jobs07Tests.AcceptTerms(phone);
 
         static Phone Home() { var phone = Phone.Start(); AcceptTerms(SignIn(phone)).WaitFor(() => phone.Page is DetailPage); return phone; }
 

@@ -7,13 +7,13 @@ namespace TALLEMEX.Tests
     /// <summary>Jobs 1-13 (issue 7): start, sign-in and session, each run from MainActivity against the server stand-in.</summary>
     public class Jobs07Tests
     {
-        static Phone SignIn(Phone phone, string email = "ana.souza@tallemex.test", string password = "ana123")
+        internal static Phone SignIn(Phone phone, string email = "ana.souza@tallemex.test", string password = "ana123")
         {
             phone.WaitFor("LOGIN").Type("email@", email).Type("sua senha", password).Tap("LOGIN");
             return phone;
         }
 
-        static Phone AcceptTerms(Phone phone) => phone.WaitFor("Aceitar", 20).Tap("Aceitar").WaitFor(() => !phone.Shows("Aceitar"));
+        internal static Phone AcceptTerms(Phone phone) => phone.WaitFor("Aceitar", 20).Tap("Aceitar").WaitFor(() => !phone.Shows("Aceitar"));
 
         // Job 1: no saved token shows the login page; after a sign-in a new start opens the main shell.
         [Fact]
