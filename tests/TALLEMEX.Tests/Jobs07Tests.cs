@@ -25,7 +25,8 @@ namespace TALLEMEX.Tests
             AcceptTerms(SignIn(phone));
             phone.Restart();
 
-            phone.WaitFor(() => Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack.LastOrDefault() is _TALLEMEX.View.MainPage || phone.Shows("Aceitar"), 20);
+            // Ana's first access: the shell opens on the card-exchange opt-in once its checks are done
+            phone.WaitFor(() => phone.Page is _TALLEMEX.View.CustomVisitCardPage { BindingContext: _TALLEMEX.ViewModels.BaseViewModel { LoadingValues: false } } || phone.Shows("Aceitar"), 20);
             Assert.False(phone.Shows("Esqueci minha senha"));
         }
 

@@ -145,7 +145,8 @@ namespace TALLEMEX.Tests
             Menu(phone, "Agenda");
             On<AgendaPage>(phone, "MINHA AGENDA");
             // the agenda reloads for the other list from its first day
-            ((Picker)phone.Items.First(i => i.Kind == "picker").Target).SelectedIndex = 0;
+            var days = phone.Items.First(i => i.Kind == "picker");
+            days.Type(days.Text.Split('[')[1].Split(" / ")[0]);
             phone.Pump().Tap("MINHA AGENDA").Tap("ACOMPANHANTE");
             phone.WaitFor(() => phone.Shows("Passeio cultural") && !phone.Shows("Keynote"));
         }

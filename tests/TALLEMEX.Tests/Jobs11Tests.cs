@@ -103,7 +103,8 @@ namespace TALLEMEX.Tests
                 Assert.DoesNotContain((502, 501), store.Contacts);
                 Assert.Contains(store.Pending["504"], p => ((string)p["submessagent"]).Contains("aceitou seu convite"));
                 // Ana's invite stays on the server, ignored on the phone
-                phone.Back().Tap("≡").WaitFor("Contatos").Tap("Contatos").WaitFor("Pessoa 506");
+                phone.Back().Tap("≡").WaitFor("Contatos").Tap("Contatos").WaitFor("Pessoa 506")
+                    .WaitFor(() => phone.Page.BindingContext is _TALLEMEX.ViewModels.ContatosViewModel { LoadingValues: false });
                 Assert.False(phone.Shows("PEDIDOS DE CONTATO"));
             }
         }

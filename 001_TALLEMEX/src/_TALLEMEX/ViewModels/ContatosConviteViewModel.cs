@@ -177,7 +177,7 @@ namespace _TALLEMEX.ViewModels
             {
                 IsLoading = true;
 
-                if (await DisplayAlertApp("Aviso", "Tem certeza que deseja ignorar " + contato.NomePessoa + "?", "Sim", "Não"))
+                if (await DisplayAlertApp("Aviso", "Tem certeza que deseja ignorar " + contato.NomePessoa + "?", "Sim", " Não"))
                 {
                     ListaConvites.Remove(contato);
 
