@@ -136,6 +136,12 @@ namespace TALLEMEX.Tests
             Menu(phone, "Agenda");
             On<AgendaPage>(phone, "Keynote: o CIO como estrategista").Tap("Keynote: o CIO como estrategista");
             On<AgendaDetailPage>(phone, "Palestra principal");
+            // right after the sign-in a sponsored session offers its sponsor (the sponsors' backup is written at the start)
+            phone.Back();
+            var days = On<AgendaPage>(phone, "Keynote").Items.First(i => i.Kind == "picker");
+            days.Type(days.Text.TrimEnd(']').Split('[')[1].Split(" / ").Last());
+            On<AgendaPage>(phone, "Nuvem híbrida na prática").Tap("Nuvem híbrida na prática");
+            On<AgendaDetailPage>(phone, "CONHEÇA O PATROCINADOR");
         }
 
         [Fact]

@@ -101,6 +101,8 @@ namespace TALLEMEX.Tests
 
                 phone.Tap("back.png").Tap("back.png").Tap("back.png").WaitFor("1/4");
                 phone.Items.First(i => i.Kind == "image*").Tap(); // the rating
+                phone.WaitFor(() => phone.Items.First(i => i.Kind == "image*").Text == "radio_button.png"); // shown as chosen
+                Assert.Single(phone.Items, i => i.Text == "radio_button.png");
                 phone.Tap("forth.png").WaitFor("Palestras");
                 phone.Items.First(i => i.Kind == "image*").Tap(); // Palestras
                 phone.Tap("forth.png").WaitFor("Networking");

@@ -115,6 +115,14 @@ namespace TALLEMEX.Tests
             using (var phone = SignIn("bruno.lima@tallemex.test", "bruno123"))
             {
                 phone.Tap("≡").WaitFor("Contatos").Tap("Contatos").WaitFor("Carla Mendes");
+                // with his card exchange turned off, the server's question leads to the card settings on "Ok"
+                lock (phone.Store.Lock) phone.Store.Consents[502]["exchangecardaccept"] = false;
+                phone.Tap("add").WaitFor("VIA QRCODE").Tap("VIA QRCODE").Pump();
+                ZXing.Net.Mobile.Forms.ZXingScannerView.Scan("https://tallemex.example/card/90001");
+                phone.WaitFor("configurar agora").Tap("Ok").WaitFor(() => phone.Page is _TALLEMEX.View.ConfigVisitCardPage);
+                lock (phone.Store.Lock) phone.Store.Consents[502]["exchangecardaccept"] = true;
+
+                phone.Back().Pump().Back().WaitFor(() => phone.Page is _TALLEMEX.View.ContatosPage); // the settings, then the scanner's page
                 phone.Tap("add").WaitFor("VIA QRCODE").Tap("VIA QRCODE").Pump();
                 ZXing.Net.Mobile.Forms.ZXingScannerView.Scan("https://tallemex.example/card/90001");
                 phone.WaitFor("TROCA SOLICITADA").Tap("Ok");

@@ -127,11 +127,21 @@ namespace TALLEMEX.Tests
             var login = JsonDocument.Parse(http.PostAsync($"{phone.Api}/api/login", new FormUrlEncodedContent(new Dictionary<string, string> { ["emailUsuario"] = "bruno.lima@tallemex.test", ["senhaUsuario"] = "bruno123" })).Result.Content.ReadAsStringAsync().Result);
             http.DefaultRequestHeaders.Add("Authorization", "Bearer " + login.RootElement.GetProperty("Token").GetString());
             http.PostAsync($"{phone.Api}/api/cartoes", new FormUrlEncodedContent(new Dictionary<string, string> { ["codigousuariodestinatario"] = "501" })).Result.EnsureSuccessStatusCode();
-            Send(phone, "{\"userssends\":\"501\",\"titulont\":\"90002\",\"submessagent\":\"Bruno quer trocar cartões\",\"message\":\"Confira.\",\"typeofnotificationnt\":\"0\",\"AbrirPagina\":\"ACEITAR\",\"usersremove\":\"502\",\"Eventname\":\"Encontro de Líderes de TI\",\"Eventcode\":\"2101\"}");
-            Fetch(phone, "user=501");
+            void Open()
+            {
+                Send(phone, "{\"userssends\":\"501\",\"titulont\":\"90002\",\"submessagent\":\"Bruno quer trocar cartões\",\"message\":\"Confira.\",\"typeofnotificationnt\":\"0\",\"AbrirPagina\":\"ACEITAR\",\"usersremove\":\"502\",\"Eventname\":\"Encontro de Líderes de TI\",\"Eventcode\":\"2101\"}");
+                Fetch(phone, "user=501");
+                Shown().Last().Notification.ContentIntent.Send();
+                phone.WaitFor(() => phone.Page is _TALLEMEX.View.NotificacoesDetailPage).WaitFor("ACEITAR");
+            }
             Android.App.Application.Current?.Finish();
-            Shown().Last().Notification.ContentIntent.Send();
-            phone.WaitFor(() => phone.Page is _TALLEMEX.View.NotificacoesDetailPage).WaitFor("ACEITAR");
+            Open();
+            // with her card exchange turned off, the server's question leads to the card settings on "Ok"
+            lock (phone.Store.Lock) phone.Store.Consents[501]["exchangecardaccept"] = false;
+            phone.Tap("ACEITAR").WaitFor("configurar agora").Tap("Ok").WaitFor(() => phone.Page is _TALLEMEX.View.ConfigVisitCardPage);
+            lock (phone.Store.Lock) phone.Store.Consents[501]["exchangecardaccept"] = true;
+            phone.Back().WaitFor(() => phone.Page is _TALLEMEX.View.DetailPage);
+            Open();
             phone.Tap("ACEITAR").WaitFor("O contato foi aceito").Tap("OK").Pump();
             Assert.Equal(1, Fetch(phone, "user=502"));
         }

@@ -141,7 +141,7 @@ namespace _TALLEMEX.ViewModels
                                         string replyResultFormat = response.Split(';').Last();
                                         if (replyResult.Contains("?"))
                                         {
-                                            var confirm = await DisplayAlertApp("Aviso", replyResult, "Cancelar", "Ok");
+                                            var confirm = await DisplayAlertApp("Aviso", replyResult, "Ok", "Cancelar");
                                             if (confirm == true)
                                             {
                                                 await PushAsync<ConfigVisitCardViewModel>(resultPegaToken);

@@ -76,6 +76,20 @@ namespace _TALLEMEX.ViewModels
                 await ExecutePushRegistrationAppUser(contatos);
             }
 
+            // The event that MainPage set as the current one at the start: its lists are backed up
+            var evento = HubServiceMain.EventoAtual();
+            if (evento != null && (!TrocaPage && !IsNotification || IsLoginFirstAcess))
+            {
+                if (evento.DataInicio.Date.AddMonths(-1) >= DateTime.Now.Date && !evento.eventoAtivo && evento.tipoevento != 3084 && evento.tipoevento != 3147)
+                {
+                    Backupsevento.GetBackupListsEventFromNextEventsApp(evento);
+                }
+                else
+                {
+                    Backupsevento.GetBackupListsEventFromApp(evento);
+                }
+            }
+
             #region IS ANDROID
             if (NotifyNew != null)
             {

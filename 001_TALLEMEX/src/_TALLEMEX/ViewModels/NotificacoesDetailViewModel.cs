@@ -676,10 +676,13 @@ namespace _TALLEMEX.ViewModels
                     }
                     else if (result.FirstOrDefault().Value.Contains("?"))
                     {
-                        if (await DisplayAlertApp("Aviso", result.FirstOrDefault().Value, "Cancelar", "Ok"))
+                        if (await DisplayAlertApp("Aviso", result.FirstOrDefault().Value, "Ok", "Cancelar"))
                         {
                             await HubService.PostRemoveNotificationFromMyList(NotificationDetail.IdMsg.ToString());
+                            await Navigation.PopToRootAsync();
                             await this.PushAsync<ConfigVisitCardViewModel>(new object[] { UserDetails });
+                            LoadingValues = false;
+                            return;
                         }
                     }
                     else

@@ -313,6 +313,15 @@ namespace _TALLEMEX.ViewModels
 
                         HubService = new HubApiService(SelectedEvent);
 
+                        if (SelectedEvent.DataInicio.Date.AddMonths(-1) >= DateTime.Now.Date && !SelectedEvent.eventoAtivo && SelectedEvent.tipoevento != 3084 && SelectedEvent.tipoevento != 3147)
+                        {
+                            Backupsevento.GetBackupListsEventFromNextEventsApp(SelectedEvent);
+                        }
+                        else
+                        {
+                            Backupsevento.GetBackupListsEventFromApp(SelectedEvent);
+                        }
+
                         var mainVM = Application.Current.MainPage.Navigation.NavigationStack.ToList().First().BindingContext as MainViewModel;
 
                         if (mainVM != null)
