@@ -2,7 +2,7 @@
  * Stand-in for what Xamarin.Forms.Platform.Android sets up on a device: the headless Forms platform
  * (IPlatformServices with RuntimePlatform "Android", a main-thread queue, a SynchronizationContext,
  * virtual-clock timers, an animation ticker that finishes at once, system resources and the
- * Application.Properties store in the app-data folder). See ../shared/gaps/headless-forms.md.
+ * Application.Properties store in the app-data folder): all that Forms needs off a device, no renderer.
  */
 using System;
 using System.Collections.Concurrent;
@@ -33,7 +33,9 @@ namespace Xamarin.Forms.Platform.Android
         public static string DataDir { get; internal set; }
         /// <summary>Virtual time since Forms.Init; timers fire when it passes their due time.</summary>
         public static TimeSpan Now { get; private set; }
-        public static Uri LastOpenedUri { get; private set; }
+        /// <summary>The addresses the app opened through Device.OpenUri (a browser, the mail client), in order.</summary>
+        public static List<Uri> OpenedUris { get; } = new List<Uri>();
+        public static Uri LastOpenedUri { get { lock (OpenedUris) return OpenedUris.LastOrDefault(); } }
         public static bool Quit { get; internal set; }
 
         internal static void Install()
@@ -153,7 +155,7 @@ namespace Xamarin.Forms.Platform.Android
             public string GetHash(string input) => Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(input)));
             public string GetMD5Hash(string input) => Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(input)));
             public Color GetNamedColor(string name) => Color.Default;
-            public void OpenUriAction(Uri uri) => LastOpenedUri = uri;
+            public void OpenUriAction(Uri uri) { lock (OpenedUris) OpenedUris.Add(uri); }
             public void QuitApplication() => Quit = true;
             public IIsolatedStorageFile GetUserStoreForApplication() => new Storage(Path.Combine(DataDir, "isolated"));
             public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint)
