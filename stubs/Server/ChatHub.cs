@@ -1,4 +1,4 @@
-// Stand-in for the app's SignalR chat hub (Constants.MessageSignalR = {host}/chatHub), api-contract section 4.
+// Stand-in for the app's SignalR chat hub (Constants.MessageSignalR = {host}/chatHub), which carries the contacts' live chat.
 // The caller is the session of ?access_token= (or the Authorization header); each connection joins "user:{codigousuario}".
 // Client -> server: SendMessage(codigoUsuarioDestinatario, texto, nomeRemetente) -> IdMensagem; ReadMessage(codigoUsuarioContato, idMensagem).
 // Server -> client: ReceiveMessage(Mensagem) to the recipient, MessageSent(Mensagem) to the sender, ReadMessage(idMensagem) to the sender.

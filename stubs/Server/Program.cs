@@ -1,9 +1,9 @@
 // Stand-in for every server the TALLEMEX app calls, all served from one host bound to 127.0.0.1 only
 // (the app points its settings at it: BaseEndpoint = {host}/api/, HubApifenbeLia = {host}/, MessageSignalR = {host}/chatHub,
-// SMS_ENDPOINT = {host}; see ../shared/gaps/api-contract.md):
-//   REST api      {host}/api/...                        every call of api-contract section 1.1, on Store (seed.json + memory)
+// SMS_ENDPOINT = {host}):
+//   REST api      {host}/api/...                        every call HubApiService makes on BaseEndpoint, on Store (seed.json + memory)
 //   push relay    POST {host}/api/notifications         keeps the notification in each user's inbox and holds it as a push
-//   chat hub      {host}/chatHub                        SignalR, ChatHub.cs (api-contract section 4)
+//   chat hub      {host}/chatHub                        SignalR, ChatHub.cs (the app's live chat)
 //   SMS gateway   POST {host}/request_token, POST {host}/sms/send   (the SMS sent is kept)
 //   public files  {host}/public/...                     wwwroot: terms-of-use PDFs, material PDF, blank images; uploaded photos
 //   certificate   GET {host}/index/loginautomatico/codconv/{cc}/emailconv/{email}/senconv/{md5}/lasturl/{b64}  (a PDF)
