@@ -35,13 +35,16 @@ namespace TALLEMEX.Server
         public readonly List<(int Usuario, string Method, object Arg)> Hub = new();
         public string Host => $"{H.Request.Scheme}://{H.Request.Host}";
         public Session Me => S.SessionOf(H.Request.Headers.Authorization) ?? throw new HttpError(401, "Token inválido.");
+        // The seed entry of the event in the path (one of the caller's), or of the first event; its own lists come before the top-level ones
+        public JsonObject Event => !P.TryGetValue("ce", out var ce) ? S.Eventos[0]
+            : S.EventosDe(Me.Convidado).FirstOrDefault(e => I(e["evento"], "codigoevento").ToString() == ce) ?? throw new HttpError(404, "Evento não encontrado.");
+        public JsonNode Seed(string key) => Event[key] ?? S.Seed[key];
         // The caller's record; the codigoconvidado / codigousuario / codigoevento in the path must be the caller's
         public JsonObject User
         {
             get
             {
-                var me = Me;
-                if (P.TryGetValue("ce", out var ce) && ce != S.CodigoEvento.ToString()) throw new HttpError(404, "Evento não encontrado.");
+                var me = Me; _ = Event;
                 if ((P.TryGetValue("cc", out var cc) && cc != "" && cc != me.Convidado.ToString()) || (P.TryGetValue("cu", out var cu) && cu != me.Usuario.ToString()))
                     throw new HttpError(403, "Acesso negado.");
                 return S.UserByConvidado(me.Convidado);
@@ -126,7 +129,7 @@ namespace TALLEMEX.Server
         static JsonArray Arr(IEnumerable<JsonNode> items) => new(items.ToArray());
         static string Digits(string s) => Regex.Replace(s ?? "", @"\D", "");
         static string Get(JsonObject o, string k) => o.FirstOrDefault(p => p.Key.Equals(k, StringComparison.OrdinalIgnoreCase)).Value?.ToString();
-        static IEnumerable<JsonObject> Seeds(Call c, string key) => c.S.Seed[key].AsArray().Select(x => (JsonObject)x);
+        static IEnumerable<JsonObject> Seeds(Call c, string key) => c.Seed(key).AsArray().Select(x => (JsonObject)x);
         static JsonObject Cota(Call c, int codigocota) => Seeds(c, "patrocinadores").SelectMany(g => g["cotas"].AsArray()).FirstOrDefault(x => I(x, "codigocota") == codigocota) as JsonObject;
         static IEnumerable<JsonObject> Others(Call c) { var me = I(c.User, "codigoconvidado"); return c.S.Users.Where(u => I(u, "codigoconvidado") != me); }
         static DateTime D(JsonNode n) => DateTime.Parse((string)n);
@@ -189,9 +192,9 @@ namespace TALLEMEX.Server
             R("GET public/uploads/{name}", c => c.S.Uploads.TryGetValue(c.P["name"], out var b) ? Results.File(b, "image/jpeg") : throw new HttpError(404));
 
             // ---- event (#5, #6, #7), lodging (#8)
-            R("GET api/eventos/codigousuario/{cu}", c => Obj("eventos", new JsonArray(c.S.Evento(c.User))));
-            R("GET api/eventos/codigousuario/{cu}/codigoevento/{ce}", c => Obj("eventos", c.S.Evento(c.User)));
-            R("GET api/eventos/codigoevento/{ce}", c => { _ = c.User; return Obj("sobre", c.S.Seed["sobre"].DeepClone()); });
+            R("GET api/eventos/codigousuario/{cu}", c => { var u = c.User; return Obj("eventos", Arr(c.S.EventosDe(I(u, "codigoconvidado")).Select(e => c.S.Evento(u, e)))); });
+            R("GET api/eventos/codigousuario/{cu}/codigoevento/{ce}", c => Obj("eventos", c.S.Evento(c.User, c.Event)));
+            R("GET api/eventos/codigoevento/{ce}", c => { _ = c.User; return Obj("sobre", c.Seed("sobre").DeepClone()); });
             R("GET api/hospedagem/codigoconvidado/{cc}", c =>
             {
                 var h = c.S.Seed["hospedagem"][I(c.User, "codigoconvidado").ToString()];
@@ -261,7 +264,7 @@ namespace TALLEMEX.Server
                     }))
                 })));
             });
-            R("GET api/conteudo/codigoevento/{ce}", c => { _ = c.User; return Obj("conteudo", c.S.Seed["conteudo"].DeepClone()); });
+            R("GET api/conteudo/codigoevento/{ce}", c => { _ = c.User; return Obj("conteudo", c.Seed("conteudo").DeepClone()); });
 
             // ---- participants (#9, #10, #11, #12)
             R("GET api/convidados/codigoevento/{ce}/codigoconvidado/{cc}", c => { int me = I(c.User, "codigousuario"); return Obj("dataConvidados", Arr(Others(c).Select(u => c.S.Pessoa(u, me)))); });

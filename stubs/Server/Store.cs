@@ -13,7 +13,7 @@ public class Store
     public class Msg { public int Id, De, Para; public string Texto; public DateTime Data; public bool Lida; }
 
     public readonly JsonObject Seed;
-    public readonly List<JsonObject> Users;
+    public readonly List<JsonObject> Users, Eventos;
     public readonly object Lock = new();
     public readonly Dictionary<string, Session> Sessions = new();
     public readonly Dictionary<int, HashSet<int>> Inscritos = new();        // codigoatividade -> codigoconvidado
@@ -38,6 +38,7 @@ public class Store
     {
         Seed = (JsonObject)Dates(JsonNode.Parse(File.ReadAllText(seedPath)));
         Users = Seed["users"].AsArray().Select(u => (JsonObject)u).ToList();
+        Eventos = Seed["eventos"].AsArray().Select(e => (JsonObject)e).ToList();
         foreach (var a in Seed["atividades"].AsArray())
             Inscritos[I(a, "CodigoAtividade")] = a["inscritos"].AsArray().Select(x => (int)x).ToHashSet();
         foreach (var c in Seed["consents"].AsArray()) Consents[I(c, "codigousuario")] = (JsonObject)c.DeepClone();
@@ -74,7 +75,8 @@ public class Store
         }
     }
 
-    public JsonObject Event0 => (JsonObject)Seed["event"];
+    public JsonObject Event0 => (JsonObject)Eventos[0]["evento"];
+    public IEnumerable<JsonObject> EventosDe(int cc) => Eventos.Where(e => e["convidados"].AsArray().Any(x => (int)x == cc));
     public int CodigoEvento => I(Event0, "codigoevento");
     public JsonObject UserByConvidado(int cc) => Users.FirstOrDefault(u => I(u, "codigoconvidado") == cc);
     public JsonObject UserByUsuario(int cu) => cu == 0 ? null : Users.FirstOrDefault(u => I(u, "codigousuario") == cu);
@@ -94,10 +96,10 @@ public class Store
         return token != null && Sessions.TryGetValue(token, out var s) ? s : null;
     }
 
-    // The user's registration in the event (Eventos of #5/#6, Login.evento)
-    public JsonObject Evento(JsonObject u)
+    // The user's registration in an event, by default the first of theirs (Eventos of #5/#6, Login.evento)
+    public JsonObject Evento(JsonObject u, JsonObject ev = null)
     {
-        var e = (JsonObject)Event0.DeepClone();
+        var e = (JsonObject)(ev ?? EventosDe(I(u, "codigoconvidado")).First())["evento"].DeepClone();
         e["codigoconvidado"] = I(u, "codigoconvidado"); e["codigousuario"] = I(u, "codigousuario");
         e["tipoconvidado"] = I(u, "tipoconvidadocodigo"); e["emailusuario"] = (string)u["emailusuario"]; e["codigocota"] = I(u, "codigocota");
         return e;

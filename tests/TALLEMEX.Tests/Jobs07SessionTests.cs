@@ -78,20 +78,17 @@ namespace TALLEMEX.Tests
             phone.WaitFor("Esqueci minha senha", 20);
         }
 
-        // Job 13: with no event in force the change-event list is the home; tapping an event makes it current,
-        // and a "Semana do conhecimento" entry opens that programme's page.
+        // Job 13: Bruno's events are listed by date; tapping the next one makes it current (its information page, as it has
+        // not begun), and a "Semana do conhecimento" entry opens that programme's page.
         [Fact]
         public void ChangeTheCurrentEventAndOpenTheKnowledgeWeek()
         {
-            using var phone = Phone.Start();
-            var store = phone.Store;
-            store.Seed["semanaconhecimento"] = new JsonArray(new JsonObject { ["assunto"] = "Semana do conhecimento: Dados",
+            using var phone = Home();
+            phone.Store.Seed["semanaconhecimento"] = new JsonArray(new JsonObject { ["assunto"] = "Semana do conhecimento: Dados",
                 ["data_inicio"] = Server.Store.Iso(DateTime.Now), ["data_fim"] = Server.Store.Iso(DateTime.Now.AddDays(4)), ["logo_mobile"] = "x.png" });
-            foreach (var k in new[] { "DataInicio", "datainicio" }) store.Event0[k] = Server.Store.Iso(DateTime.Now.AddDays(60));
-            foreach (var k in new[] { "DataTermino", "datatermino" }) store.Event0[k] = Server.Store.Iso(DateTime.Now.AddDays(62));
 
-            AcceptTerms(SignIn(phone)).WaitFor(() => phone.Page is TrocarEventosPage && phone.Shows("Próximos eventos"), 20);
-            phone.Tap("Encontro de Líderes").WaitFor(() => phone.Page is DetailPage, 20);
+            phone.Tap("≡").Tap("Trocar Eventos").WaitFor(() => phone.Page is TrocarEventosPage && phone.Shows("Próximos eventos") && phone.Shows("Eventos anteriores"), 20);
+            phone.Tap("Insight Transformação Digital").WaitFor(() => phone.Page is InformacoesPage && phone.Shows("Dois dias de imersão"), 20);
             phone.Tap("≡").Tap("Trocar Eventos").WaitFor(() => phone.Page is TrocarEventosPage && phone.Shows("DADOS"), 20);
             phone.Tap("DADOS").WaitFor(() => phone.Page is TransparenciaPage && phone.Shows("semanaconhecimento/paramlog/502"));
         }

@@ -37,11 +37,7 @@ namespace TALLEMEX.Tests
         }
 
         // Carla as a sponsor (guest type 1010): the sponsor tiles, with the download buttons.
-        static Phone Sponsor(Action<TALLEMEX.Server.Store> setUp = null) => SignIn("carla.mendes@tallemex.test", "carla123", s =>
-        {
-            s.UserByConvidado(90003)["tipoconvidadocodigo"] = 1010;
-            setUp?.Invoke(s);
-        });
+        static Phone Sponsor(Action<TALLEMEX.Server.Store> setUp = null) => SignIn("carla.mendes@tallemex.test", "carla123", setUp);
 
         // The text of every part of the .xlsx the app wrote (it must be a real workbook).
         static string Workbook(string path)

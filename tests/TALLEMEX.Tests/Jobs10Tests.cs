@@ -68,7 +68,7 @@ namespace TALLEMEX.Tests
             }
         }
 
-        // Job 48: one company per category; the same company cannot take two categories.
+        // Job 48: one company per category goes through; the same company cannot take two categories.
         [Fact]
         public void VotesForOneCompanyPerCategory()
         {
@@ -76,15 +76,18 @@ namespace TALLEMEX.Tests
             {
                 phone.Tap("Prêmio empresa destaque").WaitFor("Selecionar as categorias");
                 var radios = phone.Items.Where(i => i.Kind == "radio").ToList();
-                Assert.Equal(4, radios.Count); // two companies, two categories each
+                Assert.Equal(6, radios.Count); // three companies, two categories each
                 radios[0].Tap(); // Órbita Cloud: destaque
-                radios[1].Tap(); // Órbita Cloud: inovação, refused
-                Popup(phone, "mesma empresa", "Ok");
-                Assert.False(((RadioButton)phone.Items.Where(i => i.Kind == "radio").ElementAt(1).Target).IsChecked);
-                phone.Items.Where(i => i.Kind == "radio").ElementAt(3).Tap(); // Vértice Dados: inovação
+                radios[3].Tap(); // Vértice Dados: inovação
                 phone.Tap("VOTAR");
                 Popup(phone, "Vértice Dados", "Sim");
                 Popup(phone, "Voto registrado com sucesso", "OK");
+
+                phone.Tap("Prêmio empresa destaque").WaitFor("Selecionar as categorias");
+                phone.Items.Where(i => i.Kind == "radio").ElementAt(0).Tap(); // Órbita Cloud: destaque
+                phone.Items.Where(i => i.Kind == "radio").ElementAt(1).Tap(); // Órbita Cloud: inovação, refused
+                Popup(phone, "mesma empresa", "Ok");
+                Assert.False(((RadioButton)phone.Items.Where(i => i.Kind == "radio").ElementAt(1).Target).IsChecked);
             }
         }
 
