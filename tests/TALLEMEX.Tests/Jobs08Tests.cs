@@ -251,6 +251,7 @@ namespace TALLEMEX.Tests
             phone.WaitFor(() => phone.Page is CertificadoPage && phone.Items.Any(i => i.Text == "EMITIR CERTIFICADO" && i.CanTap));
             phone.Tap("EMITIR CERTIFICADO");
             phone.WaitFor(() => phone.Page is CertificadoDetailPage && phone.Shows("html ("));
+            Assert.True(phone.Shows("file:///android_asset/pdfjs/build/pdf.js found")); // the page's pdf.js is among the app's assets
         }
 
         [Fact]

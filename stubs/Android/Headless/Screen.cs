@@ -125,8 +125,15 @@ namespace Xamarin.Forms.Platform.Android
 
         static readonly System.Runtime.CompilerServices.ConditionalWeakTable<WebView, object> Loaded = new System.Runtime.CompilerServices.ConditionalWeakTable<WebView, object>();
 
-        /// <summary>What a web view shows: its address, or the base address of the HTML it was given.</summary>
-        public static string Url(WebViewSource source) => (source as UrlWebViewSource)?.Url ?? (source is HtmlWebViewSource html ? $"html ({html.Html?.Length ?? 0} chars) at {html.BaseUrl}" : null);
+        /// <summary>What a web view shows: its address, or the base address of the HTML it was given and the scripts that HTML loads
+        /// from the app's assets (file:///android_asset/, the base when none is given), each found or missing in Assets/ beside the app.</summary>
+        public static string Url(WebViewSource source) => (source as UrlWebViewSource)?.Url ?? (source is HtmlWebViewSource html ? $"html ({html.Html?.Length ?? 0} chars) at {html.BaseUrl}{Scripts(html)}" : null);
+
+        const string AssetUrl = "file:///android_asset/";
+
+        static string Scripts(HtmlWebViewSource html) => string.Concat(System.Text.RegularExpressions.Regex.Matches(html.Html ?? "", "<script[^>]*\\ssrc=\"([^\"]+)\"")
+            .Select(m => new Uri(new Uri(html.BaseUrl ?? AssetUrl), m.Groups[1].Value).AbsoluteUri).Where(u => u.StartsWith(AssetUrl))
+            .Select(u => $", {u} {(System.IO.File.Exists(System.IO.Path.Combine(AppContext.BaseDirectory, "Assets", u.Substring(AssetUrl.Length))) ? "found" : "missing")}"));
 
         /// <summary>A web view on screen loads its source as the phone's browser engine reports it (nothing is fetched): an address is
         /// first offered to the Navigating handlers, which may cancel it, then Navigated is raised.</summary>
