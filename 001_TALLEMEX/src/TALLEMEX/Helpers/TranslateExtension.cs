@@ -79,16 +79,16 @@ namespace _TALLEMEX.Helpers
 
 
                     auxText = Text;
+                    string key = Text;
                     var lowercases = Text.Where(char.IsLower).Count();
                     string aux = string.Empty;
                     // Example: "AGENDA" has no lowercase letters, so the key is built from
                     // "agenda" via FirstCharToUpper and the value found is uppercased.
                     if (lowercases <= 0)
                     {
-                        // Text itself is reassigned here, so after one read it holds the
-                        // normalized key rather than the input.
-                        Text = Text.ToLower().FirstCharToUpper();
-                        aux = resmgr.Value.GetString(Text, ci).ToUpper();
+                        // The normalized key is kept in a local, so Text still holds the input.
+                        key = Text.ToLower().FirstCharToUpper();
+                        aux = resmgr.Value.GetString(key, ci).ToUpper();
                     }
                     else
                     {
@@ -98,7 +98,7 @@ namespace _TALLEMEX.Helpers
                     // A value equal to the key, ignoring case, counts as untranslated and the
                     // input is returned; a missing key gives null, whose ToUpper throws and is
                     // caught, which also returns auxText.
-                    if (aux.ToUpper() == Text.ToUpper())
+                    if (aux.ToUpper() == key.ToUpper())
                     {
                         aux = auxText;
                     }
