@@ -80,7 +80,6 @@ public partial class ConfiguracoesPage : BasePage
                         catch (Exception ex)
                         {
                             System.Console.WriteLine("ËRRO POPPOPUP OK =>" + ex.Message);
-                            return;
                         }
                     }
                     else
