@@ -142,8 +142,8 @@ namespace _TALLEMEX.View
                         foreach (var evento in eventos.OrderBy(x => x.DataInicio))
                         {
                             var dataValida = evento.DataInicio;
-                            dataValida = dataValida.AddYears(-1);
-                            if (dataValida.Year > 0)
+                            dataValida = dataValida.Year > 1 ? dataValida.AddYears(-1) : DateTime.MinValue;
+                            if (dataValida > DateTime.MinValue)
                             {
                                 if (evento.DataInicio.Date <= DateTime.Now.Date.AddDays(30) && evento.DataTermino.Date >= DateTime.Now.Date)
                                 {
@@ -215,7 +215,7 @@ namespace _TALLEMEX.View
 
                         if (string.IsNullOrEmpty(EventoAtual.cortitulos))
                         {
-                            EventoAtual.cortitulos = ((Color)Application.Current.Resources["GrayBarCollorDefault"]).ToString();
+                            EventoAtual.cortitulos = "#" + ((Color)Application.Current.Resources["GrayBarCollorDefault"]).ToRgbHex();
                         }
 
                         var masterPageBinding = PageMaster.BindingContext as MasterViewModel;
