@@ -130,7 +130,7 @@ namespace _TALLEMEX.ViewModels
             {
                 if (
                     (Activitie.Categoria != null && Activitie.Categoria.ToUpper().Contains("MÚLTIPLO")
-                    ) || (Activitie.Categoria.ToUpper().Contains("MULTIPLO")
+                    ) || (Activitie.Categoria != null && Activitie.Categoria.ToUpper().Contains("MULTIPLO")
                         && Activitie.NomeAtividade.ToUpper().Contains("MÚLTIPLO")
                         ) || (Activitie.NomeAtividade.ToUpper().Contains("MULTIPLO")
                             && Activitie.TituloDescricao.ToUpper().Contains("MÚLTIPLO"))
@@ -275,6 +275,7 @@ namespace _TALLEMEX.ViewModels
                    SelectedActivities.Categoria.ToUpper().Contains("MÚLTIPLO")
                    ) || (SelectedActivities.NomeAtividade.ToUpper().Contains("MÚLTIPLO")
                    || SelectedActivities.TituloDescricao.ToUpper().Contains("MÚLTIPLO"))
+                   || SelectedActivities.Local.ToUpper().Contains("MULTIPLO")
                 )
             {
                 if (evento != null)
