@@ -239,7 +239,7 @@ namespace _TALLEMEX.ViewModels
                 }
                 foreach (var activitie in agendalist)
                 {
-                    if (activitie.NomeAtividade != null && activitie.TituloDescricao.ToUpper().Contains("INTERACT"))
+                    if (activitie.TituloDescricao != null && activitie.TituloDescricao.ToUpper().Contains("INTERACT"))
                     {
                         activitie.BoolFourTroba = true;
                         activitie.FourTroba = "\ue900";
@@ -264,7 +264,8 @@ namespace _TALLEMEX.ViewModels
                 foreach (var activitie in AllActivities)
                 {
                     ListActivities.Add(activitie);
-                    dtHighestLastUpdate = activitie.dataAtualizacao;
+                    if (activitie.dataAtualizacao > dtHighestLastUpdate)
+                        dtHighestLastUpdate = activitie.dataAtualizacao;
                 }
 
                 if (await internet.VerifyConnect())
@@ -293,7 +294,7 @@ namespace _TALLEMEX.ViewModels
                 int selectedIndex = 0, index = 0;
                 foreach (var date in dates)
                 {
-                    if (date.Date.Day == DateTimeOffset.Now.Day)
+                    if (date.Date.Date == DateTimeOffset.Now.Date)
                         selectedIndex = index;
 
                     EventsDates.Add(date);
@@ -383,7 +384,7 @@ namespace _TALLEMEX.ViewModels
                     var isFirst = false;
 
 
-                    foreach (var p in AllActivities.Where(a => a.DataInicio.Date.Day == dateSelected.Date.Day))
+                    foreach (var p in AllActivities.Where(a => a.DataInicio.Date == dateSelected.Date.Date))
                     {
                         if (p.Categoria != null && p.Categoria.ToUpper().Contains("INTERACT"))
                         {
@@ -446,7 +447,7 @@ namespace _TALLEMEX.ViewModels
 
                         }
 
-                        if (!string.IsNullOrEmpty(p.LogoPatrocinador))
+                        if (string.IsNullOrEmpty(p.LogoPatrocinador))
                         {
                             p.LogoPatrocinador = "generica.png";
                         }
