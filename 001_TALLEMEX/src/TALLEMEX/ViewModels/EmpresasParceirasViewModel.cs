@@ -157,7 +157,7 @@ namespace _TALLEMEX.ViewModels
                             // go to row 0, tiles 3–5 to row 1 and tile 6 to row 2.
                             if (posX == 3)
                             {
-                                CriarDefinicoesLinhaColuna(gd);
+                                gd.RowDefinitions.Add(new RowDefinition { Height = GridLength.Star });
                                 posY++;
                                 posX = 0;
                             }
@@ -217,9 +217,9 @@ namespace _TALLEMEX.ViewModels
                             gd.Children.Add(stackFinalPat, posX, posY);
                             posX++;
                         };
-
-                        StackPage.Children.Add(gd);
                     }
+
+                    StackPage.Children.Add(gd);
                 }
                 // viewPage is emptied and refilled, and the change is raised by name so the view
                 // picks up the rebuilt layout.
