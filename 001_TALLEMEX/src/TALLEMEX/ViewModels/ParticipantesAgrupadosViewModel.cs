@@ -66,7 +66,7 @@ namespace _TALLEMEX.ViewModels
 
         private async Task ExecuteShowCardParticipantesCommand(ParticipantesAgrupados participante)
         {
-            if (participante.NomePessoaEmpresa == "Nenhum participante encontrado.")
+            if (participante.NomePessoaEmpresa == "Nenhum participante encontrado." || participante.NomePessoaEmpresa == TranslateString.TranslateText("Nenhum participante encontrado."))
                 return;
 
             if (participante?.Participantes?.FirstOrDefault(x => x.CheckIn == true)?.CheckIn != true)
@@ -148,11 +148,14 @@ namespace _TALLEMEX.ViewModels
                     {
                         status = await CrossPermissions.Current.RequestPermissionAsync<StoragePermission>();
                     }
-                    status = await CrossPermissions.Current.CheckPermissionStatusAsync<MediaLibraryPermission>();
-
-                    if (status != PermissionStatus.Granted)
+                    if (status == PermissionStatus.Granted)
                     {
-                        status = await CrossPermissions.Current.RequestPermissionAsync<StoragePermission>();
+                        status = await CrossPermissions.Current.CheckPermissionStatusAsync<MediaLibraryPermission>();
+
+                        if (status != PermissionStatus.Granted)
+                        {
+                            status = await CrossPermissions.Current.RequestPermissionAsync<MediaLibraryPermission>();
+                        }
                     }
 
                     if (status == PermissionStatus.Granted)
@@ -172,7 +175,9 @@ namespace _TALLEMEX.ViewModels
                     }
                 }
                 catch (Exception)
-                { }
+                {
+                    await DisplayAlertApp("Aviso", "Não foi possível exportar os participantes.", "OK");
+                }
                 LoadingValues = false;
             }
         }
