@@ -88,11 +88,10 @@ namespace _TALLEMEX.ViewModels {
             }
             else {
                 this.Participantes.Clear();
-                foreach (var item in this.ParticipantesBackupSearch) {
+                foreach (var item in this.ParticipantesBackupSearch.OrderBy(x => x.NomePessoa)) {
                     this.Participantes.Add(item);
                 }
             }
-            this.Participantes.OrderBy(x => x.NomePessoa);
             OnPropertyChanged(nameof(Participantes));
 
         }
@@ -135,18 +134,18 @@ namespace _TALLEMEX.ViewModels {
                 if (string.IsNullOrEmpty(participante.NomePessoa)) {
                     participante.NomePessoa = " ";
                 }
-                if (participante.ColorTpConvidado != Color.Red) {
-                    participante.ImgTipoConvidado = "CIO.png";
-                }
-                else {
-                    participante.ImgTipoConvidado = "Pat.png";
-                }
-
                 if (participante.TipoConvidado == "executivo") {
                     participante.ColorTpConvidado = Color.Red;
                 }
                 else {
                     participante.ColorTpConvidado = Color.Green;
+                }
+
+                if (participante.ColorTpConvidado != Color.Red) {
+                    participante.ImgTipoConvidado = "CIO.png";
+                }
+                else {
+                    participante.ImgTipoConvidado = "Pat.png";
                 }
 
                 if (!participante.NomeFantasia.ToUpper().Contains("BRIRENOR")) {
