@@ -185,15 +185,15 @@ namespace _TALLEMEX.ViewModels {
         }
 
         async Task EnviarEmail() {
-            if (!string.IsNullOrEmpty(this.Contato.EmailUsuario)) {
+            if (!string.IsNullOrEmpty(this.Contato?.EmailUsuario)) {
                 Device.OpenUri(new Uri("mailto:" + this.Participante.Emailusuario));
             } else {
-                await this.DisplayAlertApp("Aviso", this.Contato.ApelidoPessoa + " "  + "não está compartilhando o e-mail.".TranslateText(), "Ok");
+                await this.DisplayAlertApp("Aviso", this.Participante.ApelidoPessoa + " "  + "não está compartilhando o e-mail.".TranslateText(), "Ok");
             }
         }
 
         async Task Ligar() {
-            if (!string.IsNullOrEmpty(this.Contato.TelefoneUsuario)) {
+            if (!string.IsNullOrEmpty(this.Contato?.TelefoneUsuario)) {
                 try {
                     PhoneDialer.Open(this.Participante.TelefoneUsuario);
                 }
@@ -203,7 +203,7 @@ namespace _TALLEMEX.ViewModels {
                     return;
                 }
             } else {
-                await this.DisplayAlertApp("Aviso", this.Contato.ApelidoPessoa + " " + "não está compartilhando o telefone ou não possui telefone cadastrado.".TranslateText(), "Ok");
+                await this.DisplayAlertApp("Aviso", this.Participante.ApelidoPessoa + " " + "não está compartilhando o telefone ou não possui telefone cadastrado.".TranslateText(), "Ok");
             }
         }
 
