@@ -353,7 +353,7 @@ namespace _TALLEMEX
                 var page = Application.Current.MainPage.Navigation.NavigationStack.ToList().First();
                 if (page is Xamarin.Forms.MasterDetailPage master)
                 {
-                    if (master.Navigation is NavigationPage BarMaster)
+                    if (Application.Current.MainPage is NavigationPage BarMaster)
                         BarMaster.BarBackgroundColor = (Color)Xamarin.Forms.Application.Current.Resources["GrayBarCollorDefault"];
 
                     // After the push, ClearMain receives the new login page with each of the three
@@ -419,9 +419,9 @@ namespace _TALLEMEX
                 var page = Application.Current.MainPage.Navigation.NavigationStack.ToList().First();
                 if (page is Xamarin.Forms.MasterDetailPage master)
                 {
-                    if (master.Navigation is NavigationPage BarMaster)
+                    if (Application.Current.MainPage is NavigationPage BarMaster)
                         BarMaster.BarBackgroundColor = (Color)Xamarin.Forms.Application.Current.Resources["GrayBarCollorDefault"];
-                    if (master.Detail.Navigation is NavigationPage BarDetail)
+                    if (master.Detail is NavigationPage BarDetail)
                         BarDetail.BarBackgroundColor = (Color)Xamarin.Forms.Application.Current.Resources["GrayBarCollorDefault"];
 
                     await master.Navigation.PushAsync(Page);
@@ -480,7 +480,7 @@ namespace _TALLEMEX
                 var page = Application.Current.MainPage.Navigation.NavigationStack.ToList().First();
                 if (page is Xamarin.Forms.MasterDetailPage master)
                 {
-                    if (master.Navigation is NavigationPage BarMaster)
+                    if (Application.Current.MainPage is NavigationPage BarMaster)
                         BarMaster.BarBackgroundColor = (Color)Xamarin.Forms.Application.Current.Resources["GrayBarCollorDefault"];
 
                     await master.Navigation.PushAsync(Page);
@@ -587,7 +587,7 @@ namespace _TALLEMEX
                         if (Device.RuntimePlatform == Device.iOS)
                         {
                             appId = "YOUR_APP_STORE_ID";
-                            url = "itms-apps://itunes.apple.com/WebObjects/MZStore.woa/wa/viewContentsUserReviews?id=" + appId + "&amp;onlyLatestVersion=true&amp;pageNumber=0&amp;sortOrdering=1&amp;type=Purple+Software";
+                            url = "itms-apps://itunes.apple.com/WebObjects/MZStore.woa/wa/viewContentsUserReviews?id=" + appId + "&onlyLatestVersion=true&pageNumber=0&sortOrdering=1&type=Purple+Software";
                         }
                         else if (Device.RuntimePlatform == Device.Android)
                         {
