@@ -98,6 +98,7 @@ namespace _TALLEMEX
             if (value == null)
             {
                 await Remove(key);
+                return;
             }
 
             Xamarin.Forms.Application.Current.Properties[key] = value;
