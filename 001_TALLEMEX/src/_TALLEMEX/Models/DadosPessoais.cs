@@ -73,6 +73,8 @@ namespace _TALLEMEX.Models
                 string[] splited =
                 cartaocor.Split(new char[]
                 {','});
+                if (splited.Length < 2)
+                    return string.Empty;
                 splited[1] = Regex.Replace(splited[1],@"^([0-9a-fA-F]{6})$","#$1");
                 return splited[1];
             }
