@@ -195,7 +195,13 @@ namespace _TALLEMEX.Service
                 {
                     if (!file.ToUpper().Contains("LANGUAGE") && !file.ToUpper().Contains("VERSIONAPPMODEL") && !file.ToUpper().Contains("MAILINGCHECKMODEL") && !file.ToUpper().Contains("PUSHMODEL"))
                     {
-                        File.Delete(file);
+                        try
+                        {
+                            File.Delete(file);
+                        }
+                        catch
+                        {
+                        }
                     }
                 }
             }
@@ -238,6 +244,7 @@ namespace _TALLEMEX.Service
             }
             catch (Exception e)
             {
+                throw;
             }
 
             return fullpath;
@@ -248,9 +255,9 @@ namespace _TALLEMEX.Service
             var downloadDir = FileNameBackup.ReadDownloadDir();
             var fullpath = Path.Combine(downloadDir, fileName);
 
-            foreach (var file in Directory.EnumerateFiles(downloadDir, ".xlsx", SearchOption.AllDirectories))
+            foreach (var file in Directory.EnumerateFiles(downloadDir, "*.xlsx", SearchOption.AllDirectories))
             {
-                if (file.ToUpper().Contains("Contatos"))
+                if (file.ToUpper().Contains("CONTATOS"))
                 {
                     File.Delete(file);
                 }
