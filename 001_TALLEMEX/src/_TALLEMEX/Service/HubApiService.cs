@@ -97,9 +97,9 @@ namespace _TALLEMEX.Service
                             generico.TranslateString.Text = "TEMPO LIVRE";
                             var fraseToChangeoff2 = generico.TranslateString.traducao;
                             generico.TranslateString.Text = "Livre";
+                            var fraseToChangeoff5 = generico.TranslateString.traducao;
                             generico.TranslateString.Text = "Você não possui nenhuma atividade agendada para a hora atual de hoje. Aproveite para relaxar!";
                             var fraseToChangeoff4 = generico.TranslateString.traducao;
-                            var fraseToChangeoff5 = generico.TranslateString.traducao;
                             Agenda agendaVazio = new Agenda
                             {
                                 NomeAtividade = fraseToChangeoff,
@@ -269,7 +269,7 @@ namespace _TALLEMEX.Service
                         var content = await response.Content.ReadAsStringAsync();
                         EventosUser = JObject.Parse(content)["eventos"]?.ToObject<IEnumerable<Eventos>>();
 
-                        foreach (var item in EventosUser)
+                        foreach (var item in EventosUser ?? Enumerable.Empty<Eventos>())
                         {
                             if (item.eventoatual)
                             {
@@ -289,7 +289,7 @@ namespace _TALLEMEX.Service
                             }
                         }
 
-                        EventosUser = EventosUser.OrderByDescending(data => data.DataTermino);
+                        EventosUser = EventosUser?.OrderByDescending(data => data.DataTermino);
 
                         var backup = serviceBackup.ReadLastBackup<Eventos>(true, string.Empty);
                         if (EventosUser != null && EventosUser.Count() > 0)
@@ -307,7 +307,7 @@ namespace _TALLEMEX.Service
                                 //se traz tudo nulo e tem backup, retorno o backup
                                 return backup; //backup is OK
                             }
-                            else
+                            else if (EventosUser != null)
                             {
                                 serviceBackup.WriteLastBackup(EventosUser);
                             }
@@ -897,7 +897,6 @@ namespace _TALLEMEX.Service
                 var request = new HttpRequestMessage(HttpMethod.Post, Constants.BaseEndpoint + "votacoes");
                 request.Headers.Add("Authorization", Constants.GetTokens());
                 request.Content = formContent;
-                client = new HttpClient();
                 HttpResponseMessage responseVotacao = await client.SendAsync(request);
                 string content2 = await responseVotacao.Content.ReadAsStringAsync();
 
@@ -1189,7 +1188,6 @@ namespace _TALLEMEX.Service
                 }
 
                 client.CancelPendingRequests();
-                client = new HttpClient();
                 var formcontent = new FormUrlEncodedContent(new[]
                 {
                     new KeyValuePair<string, string>("qrcode", codigoconvidado)
@@ -1297,8 +1295,12 @@ namespace _TALLEMEX.Service
 
                 if (img != null)
                 {
-                    byte[] bytes = new byte[img.Length];
-                    await img.ReadAsync(bytes, 0, (int)img.Length);
+                    byte[] bytes;
+                    using (var ms = new MemoryStream())
+                    {
+                        await img.CopyToAsync(ms);
+                        bytes = ms.ToArray();
+                    }
 
                     var base64 = Convert.ToBase64String(bytes);
                     postdados.Add("img", base64);
@@ -1319,14 +1321,13 @@ namespace _TALLEMEX.Service
             try
             {
                 using (var formcontent = new MultipartFormDataContent())
+                using (var client = new HttpClient() { Timeout = TimeSpan.FromSeconds(60) })
                 {
                     foreach (KeyValuePair<string, string> p in postdados)
                     {
                         formcontent.Add(new StringContent(p.Value), p.Key);
                     }
 
-                    client = new HttpClient();
-                    client.Timeout = TimeSpan.FromSeconds(60);
                     var request = new HttpRequestMessage(HttpMethod.Post, Constants.BaseEndpoint + "meus-dados");
                     request.Headers.Add("Authorization", Constants.GetTokens());
                     request.Content = formcontent;
@@ -1534,6 +1535,7 @@ namespace _TALLEMEX.Service
                         }
                         catch (Exception ex)
                         {
+                            return false;
                         }
                     }
                 }
@@ -1570,6 +1572,7 @@ namespace _TALLEMEX.Service
                     }
                     catch (Exception ex)
                     {
+                        return false;
                     }
                 }
                 return true;
@@ -1699,7 +1702,6 @@ namespace _TALLEMEX.Service
                     new KeyValuePair<string, string>("exchangecardaccept", actualacceptUser.exchangecardaccept.ToString()),
                 });
                 request.Content = formcontent;
-                client = new HttpClient();
                 var response = await client.SendAsync(request);
                 string result = await response.Content.ReadAsStringAsync();
                 response.EnsureSuccessStatusCode();
@@ -1751,7 +1753,6 @@ namespace _TALLEMEX.Service
                     new KeyValuePair<string, string>("deviceinfo", DeviceInfo.Model + " - " + DeviceInfo.Platform.ToString())
                 });
                 request.Content = formcontent;
-                client = new HttpClient();
                 var response = await client.SendAsync(request);
                 string result = await response.Content.ReadAsStringAsync();
                 response.EnsureSuccessStatusCode();
@@ -1809,7 +1810,6 @@ namespace _TALLEMEX.Service
                     new KeyValuePair<string, string>("deviceinfo", DeviceInfo.Model + " - " + DeviceInfo.Platform.ToString())
                 });
                 request.Content = formcontent;
-                client = new HttpClient();
                 var response = await client.SendAsync(request);
                 string result = await response.Content.ReadAsStringAsync();
                 response.EnsureSuccessStatusCode();
@@ -2024,7 +2024,7 @@ namespace _TALLEMEX.Service
             }
             catch (Exception ex)
             {
-                trocarcartaoresult.Add(eventoAtual.codigousuario, "Verifique sua conexão com a internet, não é possivel trocar cartão no modo off-line.");
+                trocarcartaoresult.Add(eventoAtual != null ? eventoAtual.codigousuario : 0, "Verifique sua conexão com a internet, não é possivel trocar cartão no modo off-line.");
             }
 
             return trocarcartaoresult;
@@ -2037,13 +2037,16 @@ namespace _TALLEMEX.Service
         {
             byte[] pdfByteArray = null;
 
-            HttpClient _client = new HttpClient(new HttpClientHandler());
-            _client.BaseAddress = new Uri(url);
-            var response = await _client.GetAsync(url);
-
-            if (response.IsSuccessStatusCode)
+            using (HttpClient _client = new HttpClient(new HttpClientHandler()))
             {
-                pdfByteArray = await response.Content.ReadAsByteArrayAsync();
+                _client.BaseAddress = new Uri(url);
+                using (var response = await _client.GetAsync(url))
+                {
+                    if (response.IsSuccessStatusCode)
+                    {
+                        pdfByteArray = await response.Content.ReadAsByteArrayAsync();
+                    }
+                }
             }
 
             return pdfByteArray;
@@ -2144,7 +2147,7 @@ namespace _TALLEMEX.Service
             catch (Exception ex)
             {
             }
-            return Resposta.pesquisarespondida;
+            return Resposta?.pesquisarespondida ?? false;
         }
         #region Contatos
         public async Task<IEnumerable<Contato>> GetConvitesAsync()
@@ -2302,8 +2305,10 @@ namespace _TALLEMEX.Service
                 webRequest.Timeout = 15000;
                 webRequest.Method = "HEAD";
                 webRequest.AllowAutoRedirect = false;
-                System.Net.HttpWebResponse webResponse = (System.Net.HttpWebResponse)await (webRequest.GetResponseAsync());
-                result = (webResponse.StatusCode == System.Net.HttpStatusCode.OK);//Returns TRUE if the Status code == 200
+                using (System.Net.HttpWebResponse webResponse = (System.Net.HttpWebResponse)await (webRequest.GetResponseAsync()))
+                {
+                    result = (webResponse.StatusCode == System.Net.HttpStatusCode.OK);//Returns TRUE if the Status code == 200
+                }
             }
             catch (Exception ex)
             {
@@ -2405,7 +2410,6 @@ namespace _TALLEMEX.Service
                     new KeyValuePair<string, string>("SemanaConhecimento", "true")
                 });
                 request.Content = formcontent;
-                client = new HttpClient();
                 var response = await client.SendAsync(request);
                 string content = await response.Content.ReadAsStringAsync();
                 var returnvalue = JObject.Parse(content)["message"]?.ToObject<IEnumerable<SemanaConhecimento>>();
