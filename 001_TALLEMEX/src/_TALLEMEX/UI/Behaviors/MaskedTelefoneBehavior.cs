@@ -75,6 +75,11 @@ namespace _TALLEMEX.UI.Behaviors
                 return;
             }
 
+            if (Pattern == null)
+            {
+                return;
+            }
+
             string unmasked = Regex.Replace(entry.Text, "[^\\d]", "");
             // Setting Text raises TextChanged again; because non-digits are stripped first, the
             // masked text reformats to itself.
