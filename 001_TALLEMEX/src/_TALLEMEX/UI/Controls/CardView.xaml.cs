@@ -166,7 +166,7 @@ namespace _TALLEMEX.UI.Controls
                 // An Img value containing "cxo" gets CIO.png as both its loading and its error
                 // placeholder, and any other value gets Pat.png. This runs only when Img changes,
                 // so this code sets no placeholder while Img keeps its default.
-                if (this.Img.Contains("cxo"))
+                if (this.Img != null && this.Img.Contains("cxo"))
                 {
                     imagem.LoadingPlaceholder = "CIO.png";
                     imagem.ErrorPlaceholder = "CIO.png";
