@@ -247,7 +247,7 @@ namespace _TALLEMEX.UI.Menu
                         // Kept buttons that meet this condition get a new command and typePage
                         // that point at the flat participants flow instead of the grouped one. All
                         // other kept buttons go through unchanged.
-                        if (item.LabelButton.Contains(TranslateString.TranslateText("PARTICIPANTES")) && EventoAtual.tipoevento == 3088 || EventoAtual.nomeevento.ToUpper().Contains(TranslateString.TranslateText("RELAX")))
+                        if (item.LabelButton.Contains(TranslateString.TranslateText("PARTICIPANTES")) && (EventoAtual.tipoevento == 3088 || EventoAtual.nomeevento.ToUpper().Contains(TranslateString.TranslateText("RELAX"))))
                         {
                             // The replacement command keeps the same IsEnabled gate as the
                             // original. Only the navigation target changes, to
@@ -350,9 +350,9 @@ namespace _TALLEMEX.UI.Menu
         /// <summary>
         /// Builds the list that GetButtonsDeital uses for guests who have neither a sponsor code
         /// nor 1014, at events other than 3140, 3084, 3144 and 3147. It applies the RELAX filter
-        /// and drops the activity button for personal-data code 1732. It then gives out grid slots,
-        /// removes further buttons for event 3088 and translates the labels. The steps run in that
-        /// order, and that order decides which slots the remaining buttons keep.
+        /// and drops the activity button for personal-data code 1732. It then removes further
+        /// buttons for event 3088, gives out grid slots and translates the labels. The steps run in
+        /// that order, and that order decides which slots the remaining buttons keep.
         /// </summary>
         public ObservableCollection<DetailButtons> GetItemsButtonsCIO(BaseViewModel baseModel, Eventos EventoAtual)
         {
@@ -552,7 +552,7 @@ namespace _TALLEMEX.UI.Menu
                         // and typePage, as in the sponsor list. The participants label in this
                         // list is the literal PARTICIPANTES, so it can meet the first part of the
                         // test.
-                        if (!item.LabelButton.Contains("Relatório") && item.LabelButton.Contains("PARTICIPANTES") && EventoAtual.tipoevento == 3088 || EventoAtual.nomeevento.ToUpper().Contains("RELAX"))
+                        if (!item.LabelButton.Contains("Relatório") && item.LabelButton.Contains("PARTICIPANTES") && (EventoAtual.tipoevento == 3088 || EventoAtual.nomeevento.ToUpper().Contains("RELAX")))
                         {
                             item.CommandButton = new Command(
                             execute: async () =>
@@ -579,7 +579,7 @@ namespace _TALLEMEX.UI.Menu
             }
 
             //Caso seja atividate (não contratada) de evento NORMAL, remove botão de atividade (NÃO CONTRATADA)
-             if(serviceBackup.ReadLastBackup<DadosPessoais>().tipoconvidadocodigo == 1732)
+             if(serviceBackup.ReadLastBackup<DadosPessoais>()?.tipoconvidadocodigo == 1732)
              {
                 // Reads the last saved DadosPessoais. When its tipoconvidadocodigo is 1732, the
                 // first button whose label contains the upper-cased translation of Atividade is
@@ -589,8 +589,32 @@ namespace _TALLEMEX.UI.Menu
                 buttonsList.Remove(itemToRemove);
              }
 
-            // The counters run over the list as it stands after the RELAX and 1732 removals, so
-            // removed buttons take no slot here.
+            // This removal runs before slots are given out, so removed buttons take no slot.
+            if(EventoAtual.tipoevento == 3088)
+            {
+                var listaTemporaria = new ObservableCollection<DetailButtons>();
+                foreach (var item in buttonsList)
+                {
+                    // The test upper-cases the label, so it matches QR, INSCRIÇÃO, HOSPEDAGEM and
+                    // CASE wherever they appear in the label text, in whatever language it is in
+                    // at this point. Any label containing CASE as a substring is taken, not only
+                    // the success-cases button.
+                    if(item.LabelButton.ToUpper().Contains("QR")|| item.LabelButton.ToUpper().Contains("INSCRIÇÃO") ||
+                        item.LabelButton.ToUpper().Contains("HOSPEDAGEM") || item.LabelButton.ToUpper().Contains("CASE"))
+                    {
+                        listaTemporaria.Add(item);
+                    }
+                }
+                // Removal happens in a second loop over listaTemporaria, so buttonsList is never
+                // changed while it is being enumerated.
+                foreach (var item in listaTemporaria)
+                {
+                    buttonsList.Remove(item);
+                }
+            }
+
+            // The counters run over the list as it stands after the RELAX, 1732 and 3088
+            // removals, so removed buttons take no slot here.
             int gridowCio = 0;
             int gridColumnCio = 0;
 
@@ -634,33 +658,6 @@ namespace _TALLEMEX.UI.Menu
 
             }
 
-            // This removal runs after slots are given out, so the remaining buttons keep the row
-            // and column they received while the removed ones were still in the list. For example,
-            // if the buttons at (1,1) and (2,0) are removed, the next kept buttons still sit at
-            // (2,1) and (3,0).
-            if(EventoAtual.tipoevento == 3088)
-            {
-                var listaTemporaria = new ObservableCollection<DetailButtons>();
-                foreach (var item in buttonsList)
-                {
-                    // The test upper-cases the label, so it matches QR, INSCRIÇÃO, HOSPEDAGEM and
-                    // CASE wherever they appear in the label text, in whatever language it is in
-                    // at this point. Any label containing CASE as a substring is taken, not only
-                    // the success-cases button.
-                    if(item.LabelButton.ToUpper().Contains("QR")|| item.LabelButton.ToUpper().Contains("INSCRIÇÃO") ||
-                        item.LabelButton.ToUpper().Contains("HOSPEDAGEM") || item.LabelButton.ToUpper().Contains("CASE"))
-                    {
-                        listaTemporaria.Add(item);
-                    }
-                }
-                // Removal happens in a second loop over listaTemporaria, so buttonsList is never
-                // changed while it is being enumerated.
-                foreach (var item in listaTemporaria)
-                {
-                    buttonsList.Remove(item);
-                }
-            }
-
             // Same TranslateString round trip as in the sponsor list: set Text, then read traducao
             // straight away.
             foreach (var item in buttonsList)
@@ -670,8 +667,7 @@ namespace _TALLEMEX.UI.Menu
                 item.LabelButton = TranslateString.traducao;
             }
 
-            // Returns the filtered and positioned collection. When event 3088 removed buttons, its
-            // slots can contain gaps.
+            // Returns the filtered and positioned collection.
             return buttonsList;
         }
 
