@@ -505,7 +505,7 @@ namespace _TALLEMEX.UI.Menu
                     menu.Add(ii);
                 }
 
-                if (EventoAtual.tipoconvidado != (int)Enums.TipoConvidadoEnum.Presidente || EventoAtual.tipoconvidado != (int)Enums.TipoConvidadoEnum.Palestrante || EventoAtual.tipoconvidado != (int)Enums.TipoConvidadoEnum.Comite || EventoAtual.tipoconvidado != (int)Enums.TipoConvidadoEnum.ComiteOrganizadora || EventoAtual.tipoconvidado != (int)Enums.TipoConvidadoEnum.Diretoria || EventoAtual.tipoconvidado != (int)Enums.TipoConvidadoEnum.ConselhoFiscal)
+                if (EventoAtual.tipoconvidado != (int)Enums.TipoConvidadoEnum.Presidente && EventoAtual.tipoconvidado != (int)Enums.TipoConvidadoEnum.Palestrante && EventoAtual.tipoconvidado != (int)Enums.TipoConvidadoEnum.Comite && EventoAtual.tipoconvidado != (int)Enums.TipoConvidadoEnum.ComiteOrganizadora && EventoAtual.tipoconvidado != (int)Enums.TipoConvidadoEnum.Diretoria && EventoAtual.tipoconvidado != (int)Enums.TipoConvidadoEnum.ConselhoFiscal)
                 {
                     if (ii.PageSelected == typeof(QrCodeScanPage))
                     {
