@@ -47,7 +47,7 @@ namespace _TALLEMEX.View
 
         protected override async void OnDisappearingAnimationBegin()
         {
-            await Content.FadeTo(1);
+            await Content.FadeTo(0);
         }
 
         #endregion Animations
@@ -104,8 +104,8 @@ namespace _TALLEMEX.View
                     catch (Exception exc)
                     {
                         System.Console.WriteLine($"ËRRO POPPOPUP OK =>" + exc.Message + "");
-                        // If the pop throws, the handler returns at this point, before the flag is
-                        // reset.
+                        // If the pop throws, the handler clears the flag and returns at this point.
+                        AgendaViewModel.LoadingValues = false;
                         return;
                     }
 
@@ -122,6 +122,7 @@ namespace _TALLEMEX.View
                     catch (Exception exc)
                     {
                         System.Console.WriteLine($"ËRRO POPPOPUP OK =>" + exc.Message + "");
+                        AgendaViewModel.LoadingValues = false;
                         return;
                     }
 
