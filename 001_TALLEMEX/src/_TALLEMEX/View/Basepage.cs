@@ -45,6 +45,7 @@ namespace _TALLEMEX.View
                 ViewModel.LoadingValues = true;
                 this.Title = "";
                 ViewModel.Navigation = this.Navigation;
+                ViewModel.PropertyChanged -= TitlePropertyChanged;
                 ViewModel.PropertyChanged += TitlePropertyChanged;
                 await ViewModel.LoadAsync();
             }
