@@ -33,7 +33,7 @@ namespace _TALLEMEX.View
 
         protected override void OnDisappearing()
         {
-            var MasterPage = ViewModel.GetMaster();
+            var MasterPage = ViewModel?.GetMaster();
 
             if (MasterPage != null)
                 MasterPage.IsGestureEnabled = true;
