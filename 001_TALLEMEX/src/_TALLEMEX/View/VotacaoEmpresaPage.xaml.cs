@@ -22,7 +22,6 @@ namespace _TALLEMEX.View
         {
             var radio = (RadioButton)sender;
             var concorrente = ((RadioButton)sender).BindingContext as Models.Concorrente;
-            concorrente.GroupName = radio.GroupName;
             if(radio.IsChecked)
             {
                 if (ViewModel.ListaVotos.Contains(concorrente))
@@ -31,6 +30,7 @@ namespace _TALLEMEX.View
                     radio.IsChecked = false;
                     return;
                 }
+                concorrente.GroupName = radio.GroupName;
                 switch (radio.GroupName)
                 {
                     case "votacaoempresadestaque":
@@ -62,7 +62,7 @@ namespace _TALLEMEX.View
                 }
                 ViewModel.ListaVotos.Add(concorrente);
             }
-            else if (ViewModel.ListaVotos.Count() > 1)
+            else if (concorrente.GroupName == radio.GroupName)
             {
                 ViewModel.ListaVotos.Remove(concorrente);
             }
