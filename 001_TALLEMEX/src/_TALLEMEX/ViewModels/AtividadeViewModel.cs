@@ -72,6 +72,9 @@ namespace _TALLEMEX.ViewModels
                         if (!msg.ToUpper().Contains("SUCESSO"))
                         {
                             await DisplayAlertApp("Aviso", msg, "OK");
+                            RefreshCommandPush.Execute(this);
+                            LoadingValues = false;
+                            return;
                         }
                         AtividadeDetails atividadeSelect = new AtividadeDetails
                         {
@@ -133,6 +136,8 @@ namespace _TALLEMEX.ViewModels
                     if (!msg.ToUpper().Contains("SUCESSO"))
                     {
                         await DisplayAlertApp("Aviso", msg, "OK");
+                        RefreshCommandPush.Execute(this);
+                        return;
                     }
 
                     AtividadeDetails atividadeSelect = new AtividadeDetails
@@ -146,7 +151,8 @@ namespace _TALLEMEX.ViewModels
                         DiaSemana = atividade.DiaSemana,
                         ActivitieOpacity = atividade.ActivitieOpacity,
                         TotalParticipantes = atividade.TotalParticipantes,
-                        PresencaConvidado = atividade.PresencaConvidado
+                        PresencaConvidado = atividade.PresencaConvidado,
+                        ConfirmacaoAtividade = "mais.png"
                     };
 
                     Atividades.Add(atividadeSelect);
@@ -257,11 +263,11 @@ namespace _TALLEMEX.ViewModels
             else
             {
                 var sorted = new List<Atividade>();
-                var groups = Inscritos.GroupBy(x => Convert.ToDateTime(x.DataInicio).Date.ToString("dd/MM"));
+                var groups = Inscritos.GroupBy(x => Convert.ToDateTime(x.DataInicio).Date);
                 foreach (var group in groups)
                 {
                     // Verify if date changes
-                    if ((DateTime.TryParse(group.Key, out DateTime result)))
+                    if (group.Key is DateTime result)
                     {
                         sorted.Add(new Atividade()
                         {
@@ -284,12 +290,12 @@ namespace _TALLEMEX.ViewModels
             else
             {
                 var sorted = new List<Atividade>();
-                var groups = Atividades.GroupBy(x => Convert.ToDateTime(x.DataInicio).Date.ToString("dd/MM"));
+                var groups = Atividades.GroupBy(x => Convert.ToDateTime(x.DataInicio).Date);
                 foreach (var group in groups)
                 {
                     sorted.Add(new Atividade()
                     {
-                        TitleAtv = Convert.ToDateTime(group.Key).Date.ToString("dd/MM") + " • " + Convert.ToDateTime(group.Key).Date.ToString("dddd"),
+                        TitleAtv = group.Key.ToString("dd/MM") + " • " + group.Key.ToString("dddd"),
                         Atividades = group.ToList<AtividadeDetails>()
                     });
                 }
