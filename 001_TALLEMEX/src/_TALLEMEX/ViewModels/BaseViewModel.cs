@@ -264,6 +264,7 @@ namespace _TALLEMEX.ViewModels
         async Task ExecuteMensagemPage()
         {
             IsEnabled = false;
+            RefreshCanExecute();
             
             var PrincipalPage = Application.Current.MainPage.Navigation.NavigationStack.LastOrDefault() as MainPage;
             if (PrincipalPage != null)
@@ -274,6 +275,7 @@ namespace _TALLEMEX.ViewModels
 
             await PushAsync<MensagemContatoViewModel>();
             IsEnabled = true;
+            RefreshCanExecute();
 
         }
 
@@ -285,6 +287,7 @@ namespace _TALLEMEX.ViewModels
         {
 
             IsEnabled = false;
+            RefreshCanExecute();
             var PrincipalPage = Application.Current.MainPage.Navigation.NavigationStack.LastOrDefault() as MainPage;
             if (PrincipalPage != null)
             {
@@ -294,6 +297,14 @@ namespace _TALLEMEX.ViewModels
 
             await PushAsync<NotificacaoViewModel>();
             IsEnabled = true;
+            RefreshCanExecute();
+        }
+
+        private void RefreshCanExecute()
+        {
+            RefreshCommandPush.ChangeCanExecute();
+            MensagemPageCommand.ChangeCanExecute();
+            NotificacaoPageCommand.ChangeCanExecute();
         }
 
 
