@@ -172,6 +172,7 @@ namespace _TALLEMEX.ViewModels
             }
             catch (System.Exception)
             {
+                await DisplayAlertApp("Aviso", "Não foi possível compartilhar o certificado.", "OK");
             }
 
             IsLoading = false;
