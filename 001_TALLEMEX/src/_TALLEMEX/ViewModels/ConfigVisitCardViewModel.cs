@@ -137,6 +137,7 @@ namespace _TALLEMEX.ViewModels
             LoadingValues = true;
             if (!await ConnectionsService.VerifyConnect())
             {
+                LoadingValues = false;
                 await DisplayAlertApp("Aviso", "Você não possui conexão ativa com a internet, tente novamente mais tarde.", "OK");
                 return; 
             }            
@@ -204,6 +205,10 @@ namespace _TALLEMEX.ViewModels
                 await DisplayAlertApp("Aviso", "Erro ao tentar atualizar os dados. Tente novamente.","OK");
 
             }
+            finally
+            {
+                LoadingValues = false;
+            }
 
         } 
         public ConfigVisitCardViewModel(DadosPessoais userdate)
@@ -238,6 +243,7 @@ namespace _TALLEMEX.ViewModels
                     IsConnected = false;
                     await DisplayAlertApp("Aviso", "Você não possui conexão ativa com a internet, tente novamente mais tarde.", "OK");
                     await Navigation.PopAsync();
+                    return;
                 }
 
                 
