@@ -32,6 +32,10 @@ namespace Plugin.Media.Abstractions
     {
     }
 
+    public class MediaPermissionException : Exception
+    {
+    }
+
     public class MediaFile : IDisposable
     {
         public MediaFile(string path)

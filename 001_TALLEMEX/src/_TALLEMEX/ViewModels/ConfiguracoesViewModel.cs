@@ -172,14 +172,17 @@ namespace _TALLEMEX.ViewModels
                         DefaultCamera = CameraDevice.Front
                     });
 
-                    if (file != null && file.GetStream() != null)
+                    if (file != null)
                     {
-                        Stream stream = file.GetStream();
-                        await SendPostData(stream);
+                        using (file)
+                        using (Stream stream = file.GetStream())
+                        {
+                            await SendPostData(stream);
+                        }
                     }
 
                 }
-                catch (Exception)
+                catch (MediaPermissionException)
                 {
                     if (await DisplayAlertApp("Aviso", "Este aplicativo precisa de permissão para acessar sua camera e suas imagens.", "Permitir", "Voltar"))
                     {
@@ -191,6 +194,10 @@ namespace _TALLEMEX.ViewModels
                         await LoadAsync();
                         return;
                     }
+                }
+                catch (Exception)
+                {
+                    await DisplayAlertApp("Aviso", "Não foi possivel carregar sua imagem, tente novamente!", "OK");
                 }
             }
             else
@@ -243,8 +250,8 @@ namespace _TALLEMEX.ViewModels
                     resultPermission = false;
                     if (await DisplayAlertApp("Aviso", "Este aplicativo precisa de permissão para acessar sua pasta de fotos.", "Permitir", "Voltar"))
                     {
-                        foreach (var keyValuePair in await CrossPermissions.Current.RequestPermissionsAsync(Permission.Storage))
-                            if (keyValuePair.Key == Permission.Storage)
+                        foreach (var keyValuePair in await CrossPermissions.Current.RequestPermissionsAsync(Permission.MediaLibrary))
+                            if (keyValuePair.Key == Permission.MediaLibrary)
                                 if (keyValuePair.Value != PermissionStatus.Granted)
                                 {
                                     resultPermission = true;
@@ -273,10 +280,13 @@ namespace _TALLEMEX.ViewModels
                         DefaultCamera = CameraDevice.Front
                     });
 
-                    if (file != null && file.GetStream() != null)
+                    if (file != null)
                     {
-                        Stream stream = file.GetStream();
-                        await SendPostData(stream);
+                        using (file)
+                        using (Stream stream = file.GetStream())
+                        {
+                            await SendPostData(stream);
+                        }
                     }
                 }
             }
@@ -298,8 +308,11 @@ namespace _TALLEMEX.ViewModels
                 var file = await CrossMedia.Current.PickPhotoAsync();
                 if (file != null)
                 {
-                    var stream = file.GetStream();
-                    await SendPostData(stream);
+                    using (file)
+                    using (var stream = file.GetStream())
+                    {
+                        await SendPostData(stream);
+                    }
                 }
             }
             else
@@ -332,8 +345,11 @@ namespace _TALLEMEX.ViewModels
                     var file = await CrossMedia.Current.PickPhotoAsync();
                     if (file != null)
                     {
-                        var stream = file.GetStream();
-                        await SendPostData(stream);
+                        using (file)
+                        using (var stream = file.GetStream())
+                        {
+                            await SendPostData(stream);
+                        }
                     }
                 }
             }
