@@ -131,7 +131,8 @@ namespace _TALLEMEX.ViewModels
                                 "Permitir",
                                 "Voltar"))
                         {
-                            if (await CrossPermissions.Current.RequestPermissionAsync<StoragePermission>() != PermissionStatus.Granted)
+                            status = await CrossPermissions.Current.RequestPermissionAsync<StoragePermission>();
+                            if (status != PermissionStatus.Granted)
                             {
                                 LoadingValues = false;
                                 CrossPermissions.Current.OpenAppSettings();
@@ -158,6 +159,7 @@ namespace _TALLEMEX.ViewModels
                 }
                 catch (Exception)
                 {
+                    await DisplayAlertApp("Aviso", "Não foi possível exportar os contatos.", "OK");
                 }
                 LoadingValues = false;
             }
