@@ -134,6 +134,7 @@ namespace _TALLEMEX.ViewModels
             if (!await ConnectionsService.VerifyConnect())
             {
                 await DisplayAlertApp("Aviso", "Você não possui conexão ativa com a internet, tente novamente mais tarde.", "OK");
+                IsAccept = true;
                 LoadingValues = false;
                 return;
             }
@@ -154,6 +155,7 @@ namespace _TALLEMEX.ViewModels
                 if (!await ConnectionsService.VerifyConnect())
                 {
                     await DisplayAlertApp("Aviso", "Não foi possivel atualizar os dados, verifique sua conexão.", "OK");
+                    IsAccept = true;
                     LoadingValues = false;
                     return;
                 }
@@ -240,7 +242,7 @@ namespace _TALLEMEX.ViewModels
                     mastersPage.ShowMenu(eventoAtual);
                 }
 
-                if (eventoAtual.DataInicio.AddYears(-1).Year > 0 &&
+                if (eventoAtual.DataInicio.Year > 1 &&
                     eventoAtual.DataInicio.Date.AddDays(-30) <= DateTime.Now.Date)
                 {
                     var isDatailPage = masterPage.Detail.Navigation.NavigationStack.FirstOrDefault() as View.DetailPage;
