@@ -1,9 +1,9 @@
 /*
  * Drives the screen where the user picks a card's accent and text colours and saves them.
- * LoadAsync highlights the black or white text-colour frame on the page at the top of the
- * navigation stack. CarregarCartao then loads profile data from the server, falling back to the
- * stored login to build a guest card, and splits the stored "accent,text" pair into CollorCardR
- * and CollorCardL. The colour editor keeps hue, saturation, value and alpha as its state: sliders
+ * LoadAsync first runs CarregarCartao, which loads profile data from the server, falling back to
+ * the stored login to build a guest card, and splits the stored "accent,text" pair into CollorCardR
+ * and CollorCardL; it then highlights the black or white text-colour frame on the page at the top
+ * of the navigation stack. The colour editor keeps hue, saturation, value and alpha as its state: sliders
  * write H, S and V, UpdateHex copies the result to the hex text and CollorCardR, and typing into
  * Hex parses back into H, S and V. Saving posts the pair without '#', then stores it in the
  * profile and the local backup before closing the page.
@@ -109,7 +109,7 @@ namespace _TALLEMEX.ViewModels
 
             // Server data wins only when it carries a colour; otherwise the UserDetails given to
             // the constructor is kept if it has one.
-            if (!string.IsNullOrEmpty(dd.cartaocor))
+            if (!string.IsNullOrEmpty(dd?.cartaocor))
             {
                 UserDetails = dd;
             }
@@ -153,8 +153,9 @@ namespace _TALLEMEX.ViewModels
             // The stored pair is "accent,text", so index 1 feeds the left (text) colour. Example:
             // "ff0000,000000" gives CollorCardR "#ff0000" and CollorCardL "#000000". A part that
             // is not exactly six hex digits is left as it is, without '#'.
-            CollorCardL = Regex.Replace(UserDetails.cartaocor.Split(',')[1], "^([0-9a-fA-F]{6})$", "#$1");
-            CollorCardR = Regex.Replace(UserDetails.cartaocor.Split(',')[0], "^([0-9a-fA-F]{6})$", "#$1");
+            var partes = UserDetails?.cartaocor?.Split(',');
+            CollorCardL = partes != null && partes.Length > 1 ? Regex.Replace(partes[1], "^([0-9a-fA-F]{6})$", "#$1") : "#000000";
+            CollorCardR = partes != null ? Regex.Replace(partes[0], "^([0-9a-fA-F]{6})$", "#$1") : "";
             // Only the accent is checked. Example: "f00,000000" leaves "f00" untouched; three
             // digits are fewer than six, so both colours reset to red and black.
             if (CollorCardR.Replace("#", "").Length < 6)
@@ -164,7 +165,7 @@ namespace _TALLEMEX.ViewModels
             }
 
             // A card without an image gets one of two bundled images, chosen by tipoconvidado.
-            if (string.IsNullOrEmpty(UserDetails.img))
+            if (UserDetails != null && string.IsNullOrEmpty(UserDetails.img))
             {
                 if (UserDetails.tipoconvidado == "cxo")
                     UserDetails.img = "CIO.png";
@@ -176,6 +177,7 @@ namespace _TALLEMEX.ViewModels
 
         public override async Task LoadAsync()
         {
+            await CarregarCartao();
             var master = GetMaster();
             // The frames are reached through the page at the top of the detail navigation stack;
             // if another page is on top, no border changes.
@@ -183,7 +185,7 @@ namespace _TALLEMEX.ViewModels
             if (customizedCard != null)
             {
                 // Green border marks the selected frame, the other becomes transparent.
-                if (CollorCardR == "#FFFFFF")
+                if (string.Equals(CollorCardL, "#FFFFFF", StringComparison.OrdinalIgnoreCase))
                 {
                     customizedCard.CustomWhiteFrame.BorderColor = Color.FromHex("#8DC63F");
                     customizedCard.CustomBlackFrame.BorderColor = Color.Transparent;
@@ -197,7 +199,6 @@ namespace _TALLEMEX.ViewModels
 
             EventColor = Application.Current.Resources["GrayBarCollorDefault"].ToString();
 
-            await CarregarCartao();
             // Assigning Hex runs its setter, which parses the accent into H, S and V so the
             // sliders start at the saved colour.
             Hex = CollorCardR.Replace("#","");
@@ -236,8 +237,11 @@ namespace _TALLEMEX.ViewModels
                     {
                         // The saved pair is copied into the profile and the local backup so later
                         // loads see it even without a server reply.
-                        UserDetails.cartaocor = corcartao;
-                        serviceBackup.WriteLastBackup(UserDetails);
+                        if (UserDetails != null)
+                        {
+                            UserDetails.cartaocor = corcartao;
+                            serviceBackup.WriteLastBackup(UserDetails);
+                        }
                         LoadingValues = false;
                         await DisplayAlertApp("Aviso", "A cor do seu cartão foi alterada com sucesso.", "OK");
 
