@@ -58,9 +58,10 @@ namespace _TALLEMEX.ViewModels
 
                     if (result != null)
                     {
-                        if (result.GetStream() != null)
+                        using (result)
+                        using (Stream stream = result.GetStream())
+                        if (stream != null)
                         {
-                            Stream stream = result.GetStream();
 
                             await SendPostData(stream);
 
@@ -86,7 +87,7 @@ namespace _TALLEMEX.ViewModels
                         }
                     }
                 }
-                catch
+                catch (MediaPermissionException)
                 {
                     if (await DisplayAlertApp("Aviso", "Este aplicativo precisa de permissão para acessar sua camera e suas imagens.", "Permitir", "Voltar"))
                     {
@@ -99,6 +100,10 @@ namespace _TALLEMEX.ViewModels
                         await LoadAsync();
                         return;
                     }
+                }
+                catch (Exception)
+                {
+                    await DisplayAlertApp("Aviso", "Não foi possivel carregar sua imagem, tente novamente!", "OK");
                 }
             }
             else
@@ -180,14 +185,14 @@ namespace _TALLEMEX.ViewModels
 
                         if (result != null)
                         {
-                            if (result.GetStream() != null)
+                            using (result)
+                            using (Stream stream = result.GetStream())
+                            if (stream != null)
                             {
-
-                                Stream stream = result.GetStream();
 
                                 await SendPostData(stream);
 
-                                if (Xamarin.Forms.ImageSource.FromStream(() => stream) is ImageSource imageSource)
+                                if (Xamarin.Forms.ImageSource.FromFile(result.Path) is ImageSource imageSource)
                                 {
                                     var configPage = master.Detail.Navigation.NavigationStack.LastOrDefault() as ConfigVisitCardPage;
 
@@ -201,6 +206,8 @@ namespace _TALLEMEX.ViewModels
                     }
                     catch
                     {
+                        LoadingValues = false;
+                        await DisplayAlertApp("Aviso", "Não foi possivel carregar sua imagem, tente novamente!", "OK");
                         return;
                     }
                 }
@@ -297,7 +304,7 @@ namespace _TALLEMEX.ViewModels
 
                             await SendPostData(stream);
 
-                            if (Xamarin.Forms.ImageSource.FromStream(() => stream) is ImageSource imageSource)
+                            if (Xamarin.Forms.ImageSource.FromFile(results.Path) is ImageSource imageSource)
                             {
                                 if (master.Detail.Navigation.NavigationStack.LastOrDefault() is ConfigVisitCardPage configPage)
                                     configPage.ImgUser.Source = imageSource;
@@ -309,6 +316,7 @@ namespace _TALLEMEX.ViewModels
             }
             catch
             {
+                await DisplayAlertApp("Aviso", "Não foi possivel carregar sua imagem, tente novamente!", "OK");
             }
             LoadingValues = false;
         }
