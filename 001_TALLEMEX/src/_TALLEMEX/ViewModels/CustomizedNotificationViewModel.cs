@@ -104,8 +104,8 @@ namespace _TALLEMEX.ViewModels
                     switchExchangeMessageAcceptExchange.Opacity = 1;
                     OnPropertyChanged("switchExchangeCardAcceptExchange");
                     OnPropertyChanged("switchWarningsEventAccept");
-                    OnPropertyChanged("switchExchangeCardAcceptExchange");
-                    NotificationConfigurations = serviceBackup.ReadLastBackup<NotificationsConfigs>();
+                    OnPropertyChanged("switchExchangeMessageAcceptExchange");
+                    NotificationConfigurations = serviceBackup.ReadLastBackup<NotificationsConfigs>() ?? NotificationConfigurations ?? new NotificationsConfigs();
                     NotificationConfigurations.receivednotificationsaccept = true;
                     serviceBackup.WriteLastBackup<NotificationsConfigs>(NotificationConfigurations);
                     await HubService.UpdateNotificationConfigsAsync(NotificationConfigurations);
