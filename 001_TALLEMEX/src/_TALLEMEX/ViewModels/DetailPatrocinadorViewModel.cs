@@ -60,9 +60,11 @@ namespace _TALLEMEX.ViewModels
             if (PatrocinadorAtual == null)
             {
                 PatrocinadorAtual = await HubService.GetPatrocinadorAsync(0);
-                if (PatrocinadorAtual.codigocota == 0)
+                if (PatrocinadorAtual == null || PatrocinadorAtual.codigocota == 0)
                 {
                     PatrocinadorAtual = serviceBackup.ReadLastBackup<Cota>();
+                    if (PatrocinadorAtual == null)
+                        return;
                     TranslateString.Text = PatrocinadorAtual.textoinstitucional;
                     PatrocinadorAtual.textoinstitucional = TranslateString.traducao;
                 }
