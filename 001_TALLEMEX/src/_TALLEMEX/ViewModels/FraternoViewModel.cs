@@ -110,7 +110,7 @@ namespace _TALLEMEX.ViewModels
 
             if (pontosUsuario?.premiacoesUsuario == null)
             {
-                pontosUsuario = serviceBackup.ReadLastBackup<Fraterno>();
+                pontosUsuario = serviceBackup.ReadLastBackup<Fraterno>() ?? new Fraterno();
             }
 
             var dadosPessoaisUsuario = serviceBackup.ReadLastBackup<DadosPessoais>();
