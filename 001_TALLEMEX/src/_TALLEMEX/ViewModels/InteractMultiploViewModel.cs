@@ -368,6 +368,7 @@ namespace _TALLEMEX.ViewModels
                         scanPage.zxing.IsScanning = false;
                         if (!string.IsNullOrEmpty(QRCodeRecept))
                         {
+                            ShowCapture = true;
                             VibrateCall.Vibrate();
 
                             if (await ConnectionsService.VerifyConnect())
@@ -382,22 +383,24 @@ namespace _TALLEMEX.ViewModels
                                     await DisplayAlertApp("Aviso", retorno, "OK");
 
                                 InitCaptureButton = true;
+                                ShowCapture = false;
                                 return;
 
                             }
 
                             await DisplayAlertApp("Aviso", "Não foi possivel registrar sua passagem pelo múltiplo, você não possui conexão com a internet, verifique sua conexão e tente novamente.", "OK");
                             InitCaptureButton = true;
+                            ShowCapture = false;
 
 
 
                         }
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
                     ShowCapture = true;
-                    await DisplayAlertApp("Aviso!", "Código invalido, tente novamente.", "OK");
+                    await DisplayAlertApp("Aviso!", $"Não foi possivel registrar sua passagem pelo múltiplo, tente novamente.\n{ex.Message}", "OK");
                     ShowCapture = false;
                     InitCaptureButton = true;
                 }
