@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using _TALLEMEX.Service;
@@ -62,6 +63,10 @@ namespace _TALLEMEX.ViewModels
             {
                 this.PlaceHolderPhone = "(00) 000-000-000";
             }
+            if (this.PlaceHolderPhone == null)
+            {
+                this.PlaceHolderPhone = "(00) 00000-0000";
+            }
             this.MaxLenght = this.PlaceHolderPhone.Length.ToString();
         }
         
@@ -76,9 +81,9 @@ namespace _TALLEMEX.ViewModels
 
             if (!string.IsNullOrEmpty(PhoneNumber))
             {
-                if (PhoneNumber.Length == 15)
+                if (PhoneNumber.Count(char.IsDigit) == PlaceHolderPhone.Count(char.IsDigit))
                 {
-                    var formatNumber = "(**) *****-**" + PhoneNumber.Substring(13, 2);
+                    var formatNumber = "(**) *****-**" + PhoneNumber.Substring(PhoneNumber.Length - 2, 2);
 
                     TranslateString.Text = "Após está confirmação o numero ";
                     var textoAviso = TranslateString.traducao;
