@@ -254,6 +254,7 @@ namespace _TALLEMEX.ViewModels
             if (permissionCamera == PermissionStatus.Granted)
             {
                 await CaptureCode();
+                IsEnablePage = true;
             }
             else if (permissionCamera != PermissionStatus.Granted)
             {
@@ -723,6 +724,7 @@ namespace _TALLEMEX.ViewModels
             }
             catch (Exception)
             {
+                await DisplayAlertApp("Aviso", "Não foi possivel alterar o idioma, tente novamente.", "OK");
             }
 
         }
