@@ -74,10 +74,10 @@ namespace _TALLEMEX.ViewModels
             if (!LoadingValues)
             {
                 LoadingValues = true;
-                var confirmaEventoAction = (await HubService.GetAgendaUserAsync(0)).LastOrDefault();
 
                 try
                 {
+                    var confirmaEventoAction = (await HubService.GetAgendaUserAsync(0)).LastOrDefault();
                     var status = await CrossPermissions.Current.CheckPermissionStatusAsync(Permission.Storage);
                     if (status != PermissionStatus.Granted)
                     {
@@ -91,7 +91,8 @@ namespace _TALLEMEX.ViewModels
                         var resultado = await DisplayAlertApp("Aviso", "Este aplicativo precisa de permissão para acessar sua pasta de downloads, entre nas configurações do aplicativo e habilite permissão para uso da memoria.", "Permitir", "Voltar");
                         if (resultado)
                         {
-                            if (await CrossPermissions.Current.RequestPermissionAsync<StoragePermission>() != PermissionStatus.Granted)
+                            status = await CrossPermissions.Current.RequestPermissionAsync<StoragePermission>();
+                            if (status != PermissionStatus.Granted)
                             {
                                 LoadingValues = false;
                                 CrossPermissions.Current.OpenAppSettings();
@@ -118,6 +119,7 @@ namespace _TALLEMEX.ViewModels
 
                         Xamarin.Essentials.ExperimentalFeatures.Enable("ShareFileRequest_Experimental");
                         var compartilharExportarRelatorio = Xamarin.Essentials.Share.RequestAsync(new ShareFileRequest { File = new Xamarin.Essentials.ShareFile(docminha) });
+                        await compartilharExportarRelatorio;
                         
                         if (compartilharExportarRelatorio.IsCompleted)
                         {
