@@ -224,7 +224,7 @@ namespace _TALLEMEX.ViewModels
             }
 
             DadosPessoais dadosPessoais = serviceBackup.ReadLastBackup<DadosPessoais>();
-            if (dadosPessoais.tipoconvidadocodigo == 1732)  // Revisor
+            if (dadosPessoais != null && dadosPessoais.tipoconvidadocodigo == 1732)  // Revisor
             {
                 MasterPageItem item = MenuItems.FirstOrDefault(x => x.Title.Contains("Atividades"));
                 MenuItems.Remove(item);
