@@ -105,7 +105,7 @@ namespace _TALLEMEX.ViewModels
 
             if (idMensagemLista.Count > 0)
             {
-                MessageService.AddOrUpdateContatosAsync(Contato);
+                await MessageService.AddOrUpdateContatosAsync(Contato);
                 await MessageService.UpdateLidaMensagensAsync(idMensagemLista);
             }
 
@@ -157,14 +157,18 @@ namespace _TALLEMEX.ViewModels
                 Contato.Mensagens.Add(mensagem_);
 
                 await Semaphore.WaitAsync();
+                try
+                {
+                    MessageService.LastMessage = mensagem_;
 
-                MessageService.LastMessage = mensagem_;
+                    DadosPessoais DadosPessoais = serviceBackup.ReadLastBackup<DadosPessoais>();
 
-                DadosPessoais DadosPessoais = serviceBackup.ReadLastBackup<DadosPessoais>();
-
-                await MessageService.SendMessage(Contato.CodigoUsuario, mensagem_, DadosPessoais.nomecracha);
-
-                Semaphore.Release();
+                    await MessageService.SendMessage(Contato.CodigoUsuario, mensagem_, DadosPessoais.nomecracha);
+                }
+                finally
+                {
+                    Semaphore.Release();
+                }
             }
         }
         #endregion
