@@ -38,7 +38,7 @@ namespace _TALLEMEX.ViewModels
             BackupService serviceBackup = new BackupService();
             MeusDados = serviceBackup.ReadLastBackup<DadosPessoais>();
             LoadingValues = false;
-            return null;
+            return Task.CompletedTask;
         }
 
         #endregion
