@@ -243,7 +243,7 @@ namespace _TALLEMEX.ViewModels
                             this.serviceBackup.WriteLastBackup<Eventos>(eventos);
 
 
-                            if (eventoAtual.DataInicio.Date.AddMonths(-1) >= DateTime.Now.Date && !eventoAtual.eventoAtivo && eventoAtual.tipoevento != 3084 && EventoAtual.tipoevento != 3147)
+                            if (eventoAtual.DataInicio.Date.AddMonths(-1) >= DateTime.Now.Date && !eventoAtual.eventoAtivo && eventoAtual.tipoevento != 3084 && eventoAtual.tipoevento != 3147)
                             {
 
                                 Backupsevento.GetBackupListsEventFromNextEventsApp(eventoAtual);
@@ -448,8 +448,11 @@ namespace _TALLEMEX.ViewModels
                             }
                         }
                         OnPropertyChanged("NotificationDetail");
-                        List<NotificationsModel> orderedListaReceivedExternal = notifyList.OrderByDescending(x => x.IdMsg).ToList();
-                        serviceBackup.WriteLastBackup<NotificationsModel>(orderedListaReceivedExternal);
+                        if (notifyList != null)
+                        {
+                            List<NotificationsModel> orderedListaReceivedExternal = notifyList.OrderByDescending(x => x.IdMsg).ToList();
+                            serviceBackup.WriteLastBackup<NotificationsModel>(orderedListaReceivedExternal);
+                        }
                     }
                     if (NotificationDetail.AbrirPagina.Trim().ToUpper() != "SEM DIRECIONAMENTO")
                     {
@@ -477,6 +480,7 @@ namespace _TALLEMEX.ViewModels
             catch (Exception err)
             {
                 Console.WriteLine(err.Message);
+                LoadingValues = false;
             }
         }
         #endregion
@@ -556,6 +560,7 @@ namespace _TALLEMEX.ViewModels
                             await DisplayAlertApp("Aviso", "Estamos com dificuldades para acessar o link desta notificação. Tente novamente mais tarde.", "OK");
                         }
                         LoadingValues = false;
+                        isClickButton = false;
                         return;
                     }
                     var master = await ExecuteEventNotify();
