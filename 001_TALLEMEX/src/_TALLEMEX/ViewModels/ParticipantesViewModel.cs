@@ -189,6 +189,7 @@ namespace _TALLEMEX.ViewModels
                 }
                 catch (Exception)
                 {
+                    await DisplayAlertApp("Aviso", "Não foi possível exportar a lista de participantes.", "OK");
                 }
                 LoadingValues = false;
             }
@@ -251,6 +252,7 @@ namespace _TALLEMEX.ViewModels
             }
             catch (Exception)
             {
+                await DisplayAlertApp("Aviso", "Não foi possível carregar a lista de participantes.", "OK");
             }
         }
     }
