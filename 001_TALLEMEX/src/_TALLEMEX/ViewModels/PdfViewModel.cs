@@ -81,6 +81,7 @@ namespace _TALLEMEX.ViewModels
                 }
                 catch (Exception)
                 {
+                    await DisplayAlertApp("Aviso", "Não foi possível compartilhar o arquivo.", "OK");
                 }
                 IsLoading = false;
             }
