@@ -89,7 +89,7 @@ namespace _TALLEMEX.ViewModels
 
             
             var user = serviceBackup.ReadLastBackup<AppUserModel>();
-            if (user?.administracaoempresa <= 0)
+            if (user == null || user.administracaoempresa <= 0)
             {
                 user = await HubService.GetParticipantesUsuarioAsync();
             }
@@ -100,7 +100,7 @@ namespace _TALLEMEX.ViewModels
                 var listVotingIndigital = new List<Votacoes>(VotacoesLista);
                 foreach (var item in listVotingIndigital)
                 {
-                    if (user.administracaoempresa == 47 && item.titulo.Contains("Gov"))
+                    if (user.administracaoempresa == 47 && item.titulo != null && item.titulo.Contains("Gov"))
                     {
                         VotacoesLista.Remove(item);
                     }
@@ -116,7 +116,7 @@ namespace _TALLEMEX.ViewModels
             {
                 var userdetails = serviceBackup.ReadLastBackup<DadosPessoais>();
                 GetMaster();
-                await this.PushAsyncModal<TransparenciaViewModel>(new object[] { "https://pt.surveymonkey.com/r/TL25CQJ?name=" + userdetails.nomecracha + "&comp=" + userdetails.empresausuario + "&cod=" + userdetails.codigousuario.ToString() , true});
+                await this.PushAsyncModal<TransparenciaViewModel>(new object[] { "https://pt.surveymonkey.com/r/TL25CQJ?name=" + Uri.EscapeDataString(userdetails.nomecracha ?? string.Empty) + "&comp=" + Uri.EscapeDataString(userdetails.empresausuario ?? string.Empty) + "&cod=" + userdetails.codigousuario.ToString() , true});
             }
             else
             {
