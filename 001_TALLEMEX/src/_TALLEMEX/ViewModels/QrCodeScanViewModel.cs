@@ -511,8 +511,8 @@ namespace _TALLEMEX.ViewModels
                     };
                     graficoAtual.AnimationIsRunning("Carregando...");
                     OnPropertyChanged("graficoAtual");
+                    graficoAtual.BackgroundColor = Color.Transparent;
                 }
-                graficoAtual.BackgroundColor = Color.Transparent;
                 OpacityGraficoRadial = 1.0;
                 // Falls back to the BlackCollorDefault resource color when the event has no title
                 // color.
@@ -770,6 +770,7 @@ namespace _TALLEMEX.ViewModels
                                 await DisplayAlertApp("Aviso!", "Código invalido, tente novamente.", "OK");
                                 ShowCapture = false;
                                 InitCaptureButton = true;
+                                LoadingValues = false;
                             }
                         });
                     };
@@ -846,6 +847,7 @@ namespace _TALLEMEX.ViewModels
             // Nothing is pushed when a detail page is already on top of the stack.
             if (Navigation.NavigationStack.Last().BindingContext.GetType() == typeof(DetailPatrocinadorViewModel))
             {
+                InitCaptureButton = true;
                 return;
             }
             IEnumerable<PatrocinadoresAgrupados> patrocinadoresAgrupadosResult = serviceBackup.ReadLastBackup<PatrocinadoresAgrupados>(true, string.Empty);
@@ -866,6 +868,10 @@ namespace _TALLEMEX.ViewModels
             if (cotaResult != null)
             {
                 await this.PushAsyncModal<DetailPatrocinadorViewModel>(cotaResult, EventoAtual);
+            }
+            else
+            {
+                InitCaptureButton = true;
             }
         }
 
