@@ -80,7 +80,7 @@ namespace _TALLEMEX.ViewModels
 
             if (await ConnectionsService.VerifyConnect())
             {
-                eve = await HubService.GetEventosAsync();
+                eve = await HubService.GetEventosAsync() ?? new List<Eventos>();
             }
 
             if (eve != null && eve.Count() <= 0 && eventoAnterior != null && eventoAnterior.Count() >= 0)
@@ -286,6 +286,16 @@ namespace _TALLEMEX.ViewModels
                     if (eve == null || eve.Count() <= 0)
                     {
                         eve = await HubService.GetEventosAsync();
+                    }
+
+                    if (eve == null)
+                    {
+                        if (ListviewTrocar != null)
+                        {
+                            ListviewTrocar.IsEnabled = true;
+                        }
+
+                        await DisplayAlertApp("Aviso", "Não foi possível carregar os eventos. Tente novamente.", "Ok");
                     }
 
                     if (eve != null)
