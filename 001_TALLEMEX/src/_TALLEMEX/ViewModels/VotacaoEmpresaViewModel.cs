@@ -202,7 +202,8 @@ namespace _TALLEMEX.ViewModels
 				LoadingValues = true;
 
 				var EmpresasCount = ListaVotos.GroupBy(x=>x.GroupName).ToList();
-				var EmpresasRows = ListaConcorrentes.GroupBy(x => x.GroupName!=null).ToList();
+				var concorrente = ListaConcorrentes.First();
+				var EmpresasRows = new[] { concorrente.votacaoempresadestaque, concorrente.votacaodestaqueinovacao, concorrente.votacaodestaqueshowcase, concorrente.votacaonotabileinovacao, concorrente.votacaonotabilenetworking, concorrente.votacaonotabileshowcase }.Where(x => x).ToList();
 
 				if(EmpresasCount.Count() == EmpresasRows.Count())
 				{
@@ -219,7 +220,7 @@ namespace _TALLEMEX.ViewModels
 							foreach (var item in ListaVotos)
 							{
 								var voteselect = await HubService.PostVotacaoAsync(VotacaoSelecionada.codigopremiacao, new List<Concorrente> { item });
-								votescasting = voteselect.message;
+								votescasting = string.IsNullOrEmpty(votescasting) ? voteselect.message : votescasting + "\n" + voteselect.message;
 							}
 
 							await Navigation.PopModalAsync();
