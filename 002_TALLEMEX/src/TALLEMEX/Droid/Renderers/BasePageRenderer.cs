@@ -61,7 +61,7 @@ namespace _TALLEMEX.Droid.Renderers
 
                         if (main.Detail.Navigation.ModalStack.Count == 0 && main.Detail.Navigation.NavigationStack.Count == 1)
                         {
-                            for (int i = 1; i <= ToolbarStack.ChildCount; i++)
+                            for (int i = ToolbarStack.ChildCount - 1; i >= 0; i--)
                             {
                                 var child = ToolbarStack.GetChildAt(i);
                                 if (child != null && child.Tag != null)
@@ -117,10 +117,8 @@ namespace _TALLEMEX.Droid.Renderers
                     var appCompatImageView = CrossCurrentActivity.Current.Activity.FindViewById(Resource.Id.toolbar_image_left) as AppCompatImageView;
                     if (appCompatImageView != null)
                     {
-                        appCompatImageView.Click += (sender, args) =>
-                        {
-                            main.Detail.Navigation.PopToRootAsync();
-                        };
+                        appCompatImageView.Click -= OnToolbarImageLeftClick;
+                        appCompatImageView.Click += OnToolbarImageLeftClick;
                     }
 
                     if (ToolbarStack != null)
@@ -155,7 +153,7 @@ namespace _TALLEMEX.Droid.Renderers
                         compareImgfin = main.Detail.Navigation.NavigationStack.Where(x => x.GetType() == typeof(CustomVisitCardPage)).Any();
                         if (ToolbarStack != null)
                         {
-                            for (int i = 0; i <= ToolbarStack.ChildCount; i++)
+                            for (int i = ToolbarStack.ChildCount - 1; i >= 0; i--)
                             {
                                 try
                                 {
@@ -233,7 +231,7 @@ namespace _TALLEMEX.Droid.Renderers
                     {
                         if (main.Detail.Navigation.ModalStack.Count == 0)
                         {
-                            for (int i = 0; i <= ToolbarStack.ChildCount; i++)
+                            for (int i = ToolbarStack.ChildCount - 1; i >= 0; i--)
                             {
                                 var child = ToolbarStack.GetChildAt(i);
                                 if (child != null && child.Tag != null)
@@ -246,10 +244,8 @@ namespace _TALLEMEX.Droid.Renderers
                             }
                         }
                         var appCompatImageView = CrossCurrentActivity.Current.Activity.FindViewById(Resource.Id.toolbar_image_left) as AppCompatImageView;
-                        appCompatImageView.Click += (sender, args) =>
-                        {
-                            main.Detail.Navigation.PopToRootAsync();
-                        };
+                        appCompatImageView.Click -= OnToolbarImageLeftClick;
+                        appCompatImageView.Click += OnToolbarImageLeftClick;
                         if (main.Detail.Navigation.ModalStack.Count == 0 && main.Detail.Navigation.NavigationStack.Count > 1)
                         {
                             for (int i = 0; i <= ToolbarStack.ChildCount; i++)
@@ -289,6 +285,14 @@ namespace _TALLEMEX.Droid.Renderers
         public async System.Threading.Tasks.Task ExecuteRootPage(MasterDetailPage master)
         {
             await master.Detail.Navigation.PopToRootAsync();
+        }
+
+        private static void OnToolbarImageLeftClick(object sender, EventArgs args)
+        {
+            if (Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack.FirstOrDefault() is MainPage main)
+            {
+                main.Detail.Navigation.PopToRootAsync();
+            }
         }
 
 
