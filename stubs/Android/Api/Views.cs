@@ -216,6 +216,9 @@ namespace Android.Support.V4.App
 
     public static class NotificationCompat
     {
+        public const int BadgeIconSmall = 1;
+        public const int PriorityHigh = 1;
+
         public abstract class Style { internal abstract void Apply(Notification n); }
 
         public class BigTextStyle : Style

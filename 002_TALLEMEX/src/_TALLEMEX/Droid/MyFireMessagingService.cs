@@ -97,12 +97,12 @@ namespace _TALLEMEX.Droid
 
             if (AbrirPaginaAtual == "ChatMessage")
             {
-                notificationBuilder.SetBadgeIconType(_TALLEMEX.Droid.Resource.Drawable.ic_noticon)
+                notificationBuilder.SetBadgeIconType(NotificationCompat.BadgeIconSmall)
                                    .SetSmallIcon(_TALLEMEX.Droid.Resource.Drawable.ic_noticon)
                                    .SetColor((int)global::Android.Graphics.Color.DarkSeaGreen)
                                    .SetContentIntent(pendingIntent)
                                    .SetChannelId("br.com.fenbeLiaMSG.app")
-                                   .SetPriority((int)NotificationImportance.High)
+                                   .SetPriority(NotificationCompat.PriorityHigh)
                                    .SetDefaults((int)(NotificationDefaults.Sound | NotificationDefaults.Vibrate))
                                    .SetAutoCancel(false);
 
@@ -142,12 +142,12 @@ namespace _TALLEMEX.Droid
                             if (processInfo[i].ProcessName.Equals("x4LANROTRO.x4LANROTRO"))
                             {
                                 var MainPageCurrent = App.Current.MainPage;
-                                if (MainPageCurrent != null && MainPageCurrent.Navigation != null && MainPageCurrent.Navigation.NavigationStack.Count >= 0)
+                                if (MainPageCurrent != null && MainPageCurrent.Navigation != null && MainPageCurrent.Navigation.NavigationStack.Count > 0)
                                 {
                                     var masterpageMain = MainPageCurrent.Navigation.NavigationStack.First() as MasterDetailPage;
                                     if (masterpageMain != null)
                                     {
-                                        if (masterpageMain.Detail.Navigation.NavigationStack.Count >= 0)
+                                        if (masterpageMain.Detail.Navigation.NavigationStack.Count > 0)
                                         {
                                             var pageBase = (masterpageMain.Detail.Navigation.NavigationStack.Last() as BasePage);
                                             if (pageBase != null)
@@ -212,14 +212,14 @@ namespace _TALLEMEX.Droid
                     titulo = TituloMensagem;
                 }
 
-                notificationBuilder.SetBadgeIconType(_TALLEMEX.Droid.Resource.Drawable.ic_noticon)
+                notificationBuilder.SetBadgeIconType(NotificationCompat.BadgeIconSmall)
                                    .SetSmallIcon(_TALLEMEX.Droid.Resource.Drawable.ic_noticon)
                                    .SetColor((int)global::Android.Graphics.Color.DarkSeaGreen)
                                    .SetContentTitle(titulo)
                                    .SetContentText(SubMensagem)
                                    .SetContentIntent(pendingIntent)
                                    .SetChannelId("br.com.fenbeLiaNotify.app")
-                                   .SetPriority((int)NotificationImportance.High)
+                                   .SetPriority(NotificationCompat.PriorityHigh)
                                    .SetDefaults((int)(NotificationDefaults.Sound | NotificationDefaults.Vibrate))
                                    .SetAutoCancel(false);
 
@@ -270,11 +270,13 @@ namespace _TALLEMEX.Droid
                         Mensagem = notify.Mensagem,
                         TipoDeNotificacao = notify.TipoDeNotificacao,
                         IdMsg = notify.IdMsg,
+                        Evento = notify.Evento,
+                        AbrirPagina = notify.AbrirPagina,
                         VerificaAbertura = notify.VerificaAbertura,
-                        usersremove = msgremove,
+                        usersremove = notify.usersremove,
                         urlImg = notify.urlImg,
                         urlLink = notify.urlLink,
-                        userssend = l,
+                        userssend = notify.userssend,
                         CodigoEvento = notify.CodigoEvento
                     });
                 }
@@ -283,7 +285,7 @@ namespace _TALLEMEX.Droid
                 {
                     foreach (var item in notificationslist)
                     {
-                        var timeReceive = (DateTimeOffset.Now - Convert.ToDateTime(item.dataatt)).Milliseconds;
+                        var timeReceive = (DateTimeOffset.Now - Convert.ToDateTime(item.dataatt)).TotalMilliseconds;
                         if (item.Titulo.ToUpper() != "Nenhuma notificação".ToUpper())
                         {
                             NotificationList.Add(item);
@@ -336,7 +338,7 @@ namespace _TALLEMEX.Droid
                         Device.BeginInvokeOnMainThread(async () =>
                         {
                             var MainPageCurrent = Xamarin.Forms.Application.Current.MainPage;
-                            if (MainPageCurrent != null && MainPageCurrent.Navigation != null && MainPageCurrent.Navigation.NavigationStack.Count >= 0)
+                            if (MainPageCurrent != null && MainPageCurrent.Navigation != null && MainPageCurrent.Navigation.NavigationStack.Count > 0)
                             {
                                 var page = MainPageCurrent.Navigation.NavigationStack.First();
                                 var masterpageMain = page as MasterDetailPage;
@@ -347,7 +349,7 @@ namespace _TALLEMEX.Droid
                                         var _messageService = MessageService.GetInstance(default, null);
                                         await _messageService.LoadContatosAsync();
                                     }
-                                    if (masterpageMain.Detail.Navigation.NavigationStack.Count >= 0)
+                                    if (masterpageMain.Detail.Navigation.NavigationStack.Count > 0)
                                     {
                                         var pageBase = (masterpageMain.Detail.Navigation.NavigationStack.Last() as BasePage);
                                         if (pageBase != null)
