@@ -66,9 +66,8 @@ namespace _TALLEMEX.Droid.Renderers
 
             Drawable drawable = ResourceManager.GetDrawable(this.Resources, imagePath);
             Bitmap originalBitmap = ((BitmapDrawable)drawable).Bitmap;
-            // Scaling to 5 by 5 pixels with filtering keeps the icon tiny whatever the source
-            // size.
-            BitmapDrawable newDrawable = new BitmapDrawable(this.Resources, Bitmap.CreateScaledBitmap(originalBitmap, 5, 5, true));
+            // Scaling with filtering keeps the icon at the source size.
+            BitmapDrawable newDrawable = new BitmapDrawable(this.Resources, Bitmap.CreateScaledBitmap(originalBitmap, originalBitmap.Width, originalBitmap.Height, true));
             // Bottom gravity puts the bitmap at the bottom of the layer bounds instead of
             // stretching it to fill them.
             newDrawable.Gravity = GravityFlags.Bottom;
