@@ -107,6 +107,21 @@ namespace TALLEMEX.Tests
             Assert.Equal(90004, phone.Store.SessionOf(Xamarin.Forms.Application.Current.Properties["Token"] as string)?.Convidado);
         }
 
+        // Job 4: a QR sign-in tried off-line gets the code's notice and leaves the login page usable; the e-mail sign-in then works.
+        [Fact]
+        public void QrSignInOfflineLeavesTheLoginUsable()
+        {
+            using var phone = Phone.Start();
+            phone.WaitFor("Logar via Qr-Code");
+
+            Xamarin.Essentials.Connectivity.NetworkAccess = Xamarin.Essentials.NetworkAccess.None;
+            try { phone.Tap("Logar via Qr-Code").WaitFor("não possui conexão ativa").Tap("OK"); }
+            finally { Xamarin.Essentials.Connectivity.NetworkAccess = Xamarin.Essentials.NetworkAccess.Internet; }
+            AcceptTerms(SignIn(phone));
+
+            Assert.False(phone.Shows("Esqueci minha senha"));
+        }
+
         static Phone RequestSms(Phone phone) => phone.WaitFor("Logar com número de celular").Tap("Logar com número de celular").WaitFor("(00) 00000-0000")
             .Type("(00) 00000-0000", "11912345678").Tap("ENVIAR").WaitFor("Receberá um codigo via SMS").Tap("OK").WaitFor("código de confirmação recebido");
 
