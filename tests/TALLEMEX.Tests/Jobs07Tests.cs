@@ -141,6 +141,19 @@ namespace TALLEMEX.Tests
             Assert.Equal(502, phone.Store.SessionOf(Xamarin.Forms.Application.Current.Properties["Token"] as string)?.Usuario);
         }
 
+        // Job 6 in Spanish: a full number in the Spanish format the page shows gets the SMS code step.
+        [Fact]
+        public void SmsSignInInSpanish()
+        {
+            using var phone = Phone.Start();
+            lock (phone.Store.Lock) phone.Store.UserByConvidado(90002)["celularusuario"] = "349123456789";
+
+            Language(phone.WaitFor("Esqueci minha senha"), "Espanhol (Spain)").WaitFor("Olvidé mi contraseña").Tap("Ingresar con número").WaitFor("00 (00) 0000-0000");
+            phone.Type("00 (00) 0000-0000", "349123456789").Tap("ENVIAR").WaitFor("Recibirá un código por SMS").Tap("OK");
+
+            phone.WaitFor("Ingrese el código de confirmación");
+        }
+
         static Phone Language(Phone phone, string name) { phone.Items.First(i => i.Kind == "picker").Type(name); return phone; }
 
         // Job 8: the language picked on the login page translates it and the screens after it; Portuguese comes back the same way.
