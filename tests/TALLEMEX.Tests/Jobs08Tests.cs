@@ -106,9 +106,17 @@ namespace TALLEMEX.Tests
         [Fact]
         public void Job19_AgendaByDay()
         {
+            // an activity on the same day number of a later month (the next that has it) stays off today's list
+            var day = Enumerable.Range(1, 12).Select(DateTime.Today.AddMonths).First(d => d.Day == DateTime.Today.Day);
+            var later = (JsonObject)store.Seed["agenda"][2].DeepClone();
+            later["NomeAtividade"] = "Oficina de outro mês";
+            later["DataInicio"] = Store.Iso(day.AddHours(10));
+            later["DataTermino"] = Store.Iso(day.AddHours(11));
+            store.Seed["agenda"].AsArray().Add(later);
             using var phone = SignIn();
             Menu(phone, "Agenda");
-            On<AgendaPage>(phone, "Keynote: o CIO como estrategista");
+            phone.WaitFor(() => phone.Page is AgendaPage && phone.Shows("Keynote: o CIO como estrategista") && !phone.Shows("Encerramento"));
+            Assert.False(phone.Shows("Oficina de outro mês"));
         }
 
         // Off-line the agenda comes from the backup of the last load and says so.
