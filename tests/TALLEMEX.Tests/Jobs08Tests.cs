@@ -76,6 +76,16 @@ namespace TALLEMEX.Tests
             phone.WaitFor(() => phone.Page is SatisfacaoPage);
         }
 
+        // At an event named Relax the kept tiles still open their own pages.
+        [Fact]
+        public void Job15_HomeTilesAtARelaxEvent()
+        {
+            store.Event0["nomeevento"] = "Encontro Relax de Líderes de TI";
+            using var phone = SignIn();
+            On<DetailPage>(phone, "NOTÍCIAS DO").Tap("NOTÍCIAS DO");
+            On<NoticiasPage>(phone, "Programação do segundo dia publicada");
+        }
+
         [Fact]
         public void Job16_EventInformationBeforeTheEvent()
         {
