@@ -77,11 +77,13 @@ namespace TALLEMEX.Tests
                 phone.Tap("Prêmio empresa destaque").WaitFor("Selecionar as categorias");
                 var radios = phone.Items.Where(i => i.Kind == "radio").ToList();
                 Assert.Equal(6, radios.Count); // three companies, two categories each
+                radios[4].Tap(); // Nexo Segurança: destaque, changed below to Órbita Cloud
                 radios[0].Tap(); // Órbita Cloud: destaque
                 radios[3].Tap(); // Vértice Dados: inovação
                 phone.Tap("VOTAR");
                 Popup(phone, "Vértice Dados", "Sim");
                 Popup(phone, "Voto registrado com sucesso", "OK");
+                lock (phone.Store.Lock) Assert.DoesNotContain(phone.Store.Votos, v => v.Opcao == "303"); // the changed vote is not sent
 
                 phone.Tap("Prêmio empresa destaque").WaitFor("Selecionar as categorias");
                 phone.Items.Where(i => i.Kind == "radio").ElementAt(0).Tap(); // Órbita Cloud: destaque
