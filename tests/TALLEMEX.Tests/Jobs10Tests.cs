@@ -93,6 +93,26 @@ namespace TALLEMEX.Tests
             }
         }
 
+        // Job 48 with three categories: one company in each goes through.
+        [Fact]
+        public void VotesForOneCompanyInEachOfThreeCategories()
+        {
+            using (var phone = Home())
+            {
+                lock (phone.Store.Lock) phone.Store.Seed["votacoes"]["dataPremiacaoEmpresaDestaque"]["concorrentes"][0]["votacaodestaqueshowcase"] = true;
+                Awards(phone).Tap("Prêmio empresa destaque").WaitFor("Selecionar as categorias");
+                var radios = phone.Items.Where(i => i.Kind == "radio").ToList();
+                Assert.Equal(9, radios.Count); // three companies, three categories each
+                radios[0].Tap(); // Órbita Cloud: destaque
+                radios[4].Tap(); // Vértice Dados: inovação
+                radios[8].Tap(); // Nexo Segurança: case
+                phone.Tap("VOTAR");
+                Popup(phone, "Nexo Segurança", "Sim");
+                Popup(phone, "Voto registrado com sucesso", "OK");
+                lock (phone.Store.Lock) Assert.Equal(3, phone.Store.Votos.Count);
+            }
+        }
+
         // Job 49: the survey refuses to go blank, is sent with the written answer left empty, and then shows as answered.
         [Fact]
         public void AnswersTheSurvey()
