@@ -90,6 +90,9 @@ namespace TALLEMEX.Tests
                 phone.Items.Where(i => i.Kind == "radio").ElementAt(1).Tap(); // Órbita Cloud: inovação, refused
                 Popup(phone, "mesma empresa", "Ok");
                 Assert.False(((RadioButton)phone.Items.Where(i => i.Kind == "radio").ElementAt(1).Target).IsChecked);
+                phone.Items.Where(i => i.Kind == "radio").ElementAt(3).Tap(); // Vértice Dados: inovação
+                phone.Tap("VOTAR");
+                Popup(phone, "Vértice Dados", "Não"); // the refused pick kept Órbita Cloud's destaque vote
             }
         }
 
