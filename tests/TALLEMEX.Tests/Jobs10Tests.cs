@@ -77,17 +77,42 @@ namespace TALLEMEX.Tests
                 phone.Tap("Prêmio empresa destaque").WaitFor("Selecionar as categorias");
                 var radios = phone.Items.Where(i => i.Kind == "radio").ToList();
                 Assert.Equal(6, radios.Count); // three companies, two categories each
+                radios[4].Tap(); // Nexo Segurança: destaque, changed below to Órbita Cloud
                 radios[0].Tap(); // Órbita Cloud: destaque
                 radios[3].Tap(); // Vértice Dados: inovação
                 phone.Tap("VOTAR");
                 Popup(phone, "Vértice Dados", "Sim");
                 Popup(phone, "Voto registrado com sucesso", "OK");
+                lock (phone.Store.Lock) Assert.DoesNotContain(phone.Store.Votos, v => v.Opcao == "303"); // the changed vote is not sent
 
                 phone.Tap("Prêmio empresa destaque").WaitFor("Selecionar as categorias");
                 phone.Items.Where(i => i.Kind == "radio").ElementAt(0).Tap(); // Órbita Cloud: destaque
                 phone.Items.Where(i => i.Kind == "radio").ElementAt(1).Tap(); // Órbita Cloud: inovação, refused
                 Popup(phone, "mesma empresa", "Ok");
                 Assert.False(((RadioButton)phone.Items.Where(i => i.Kind == "radio").ElementAt(1).Target).IsChecked);
+                phone.Items.Where(i => i.Kind == "radio").ElementAt(3).Tap(); // Vértice Dados: inovação
+                phone.Tap("VOTAR");
+                Popup(phone, "Vértice Dados", "Não"); // the refused pick kept Órbita Cloud's destaque vote
+            }
+        }
+
+        // Job 48 with three categories: one company in each goes through.
+        [Fact]
+        public void VotesForOneCompanyInEachOfThreeCategories()
+        {
+            using (var phone = Home())
+            {
+                lock (phone.Store.Lock) phone.Store.Seed["votacoes"]["dataPremiacaoEmpresaDestaque"]["concorrentes"][0]["votacaodestaqueshowcase"] = true;
+                Awards(phone).Tap("Prêmio empresa destaque").WaitFor("Selecionar as categorias");
+                var radios = phone.Items.Where(i => i.Kind == "radio").ToList();
+                Assert.Equal(9, radios.Count); // three companies, three categories each
+                radios[0].Tap(); // Órbita Cloud: destaque
+                radios[4].Tap(); // Vértice Dados: inovação
+                radios[8].Tap(); // Nexo Segurança: case
+                phone.Tap("VOTAR");
+                Popup(phone, "Nexo Segurança", "Sim");
+                Popup(phone, "Voto registrado com sucesso", "OK");
+                lock (phone.Store.Lock) Assert.Equal(3, phone.Store.Votos.Count);
             }
         }
 
