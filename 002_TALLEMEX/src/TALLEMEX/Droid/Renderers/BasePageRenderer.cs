@@ -351,42 +351,42 @@ namespace _TALLEMEX.Droid.Renderers
                             main.ToolbarItems.Clear();
                         }
 
-                        ToolbarItem mensageToolbarItem = new ToolbarItem { Order = ToolbarItemOrder.Primary, Priority = 1, AutomationId = "Notificação" };
-                        ToolbarItem notificationToolbarItem = new ToolbarItem { Order = ToolbarItemOrder.Primary, Priority = 0, AutomationId = "Mensagem" };
+                        ToolbarItem notificationToolbarItem = new ToolbarItem { Order = ToolbarItemOrder.Primary, Priority = 1, AutomationId = "Notificação" };
+                        ToolbarItem messageToolbarItem = new ToolbarItem { Order = ToolbarItemOrder.Primary, Priority = 0, AutomationId = "Mensagem" };
 
 
 
                         if (!page.Navigation.NavigationStack.ToList().LastOrDefault()
                             .GetType().Name.ToUpper().Contains("NOTIFICAC"))
                         {
-                            mensageToolbarItem.Command = bm.NotificacaoPageCommand;
+                            notificationToolbarItem.Command = bm.NotificacaoPageCommand;
                         }
 
                         if (!page.Navigation.NavigationStack.ToList().LastOrDefault()
                             .GetType().Name.ToUpper().Contains("MENSAGEM"))
                         {
-                            notificationToolbarItem.Command = bm.MensagemPageCommand;
+                            messageToolbarItem.Command = bm.MensagemPageCommand;
                         }
 
 
 
-                        mensageToolbarItem.IconImageSource = basePage.GetHaveNotificationIcon();
-                        notificationToolbarItem.IconImageSource = basePage.GetHaveMessaageIcon();
+                        notificationToolbarItem.IconImageSource = basePage.GetHaveNotificationIcon();
+                        messageToolbarItem.IconImageSource = basePage.GetHaveMessaageIcon();
 
-                        page.ToolbarItems.Add(mensageToolbarItem);
+                        page.ToolbarItems.Add(notificationToolbarItem);
                         var login = bm.serviceBackup.ReadLastBackup<Login>();
                         if (login.codigousuario != 0)
                         {
-                            page.ToolbarItems.Add(notificationToolbarItem);
+                            page.ToolbarItems.Add(messageToolbarItem);
                         }
 
-                        if (mensageToolbarItem != null)
-                        {
-                            var countBadge = UpdateIconBadgeNotificacao(mensageToolbarItem, page);
-                        }
                         if (notificationToolbarItem != null)
                         {
-                            basePage.UpdateIconBadgeMSG(notificationToolbarItem);
+                            var countBadge = UpdateIconBadgeNotificacao(notificationToolbarItem, page);
+                        }
+                        if (messageToolbarItem != null)
+                        {
+                            basePage.UpdateIconBadgeMSG(messageToolbarItem);
                         }
 
                     }
