@@ -393,16 +393,16 @@ namespace _TALLEMEX.Droid.Renderers
                     else
                     {
                         var notificationToolbarItem = page.ToolbarItems.FirstOrDefault();
-                        var mensageToolbatItem = page.ToolbarItems.LastOrDefault();
+                        var messageToolbarItem = page.ToolbarItems.LastOrDefault();
 
                         if (notificationToolbarItem != null)
                         {
                             var countBadge = UpdateIconBadgeNotificacao(notificationToolbarItem, page);
                         }
 
-                        if (mensageToolbatItem != null)
+                        if (messageToolbarItem != null)
                         {
-                            basePage.UpdateIconBadgeMSG(mensageToolbatItem);
+                            basePage.UpdateIconBadgeMSG(messageToolbarItem);
                         }
 
 
