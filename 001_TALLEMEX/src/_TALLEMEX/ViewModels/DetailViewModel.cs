@@ -34,7 +34,7 @@ namespace _TALLEMEX.ViewModels
         {
             if (EventoAtual != null)
             {
-                ButtonsDetail = new DetailItemsButtons().GetButtonsDeital(this, EventoAtual);
+                ButtonsDetail = new DetailItemsButtons().GetButtonsDetail(this, EventoAtual);
                 OnPropertyChanged(nameof(ButtonsDetail));
             }
             return Task.CompletedTask;

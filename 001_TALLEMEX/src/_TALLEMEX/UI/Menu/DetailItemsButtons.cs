@@ -1,7 +1,7 @@
 /*
  * Builds the ordered list of home-screen buttons for the current event. Each button carries a
  * label, colour, icon, target page type, grid row and column, and a command that pushes the
- * matching view model. GetButtonsDeital picks one builder from the event's tipoevento and
+ * matching view model. GetButtonsDetail picks one builder from the event's tipoevento and
  * tipoconvidado and passes this instance as the view model. Each builder fills a fixed list, may
  * drop or rewire buttons by matching their label text, hands out grid slots in list order, then
  * sends every label through the shared TranslateString Text/traducao pair. The private Execute*
@@ -31,13 +31,13 @@ namespace _TALLEMEX.UI.Menu
     /// <summary>
     /// IsEnabled comes from BaseViewModel. Every button's canExecute reads this object's IsEnabled,
     /// while the Execute* methods set IsEnabled on the baseModel they receive. These are the same
-    /// object when the list comes from GetButtonsDeital, because it passes this as baseModel.
+    /// object when the list comes from GetButtonsDetail, because it passes this as baseModel.
     /// </summary>
     public class DetailItemsButtons : BaseViewModel
     {
 
         /// <summary>
-        /// Builds the nine-button list that GetButtonsDeital uses for the six sponsor tipoconvidado
+        /// Builds the nine-button list that GetButtonsDetail uses for the six sponsor tipoconvidado
         /// codes when the event is not 3140, 3084, 3144 or 3147. For events 954 and 3088, or an
         /// event whose name contains RELAX, it drops the lodging and signup buttons and rewires
         /// matching buttons to the flat participants flow. It then hands out grid slots and
@@ -348,7 +348,7 @@ namespace _TALLEMEX.UI.Menu
         }
 
         /// <summary>
-        /// Builds the list that GetButtonsDeital uses for guests who have neither a sponsor code
+        /// Builds the list that GetButtonsDetail uses for guests who have neither a sponsor code
         /// nor 1014, at events other than 3140, 3084, 3144 and 3147. It applies the RELAX filter
         /// and drops the activity button for personal-data code 1732. It then removes further
         /// buttons for event 3088, gives out grid slots and translates the labels. The steps run in
@@ -672,7 +672,7 @@ namespace _TALLEMEX.UI.Menu
         }
 
         /// <summary>
-        /// Builds the two-button list, survey and activity signup, that GetButtonsDeital uses for
+        /// Builds the two-button list, survey and activity signup, that GetButtonsDetail uses for
         /// tipoconvidado 1014. The labels are literal Portuguese upper-cased here and are only
         /// translated in the final TranslateString pass. Both for event 954 and for 3088 the signup
         /// button is dropped, leaving only the survey at (0,0).
@@ -739,7 +739,7 @@ namespace _TALLEMEX.UI.Menu
                 }
             }
 
-            // When this list comes from GetButtonsDeital the event is never 3140, 3084, 3144 or
+            // When this list comes from GetButtonsDetail the event is never 3140, 3084, 3144 or
             // 3147, so only the default two-column branch runs: survey at (0,0), signup at (0,1).
             int gridowCio = 0;
             int gridColumnCio = 0;
@@ -815,7 +815,7 @@ namespace _TALLEMEX.UI.Menu
             return buttonsList;
         }
         /// <summary>
-        /// Builds the five-button list that GetButtonsDeital uses for event 3140 when tipoconvidado
+        /// Builds the five-button list that GetButtonsDetail uses for event 3140 when tipoconvidado
         /// is not one of the six sponsor codes. Nothing is filtered. With 3140 the counters follow
         /// the two-column pattern, so votes, participants, survey, news and partners land at
         /// (0,0),(0,1),(1,0),(1,1),(2,0).
@@ -1170,7 +1170,7 @@ namespace _TALLEMEX.UI.Menu
         }
 
         /// <summary>
-        /// Builds the short list that GetButtonsDeital uses for events 3084, 3144 and 3147.
+        /// Builds the short list that GetButtonsDetail uses for events 3084, 3144 and 3147.
         /// Participants and survey are always present. The report button is added for a sponsor
         /// tipoconvidado; otherwise the QR button is added only at event 3144. These events put
         /// every button on its own row, so three buttons sit at (0,0),(1,0),(2,0).
@@ -1325,7 +1325,7 @@ namespace _TALLEMEX.UI.Menu
         /// <summary>
         /// Builds a ten-button list that starts with Network Point, which opens StandsViewModel
         /// with the current event. It applies the same RELAX filter and slot rules as the sponsor
-        /// list. GetButtonsDeital never chooses this list, so a caller has to pick it directly. For
+        /// list. GetButtonsDetail never chooses this list, so a caller has to pick it directly. For
         /// a plain event the slots run from (0,0) to (4,1).
         /// </summary>
         public ObservableCollection<DetailButtons> GetItemsButtonsHistoryUser(BaseViewModel baseModel, Eventos EventoAtual)
@@ -1624,7 +1624,7 @@ namespace _TALLEMEX.UI.Menu
         /// tipoconvidado 1014 gets the Insight list, not the companion one. Every builder receives
         /// this instance as baseModel, so the commands switch this object's IsEnabled.
         /// </summary>
-        public ObservableCollection<DetailButtons> GetButtonsDeital(BaseViewModel baseModel, Eventos EventoAtual)
+        public ObservableCollection<DetailButtons> GetButtonsDetail(BaseViewModel baseModel, Eventos EventoAtual)
         {
             // The empty collection is only a starting value; every branch below replaces it with a
             // builder's result.
