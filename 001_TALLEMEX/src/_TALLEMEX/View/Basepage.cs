@@ -169,7 +169,7 @@ namespace _TALLEMEX.View
             return iconName;
         }
 
-        public string GetHaveMessaageIcon()
+        public string GetHaveMessageIcon()
         {
             string iconName = "notificacao_out_off.png";
             if (!this.GetType().Name.ToUpper().Contains("MENSAGE"))

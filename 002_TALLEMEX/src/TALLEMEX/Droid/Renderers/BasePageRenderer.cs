@@ -371,7 +371,7 @@ namespace _TALLEMEX.Droid.Renderers
 
 
                         notificationToolbarItem.IconImageSource = basePage.GetHaveNotificationIcon();
-                        messageToolbarItem.IconImageSource = basePage.GetHaveMessaageIcon();
+                        messageToolbarItem.IconImageSource = basePage.GetHaveMessageIcon();
 
                         page.ToolbarItems.Add(notificationToolbarItem);
                         var login = bm.serviceBackup.ReadLastBackup<Login>();
