@@ -325,7 +325,7 @@ namespace _TALLEMEX.ViewModels
 				}
 				if (!(initCapture) && !c)
 				{
-					scanPage.zxing.OnScanResult += OnScanReslt;
+					scanPage.zxing.OnScanResult += OnScanResult;
 					InitCaptureButton = true;
 					initCapture = true;
 					QRCodeRecept = "";
@@ -356,7 +356,7 @@ namespace _TALLEMEX.ViewModels
             }
         }
 
-        void OnScanReslt(Result result)
+        void OnScanResult(Result result)
         {
             Device.BeginInvokeOnMainThread(async () =>
             {
