@@ -615,7 +615,7 @@ namespace _TALLEMEX.UI.Menu
 
             // The counters run over the list as it stands after the RELAX, 1732 and 3088
             // removals, so removed buttons take no slot here.
-            int gridowCio = 0;
+            int gridRowCio = 0;
             int gridColumnCio = 0;
 
             // The slot rules are the same as in the sponsor list: one column for 3084, 3144 and
@@ -623,14 +623,14 @@ namespace _TALLEMEX.UI.Menu
             foreach (var item in buttonsList)
             {
                 item.GridColumnButton = gridColumnCio;
-                item.GridRowButton = gridowCio;
+                item.GridRowButton = gridRowCio;
 
                 if (EventoAtual.tipoevento == 3140)
                 {
                     if (gridColumnCio == 1)
                     {
                         gridColumnCio = 0;
-                        gridowCio += 1;
+                        gridRowCio += 1;
                     }
                     else
                     {
@@ -644,12 +644,12 @@ namespace _TALLEMEX.UI.Menu
                          EventoAtual.tipoevento == 3147) //caso o evento for PRÉ MWC ou pós o botão ficara em uma linha apenas
                 {
                     gridColumnCio = 0;
-                    gridowCio += 1;
+                    gridRowCio += 1;
                 }
                 else if (gridColumnCio == 1)
                 {
                     gridColumnCio = 0;
-                    gridowCio += 1;
+                    gridRowCio += 1;
                 }
                 else
                 {
@@ -741,20 +741,20 @@ namespace _TALLEMEX.UI.Menu
 
             // When this list comes from GetButtonsDetail the event is never 3140, 3084, 3144 or
             // 3147, so only the default two-column branch runs: survey at (0,0), signup at (0,1).
-            int gridowCio = 0;
+            int gridRowCio = 0;
             int gridColumnCio = 0;
 
             foreach (var item in buttonsList)
             {
                 item.GridColumnButton = gridColumnCio;
-                item.GridRowButton = gridowCio;
+                item.GridRowButton = gridRowCio;
 
                 if (EventoAtual.tipoevento == 3140)
                 {
                     if (gridColumnCio == 1)
                     {
                         gridColumnCio = 0;
-                        gridowCio += 1;
+                        gridRowCio += 1;
                     }
                     else
                     {
@@ -768,12 +768,12 @@ namespace _TALLEMEX.UI.Menu
                          EventoAtual.tipoevento == 3147) //caso o evento for PRÉ MWC ou pós o botão ficara em uma linha apenas
                 {
                     gridColumnCio = 0;
-                    gridowCio += 1;
+                    gridRowCio += 1;
                 }
                 else if (gridColumnCio == 1)
                 {
                     gridColumnCio = 0;
-                    gridowCio += 1;
+                    gridRowCio += 1;
                 }
                 else
                 {
@@ -922,20 +922,20 @@ namespace _TALLEMEX.UI.Menu
 
             // For event 3140 the counters alternate columns 0 and 1 and move down a row after
             // column 1.
-            int gridowCio = 0;
+            int gridRowCio = 0;
             int gridColumnCio = 0;
 
             foreach (var item in buttonsList)
             {
                 item.GridColumnButton = gridColumnCio;
-                item.GridRowButton = gridowCio;
+                item.GridRowButton = gridRowCio;
 
                 if (EventoAtual.tipoevento == 3140)
                 {
                     if (gridColumnCio == 1)
                     {
                         gridColumnCio = 0;
-                        gridowCio += 1;
+                        gridRowCio += 1;
                     }
                     else
                     {
@@ -949,12 +949,12 @@ namespace _TALLEMEX.UI.Menu
                          EventoAtual.tipoevento == 3147) //caso o evento for PRÉ MWC ou pós o botão ficara em uma linha apenas
                 {
                     gridColumnCio = 0;
-                    gridowCio += 1;
+                    gridRowCio += 1;
                 }
                 else if (gridColumnCio == 1)
                 {
                     gridColumnCio = 0;
-                    gridowCio += 1;
+                    gridRowCio += 1;
                 }
                 else
                 {
@@ -1117,20 +1117,20 @@ namespace _TALLEMEX.UI.Menu
             });
 
             // Same slot rules as the other builders. For 3140 the seven buttons fill rows 0 to 3.
-            int gridowCio = 0;
+            int gridRowCio = 0;
             int gridColumnCio = 0;
 
             foreach (var item in buttonsList)
             {
                 item.GridColumnButton = gridColumnCio;
-                item.GridRowButton = gridowCio;
+                item.GridRowButton = gridRowCio;
 
                 if (EventoAtual.tipoevento == 3140)
                 {
                     if (gridColumnCio == 1)
                     {
                         gridColumnCio = 0;
-                        gridowCio += 1;
+                        gridRowCio += 1;
                     }
                     else
                     {
@@ -1144,12 +1144,12 @@ namespace _TALLEMEX.UI.Menu
                          EventoAtual.tipoevento == 3147) //caso o evento for PRÉ MWC ou pós o botão ficara em uma linha apenas
                 {
                     gridColumnCio = 0;
-                    gridowCio += 1;
+                    gridRowCio += 1;
                 }
                 else if (gridColumnCio == 1)
                 {
                     gridColumnCio = 0;
-                    gridowCio += 1;
+                    gridRowCio += 1;
                 }
                 else
                 {
@@ -1270,20 +1270,20 @@ namespace _TALLEMEX.UI.Menu
 
             // For the events this list serves, the single-column branch applies, so the column
             // stays 0 and each button takes the next row.
-            int gridowCio = 0;
+            int gridRowCio = 0;
             int gridColumnCio = 0;
 
             foreach (var item in buttonsList)
             {
                 item.GridColumnButton = gridColumnCio;
-                item.GridRowButton = gridowCio;
+                item.GridRowButton = gridRowCio;
 
                 if (EventoAtual.tipoevento == 3140)
                 {
                     if (gridColumnCio == 1)
                     {
                         gridColumnCio = 0;
-                        gridowCio += 1;
+                        gridRowCio += 1;
                     }
                     else
                     {
@@ -1297,12 +1297,12 @@ namespace _TALLEMEX.UI.Menu
                          EventoAtual.tipoevento == 3147) //caso o evento for PRÉ MWC ou pós o botão ficara em uma linha apenas
                 {
                     gridColumnCio = 0;
-                    gridowCio += 1;
+                    gridRowCio += 1;
                 }
                 else if (gridColumnCio == 1)
                 {
                     gridColumnCio = 0;
-                    gridowCio += 1;
+                    gridRowCio += 1;
                 }
                 else
                 {
@@ -1564,20 +1564,20 @@ namespace _TALLEMEX.UI.Menu
             }
 
             // Slots are given out after filtering, so removed buttons take no slot.
-            int gridowCio = 0;
+            int gridRowCio = 0;
             int gridColumnCio = 0;
 
             foreach (var item in buttonsList)
             {
                 item.GridColumnButton = gridColumnCio;
-                item.GridRowButton = gridowCio;
+                item.GridRowButton = gridRowCio;
 
                 if (EventoAtual.tipoevento == 3140)
                 {
                     if (gridColumnCio == 1)
                     {
                         gridColumnCio = 0;
-                        gridowCio += 1;
+                        gridRowCio += 1;
                     }
                     else
                     {
@@ -1591,12 +1591,12 @@ namespace _TALLEMEX.UI.Menu
                          EventoAtual.tipoevento == 3147) //caso o evento for PRÉ MWC ou pós o botão ficara em uma linha apenas
                 {
                     gridColumnCio = 0;
-                    gridowCio += 1;
+                    gridRowCio += 1;
                 }
                 else if (gridColumnCio == 1)
                 {
                     gridColumnCio = 0;
-                    gridowCio += 1;
+                    gridRowCio += 1;
                 }
                 else
                 {
