@@ -408,28 +408,28 @@ namespace _TALLEMEX.ViewModels
             // Starts as a transparent color, then becomes gray when nothing has been visited or
             // the highlight color otherwise.
             SKColor sKColor = SKColor.Parse("#00FFFFFF");
-            // num counts the visited multiplo stands and num2 all multiplo stands; some event
-            // codes replace num2 with a fixed total below.
-            int num = listSponsors.Count((StandsModel p) => p.lido && p.possuimultiplo);
-            int num2 = listSponsors.Count((StandsModel p) => p.possuimultiplo);
+            // countVisitedStands counts the visited multiplo stands and countTotalStands all multiplo
+            // stands; some event codes replace countTotalStands with a fixed total below.
+            int countVisitedStands = listSponsors.Count((StandsModel p) => p.lido && p.possuimultiplo);
+            int countTotalStands = listSponsors.Count((StandsModel p) => p.possuimultiplo);
             if (EventoAtual.codigoevento == 362)
             {
-                num2 = 11;
+                countTotalStands = 11;
             }
             if (EventoAtual.codigoevento == 345)
             {
-                num2 = 19;
+                countTotalStands = 19;
             }
             if (EventoAtual.codigoevento == 742 || EventoAtual.codigoevento == 743)
             {
-                num2 = 24;
+                countTotalStands = 24;
             }
-            // num3 is the goal, 70% of the total rounded up: for example, 11 stands give ceil(7.7)
+            // The goal is 70% of the total rounded up: for example, 11 stands give ceil(7.7)
             // = 8. For codes 742 and 743 it is 25% of 24, which is 6.
-            int num3 = (int)Math.Ceiling((double)num2 * 0.7);
+            int goal = (int)Math.Ceiling((double)countTotalStands * 0.7);
             if (EventoAtual.codigoevento == 742 || EventoAtual.codigoevento == 743)
             {
-                num3 = (int)Math.Ceiling((double)num2 * 0.25);
+                goal = (int)Math.Ceiling((double)countTotalStands * 0.25);
             }
             serviceBackup.ReadLastBackup<DadosPessoais>();
             float lineSize = 0f;
@@ -455,7 +455,7 @@ namespace _TALLEMEX.ViewModels
             }
             // With no visits the gauge shows a single gray entry of 0 against a maximum of 100,
             // which leaves the ring empty.
-            if (num == 0)
+            if (countVisitedStands == 0)
             {
                 sKColor = SKColor.Parse("#D4D4D4");
                 // Drawing only happens while the scan page is on top of the stack; from any other
@@ -491,20 +491,20 @@ namespace _TALLEMEX.ViewModels
                     // Once the goal is reached, the total is added to the value so it goes past
                     // MaxValue. For example, a goal of 8 out of 11 with 8 visits gives a value of
                     // 19 against a maximum of 8.
-                    if (num3 <= num)
+                    if (goal <= countVisitedStands)
                     {
-                        num += num2;
+                        countVisitedStands += countTotalStands;
                     }
                     graficoAtual.Chart = new RadialGaugeChart
                     {
                         Entries = new Microcharts.Entry[1]
                         {
-                            new Microcharts.Entry(num)
+                            new Microcharts.Entry(countVisitedStands)
                             {
                                 Color = sKColor
                             }
                         },
-                        MaxValue = num3,
+                        MaxValue = goal,
                         MinValue = 0f,
                         BackgroundColor = SKColor.Parse("#FFFFFF").WithAlpha(0),
                         LineSize = lineSize
@@ -522,9 +522,9 @@ namespace _TALLEMEX.ViewModels
                     EventColor = "#" + collor.ToRgbHex();
                 }
             }
-            // The num2 > 0 check matters: with no multiplo stands the goal is 0, and 0 <= 0 would
-            // otherwise show the gift message.
-            if (num2 > 0 && num3 <= num)
+            // The countTotalStands > 0 check matters: with no multiplo stands the goal is 0, and
+            // 0 <= 0 would otherwise show the gift message.
+            if (countTotalStands > 0 && goal <= countVisitedStands)
             {
                 MultiploPercent = "Em breve a secretaria executiva do evento entrará em contato para você escolher sua lembrança.";
                 MarketVisitsImage = "marker_multiplo.png";
