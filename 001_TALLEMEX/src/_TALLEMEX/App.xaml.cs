@@ -66,8 +66,7 @@ namespace _TALLEMEX
         {
             BackupService serviceBackupView = new BackupService();
             IsNotificationIOS = new Services.NotifyModelReceived();
-            var NotificationIOS = serviceBackupView.ReadLastBackup<NotifyModelReceived>();
-            return NotificationIOS;
+            return serviceBackupView.ReadLastBackup<NotifyModelReceived>();
         }
 
         /// <summary>
@@ -78,8 +77,7 @@ namespace _TALLEMEX
         {
             BackupService serviceBackupView = new BackupService();
             IsMessageIOS = new Services.MessageReceived();
-            var MessageIOS = serviceBackupView.ReadLastBackup<MessageReceived>();
-            return MessageIOS;
+            return serviceBackupView.ReadLastBackup<MessageReceived>();
         }
         #endregion
 
