@@ -42,10 +42,10 @@ namespace _TALLEMEX
         /// <summary>
         /// Holds the push state restored from backup on iOS; only SetMainPage reads it.
         /// </summary>
-        private Services.NotifyModelReceived IsNotificationIOS { get; set; }
+        private Services.NotifyModelReceived NotificationIOS { get; set; }
 
         private NotificationsModel NotifyModel;
-        private Services.MessageReceived IsMessageIOS { get; set; }
+        private Services.MessageReceived MessageIOS { get; set; }
 
 
         public static bool isNotifyAndroid = false;
@@ -65,18 +65,18 @@ namespace _TALLEMEX
         public NotifyModelReceived ExecuteAppNotify()
         {
             BackupService serviceBackupView = new BackupService();
-            IsNotificationIOS = new Services.NotifyModelReceived();
+            NotificationIOS = new Services.NotifyModelReceived();
             return serviceBackupView.ReadLastBackup<NotifyModelReceived>();
         }
 
         /// <summary>
-        /// Resets IsMessageIOS to a fresh object but returns the saved MessageReceived without
+        /// Resets MessageIOS to a fresh object but returns the saved MessageReceived without
         /// storing it in that property.
         /// </summary>
         public MessageReceived ExecuteAppMessage()
         {
             BackupService serviceBackupView = new BackupService();
-            IsMessageIOS = new Services.MessageReceived();
+            MessageIOS = new Services.MessageReceived();
             return serviceBackupView.ReadLastBackup<MessageReceived>();
         }
         #endregion
@@ -103,10 +103,10 @@ namespace _TALLEMEX
             // passed.
             if (Xamarin.Forms.Device.RuntimePlatform == Device.iOS)
             {
-                IsNotificationIOS = new NotifyModelReceived();
-                IsNotificationIOS = ExecuteAppNotify();
-                if (IsNotificationIOS != null && IsNotificationIOS.IsReceivedPush) 
-                    IsNotification = IsNotificationIOS.IsReceivedPush;
+                NotificationIOS = new NotifyModelReceived();
+                NotificationIOS = ExecuteAppNotify();
+                if (NotificationIOS != null && NotificationIOS.IsReceivedPush) 
+                    IsNotification = NotificationIOS.IsReceivedPush;
             }
             #endregion
 
