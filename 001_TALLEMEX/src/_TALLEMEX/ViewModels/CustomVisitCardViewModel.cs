@@ -245,13 +245,13 @@ namespace _TALLEMEX.ViewModels
                 if (eventoAtual.DataInicio.Year > 1 &&
                     eventoAtual.DataInicio.Date.AddDays(-30) <= DateTime.Now.Date)
                 {
-                    var isDatailPage = masterPage.Detail.Navigation.NavigationStack.FirstOrDefault() as View.DetailPage;
-                    if (isDatailPage != null)
+                    var detailPage = masterPage.Detail.Navigation.NavigationStack.FirstOrDefault() as View.DetailPage;
+                    if (detailPage != null)
                     {
                         if (!string.IsNullOrEmpty(eventoAtual.cortitulos))
-                            isDatailPage.detailButton.BackgroundColor = Xamarin.Forms.Color.FromHex(eventoAtual.cortitulos);
+                            detailPage.detailButton.BackgroundColor = Xamarin.Forms.Color.FromHex(eventoAtual.cortitulos);
 
-                        DetailViewModel page = isDatailPage.BindingContext as DetailViewModel;
+                        DetailViewModel page = detailPage.BindingContext as DetailViewModel;
                         page.EventoAtual = eventoAtual;
                         page.HubService = HubService;
                         page.EventColor = eventoAtual.cortitulos;
@@ -272,10 +272,10 @@ namespace _TALLEMEX.ViewModels
                 }
                 else
                 {
-                    var isInformacoesPage = masterPage.Detail.Navigation.NavigationStack.FirstOrDefault() as View.InformacoesPage;
-                    if (isInformacoesPage != null)
+                    var informacoesPage = masterPage.Detail.Navigation.NavigationStack.FirstOrDefault() as View.InformacoesPage;
+                    if (informacoesPage != null)
                     {
-                        InformacoesViewModel page = isInformacoesPage.BindingContext as InformacoesViewModel;
+                        InformacoesViewModel page = informacoesPage.BindingContext as InformacoesViewModel;
                         page.EventoAtual = eventoAtual;
                         page.HubService = HubService;
                         page.EventColor = eventoAtual.cortitulos;
