@@ -139,9 +139,9 @@ namespace _TALLEMEX.ViewModels
         {
             if (!string.IsNullOrEmpty(code))
             {
-                if (Navigation.NavigationStack.Last() is DadosValidatorPage DadosValidatorPageI)
+                if (Navigation.NavigationStack.Last() is DadosValidatorPage dadosValidatorPage)
                 {
-                    IList<Xamarin.Forms.View> stackListLayout = ((StackLayout)DadosValidatorPageI.CodeEntrySMS1.Parent.Parent).Children;
+                    IList<Xamarin.Forms.View> stackListLayout = ((StackLayout)dadosValidatorPage.CodeEntrySMS1.Parent.Parent).Children;
 
                     int indexStackListLayoutPrime = stackListLayout.IndexOf(stackListLayout[numberNext]);
                     int indexStackListLayout = ((indexStackListLayoutPrime + 1) >= stackListLayout.Count) ? 0 : (indexStackListLayoutPrime + 1);
@@ -165,9 +165,9 @@ namespace _TALLEMEX.ViewModels
             {
                 if (numberNext > 0)
                 {
-                    if (Navigation.NavigationStack.Last() is LoginSMSPage LoginSMSPageI)
+                    if (Navigation.NavigationStack.Last() is LoginSMSPage loginSMSPage)
                     {
-                        IList<Xamarin.Forms.View> stackListLayout = ((StackLayout)LoginSMSPageI.CodeEntrySMS1.Parent.Parent).Children;
+                        IList<Xamarin.Forms.View> stackListLayout = ((StackLayout)loginSMSPage.CodeEntrySMS1.Parent.Parent).Children;
 
                         int indexStackListLayoutPrime = stackListLayout.IndexOf(stackListLayout[numberNext]);
                         int indexStackListLayout = ((indexStackListLayoutPrime - 1) >= stackListLayout.Count) ? 0 : (indexStackListLayoutPrime - 1);
