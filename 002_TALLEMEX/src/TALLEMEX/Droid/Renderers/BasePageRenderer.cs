@@ -48,9 +48,9 @@ namespace _TALLEMEX.Droid.Renderers
 
                 if (ToolbarStack != null && !isSetElementToolbar)
                 {
-                    var okk = Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack.FirstOrDefault();
+                    var firstPage = Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack.FirstOrDefault();
 
-                    if (okk is MainPage main)
+                    if (firstPage is MainPage main)
                     {
                         isSetElementToolbar = true;
 
