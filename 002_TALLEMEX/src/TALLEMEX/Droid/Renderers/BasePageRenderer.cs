@@ -147,10 +147,10 @@ namespace _TALLEMEX.Droid.Renderers
                         }
                     }
 
-                    var compareImgfin = false;
+                    var hasCustomVisitCardPage = false;
                     if (main.Detail.Navigation.NavigationStack.LastOrDefault() is CustomVisitCardPage customVisitCardPage)
                     {
-                        compareImgfin = main.Detail.Navigation.NavigationStack.Where(x => x.GetType() == typeof(CustomVisitCardPage)).Any();
+                        hasCustomVisitCardPage = main.Detail.Navigation.NavigationStack.Where(x => x.GetType() == typeof(CustomVisitCardPage)).Any();
                         if (ToolbarStack != null)
                         {
                             for (int i = ToolbarStack.ChildCount - 1; i >= 0; i--)
@@ -176,10 +176,10 @@ namespace _TALLEMEX.Droid.Renderers
                     }
                     if (main.Detail.Navigation.NavigationStack.LastOrDefault() is CustomVisitCardPage)
                     {
-                        compareImgfin = main.Detail.Navigation.NavigationStack.Where(x => x.GetType() == typeof(CustomVisitCardPage)).Any();
+                        hasCustomVisitCardPage = main.Detail.Navigation.NavigationStack.Where(x => x.GetType() == typeof(CustomVisitCardPage)).Any();
                         if (ToolbarStack != null)
                         {
-                            if (compareImgfin)
+                            if (hasCustomVisitCardPage)
                             {
                                 for (int i = 0; i <= ToolbarStack.ChildCount; i++)
                                 {
