@@ -113,17 +113,17 @@ namespace _TALLEMEX.ViewModels
 
                         var results = await HubService.GetReportGuestsAsync();
 
-                        string docminha = serviceBackup.SaveExcelFileGuestsReport(results, EventoAtual.nomeevento + "_ReportGuests.xlsx", EventoAtual);
+                        string reportPath = serviceBackup.SaveExcelFileGuestsReport(results, EventoAtual.nomeevento + "_ReportGuests.xlsx", EventoAtual);
                         
-                        MailingText3 = "Abrir arquivo: " + docminha.Split('/').LastOrDefault();
+                        MailingText3 = "Abrir arquivo: " + reportPath.Split('/').LastOrDefault();
 
                         Xamarin.Essentials.ExperimentalFeatures.Enable("ShareFileRequest_Experimental");
-                        var compartilharExportarRelatorio = Xamarin.Essentials.Share.RequestAsync(new ShareFileRequest { File = new Xamarin.Essentials.ShareFile(docminha) });
+                        var compartilharExportarRelatorio = Xamarin.Essentials.Share.RequestAsync(new ShareFileRequest { File = new Xamarin.Essentials.ShareFile(reportPath) });
                         await compartilharExportarRelatorio;
                         
                         if (compartilharExportarRelatorio.IsCompleted)
                         {
-                            var reportAction = new MailingCheckModel() { idEvent = EventoAtual.codigoevento, DownloadedMailing = true, DateDownload = DateTimeOffset.Now, path = docminha };
+                            var reportAction = new MailingCheckModel() { idEvent = EventoAtual.codigoevento, DownloadedMailing = true, DateDownload = DateTimeOffset.Now, path = reportPath };
                             serviceBackup.WriteLastBackup(reportAction, EventoAtual.codigoevento.ToString() + HubService.UserDetail.codigoconvidado.ToString());
 
                             MailingText1 = "É possivel realizar o download da planilha com dados dos participantes apenas uma vez por evento. Você realizou o download na data de " + reportAction.DateDownload.ToString("dd/MM/yyyy HH:mm p");
