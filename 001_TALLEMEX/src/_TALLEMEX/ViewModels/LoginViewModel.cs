@@ -378,7 +378,7 @@ namespace _TALLEMEX.ViewModels
                                             if (registerUser.codigoconvidado != 0)
                                             {
                                                 int numTest = 0;
-                                                bool intput = int.TryParse(result.Text.Replace("D", ""), out numTest);
+                                                bool isNumeric = int.TryParse(result.Text.Replace("D", ""), out numTest);
 
                                                 if (registerUser.evento != null)
                                                 { 
@@ -386,7 +386,7 @@ namespace _TALLEMEX.ViewModels
                                                     {
                                                         EventoAtual = registerUser.evento;
 
-                                                        if ((result.Text.ToUpper().Contains("D")) && (intput))
+                                                        if ((result.Text.ToUpper().Contains("D")) && (isNumeric))
                                                         {
                                                             if (await DisplayAlertApp("Aviso", "Você logou em ambiente de desenvolvimento. Este ambiente é feito para testes.", "OK", "Cancel"))
                                                                 MessagingCenter.Send(this, "userLogin", registerUser);
@@ -438,7 +438,7 @@ namespace _TALLEMEX.ViewModels
                                                     }
                                                     else
                                                     {
-                                                        if ((result.Text.ToUpper().Contains("D")) && (intput))
+                                                        if ((result.Text.ToUpper().Contains("D")) && (isNumeric))
                                                         {
                                                             if (await DisplayAlertApp("Aviso", "Você logou em ambiente de desenvolvimento. Este ambiente é feito para testes.", "OK", "Cancel"))
                                                                 MessagingCenter.Send(this, "userLogin", registerUser);
@@ -480,7 +480,7 @@ namespace _TALLEMEX.ViewModels
                                                 }
                                                 else
                                                 {
-                                                    if ((result.Text.ToUpper().Contains("D")) && (intput))
+                                                    if ((result.Text.ToUpper().Contains("D")) && (isNumeric))
                                                     {
                                                         if (await DisplayAlertApp("Aviso", "Você logou em ambiente de desenvolvimento. Este ambiente é feito para testes.", "OK", "Cancel"))
                                                             MessagingCenter.Send(this, "userLogin", registerUser);
