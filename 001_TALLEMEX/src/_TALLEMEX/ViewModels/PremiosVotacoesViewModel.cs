@@ -97,8 +97,8 @@ namespace _TALLEMEX.ViewModels
             if (user.CodigoUsuario > 0 && VotacoesLista?.Count() > 0)
             {
 
-                var listVotingIndigital = new List<Votacoes>(VotacoesLista);
-                foreach (var item in listVotingIndigital)
+                var votacoes = new List<Votacoes>(VotacoesLista);
+                foreach (var item in votacoes)
                 {
                     if (user.administracaoempresa == 47 && item.titulo != null && item.titulo.Contains("Gov"))
                     {
