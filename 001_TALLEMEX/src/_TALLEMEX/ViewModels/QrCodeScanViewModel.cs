@@ -824,21 +824,21 @@ namespace _TALLEMEX.ViewModels
             }
             InitCaptureButton = false;
             LoadingValues = true;
-            string idc = IdImage;
+            string idImage = IdImage;
             StandsModel patrocinadorresult = new StandsModel();
             foreach (StandsViewList item in StandsList)
             {
                 // A later match overwrites an earlier one; if nothing matches, the result stays a
                 // new, empty StandsModel.
-                if (item.Patrocinador1.img == idc)
+                if (item.Patrocinador1.img == idImage)
                 {
                     patrocinadorresult = item.Patrocinador1;
                 }
-                if (item.Patrocinador2.img == idc)
+                if (item.Patrocinador2.img == idImage)
                 {
                     patrocinadorresult = item.Patrocinador2;
                 }
-                if (item.Patrocinador3.img == idc)
+                if (item.Patrocinador3.img == idImage)
                 {
                     patrocinadorresult = item.Patrocinador3;
                 }
