@@ -315,15 +315,15 @@ namespace _TALLEMEX.ViewModels
 			{
                 scanPage = QrCodeControl.CaptureQRCODE(scanPage, " ");
 				scanPage.BackgroundColor = Color.Transparent;
-				var c = false;
+				var isScanPageOpen = false;
 				HubService.EventoAtual();
 
 				foreach (var p in Navigation.NavigationStack)
 				{
 					if (p.GetType() == typeof(CustomScanPage))
-						c = true;
+						isScanPageOpen = true;
 				}
-				if (!(initCapture) && !c)
+				if (!(initCapture) && !isScanPageOpen)
 				{
 					scanPage.zxing.OnScanResult += OnScanResult;
 					InitCaptureButton = true;
