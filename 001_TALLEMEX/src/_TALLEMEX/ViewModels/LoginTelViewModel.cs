@@ -32,11 +32,11 @@ namespace _TALLEMEX.ViewModels
             get => textoTelefone;
             set => SetProperty(ref textoTelefone, value);
         }
-        string phonrNumber;
+        string phoneNumber;
         public string PhoneNumber
         {
-            get => phonrNumber;
-            set => SetProperty(ref phonrNumber, value);
+            get => phoneNumber;
+            set => SetProperty(ref phoneNumber, value);
         }
 
         public ICommand CommandSendSMS { get; }
