@@ -72,7 +72,7 @@ namespace _TALLEMEX.UI.Menu
 
                     LabelButton = "Ensalamento".ToUpper(),
 
-                    CollorButton = (Color)Color.FromHex("#b4318b"),
+                    CollorButton = Color.FromHex("#b4318b"),
                     ImageButton = "ensalamento.svg",
                     typePage = (new EnsalamentoPage()).GetType()
                 },
@@ -91,7 +91,7 @@ namespace _TALLEMEX.UI.Menu
 
                     LabelButton = (TranslateString.TranslateText("Pesquisa de") + Environment.NewLine + TranslateString.TranslateText("Satisfação")).ToUpper(),
 
-                    CollorButton = (Color)Color.FromHex("#ed2152"),
+                    CollorButton = Color.FromHex("#ed2152"),
                     ImageButton = "pesquisa.svg",
                     typePage = (new SatisfacaoPage()).GetType()
                 },
@@ -108,7 +108,7 @@ namespace _TALLEMEX.UI.Menu
 
                     LabelButton = (TranslateString.TranslateText("Empresas") + Environment.NewLine + TranslateString.TranslateText("Parceiras")).ToUpper(),
 
-                    CollorButton = (Color)Color.FromHex("#e21b1b"),
+                    CollorButton = Color.FromHex("#e21b1b"),
                     ImageButton = "parceiras.svg",
                     typePage = (new EmpresasParceirasPage()).GetType()
                 },
@@ -128,7 +128,7 @@ namespace _TALLEMEX.UI.Menu
 
                     LabelButton = TranslateString.TranslateText("PARTICIPANTES"),
 
-                    CollorButton = (Color)Color.FromHex("#45cc3e"),
+                    CollorButton = Color.FromHex("#45cc3e"),
                     ImageButton = "participantes.svg",
                     typePage = (new ParticipantesAgrupadosPage()).GetType()
                 },
@@ -148,7 +148,7 @@ namespace _TALLEMEX.UI.Menu
 
                     LabelButton = (TranslateString.TranslateText("Hospedagem") + Environment.NewLine + TranslateString.TranslateText("&TRANSFER")).ToUpper(),
 
-                    CollorButton = (Color)Color.FromHex("#09c8fa"),
+                    CollorButton = Color.FromHex("#09c8fa"),
                     ImageButton = "hospedagem.svg",
                     typePage = (new HospedagemPage()).GetType()
                 },
@@ -168,7 +168,7 @@ namespace _TALLEMEX.UI.Menu
 
                     LabelButton = (TranslateString.TranslateText("Inscrição de") + Environment.NewLine + TranslateString.TranslateText("Atividades")).ToUpper(),
 
-                    CollorButton = (Color)Color.FromHex("#5856ff"),
+                    CollorButton = Color.FromHex("#5856ff"),
                     ImageButton = "atividades.svg",
                     typePage = (new AtividadePage()).GetType()
                 },
@@ -185,7 +185,7 @@ namespace _TALLEMEX.UI.Menu
 
                     LabelButton = (TranslateString.TranslateText("Notícias do") + Environment.NewLine + TranslateString.TranslateText("evento")).ToUpper(),
 
-                    CollorButton = (Color)Color.FromHex("#4cd77f"),
+                    CollorButton = Color.FromHex("#4cd77f"),
                     ImageButton = "noticias.svg",
                     typePage = (new NoticiasPage()).GetType()
                 },
@@ -202,7 +202,7 @@ namespace _TALLEMEX.UI.Menu
 
                     LabelButton = (TranslateString.TranslateText("Cases de") + Environment.NewLine + TranslateString.TranslateText("Sucesso")).ToUpper(),
 
-                    CollorButton = (Color)Color.FromHex("#007aff"),
+                    CollorButton = Color.FromHex("#007aff"),
                     ImageButton = "case.svg",
                     typePage = (new CasesSucessoPage()).GetType()
                 },
@@ -222,7 +222,7 @@ namespace _TALLEMEX.UI.Menu
 
                     LabelButton = (TranslateString.TranslateText("participantesrelatorio2")) + Environment.NewLine + (TranslateString.TranslateText("participantesrelatorio3")),
 
-                    CollorButton = (Color)Color.FromHex("#661F7C"),
+                    CollorButton = Color.FromHex("#661F7C"),
                     ImageButton = "relatorio.svg",
                     typePage = (new MailingPage()).GetType()
                 },
@@ -373,7 +373,7 @@ namespace _TALLEMEX.UI.Menu
                     }),
                     LabelButton = (TranslateString.TranslateText("Pesquisa de") + Environment.NewLine + TranslateString.TranslateText("Satisfação")).ToUpper(),
 
-                    CollorButton = (Color)Color.FromHex("#ed2152"),
+                    CollorButton = Color.FromHex("#ed2152"),
                     ImageButton = "pesquisa.svg",
                     typePage = (new SatisfacaoPage()).GetType()
                 },
@@ -389,7 +389,7 @@ namespace _TALLEMEX.UI.Menu
                     }),
                     LabelButton = (TranslateString.TranslateText("Hospedagem") + Environment.NewLine + TranslateString.TranslateText("&TRANSFER")).ToUpper(),
 
-                    CollorButton = (Color)Color.FromHex("#09c8fa"),
+                    CollorButton = Color.FromHex("#09c8fa"),
                     ImageButton = "hospedagem.svg",
                     typePage = (new HospedagemPage()).GetType()
                 },
@@ -406,7 +406,7 @@ namespace _TALLEMEX.UI.Menu
 
                     LabelButton = (TranslateString.TranslateText("Empresas") + Environment.NewLine + TranslateString.TranslateText("Parceiras")).ToUpper(),
 
-                    CollorButton = (Color)Color.FromHex("#e21b1b"),
+                    CollorButton = Color.FromHex("#e21b1b"),
                     ImageButton = "parceiras.svg",
                     typePage = (new EmpresasParceirasPage()).GetType()
                 },
@@ -423,7 +423,7 @@ namespace _TALLEMEX.UI.Menu
 
                     LabelButton = "PARTICIPANTES",
 
-                    CollorButton = (Color)Color.FromHex("#45cc3e"),
+                    CollorButton = Color.FromHex("#45cc3e"),
                     ImageButton = "participantes.svg",
                     typePage = (new ParticipantesAgrupadosPage()).GetType()
                 },
@@ -442,7 +442,7 @@ namespace _TALLEMEX.UI.Menu
 
                     LabelButton = ("QR" + Environment.NewLine  + "CODE").ToUpper(),
 
-                    CollorButton = (Color)Color.FromHex("#aa007a"),
+                    CollorButton = Color.FromHex("#aa007a"),
                     ImageButton = "qr_code_icon.svg",
                     typePage = (new QrCodeScanPage()).GetType()
                 },
@@ -459,7 +459,7 @@ namespace _TALLEMEX.UI.Menu
 
                     LabelButton = (TranslateString.TranslateText("Inscrição de") + Environment.NewLine + TranslateString.TranslateText("Atividades")).ToUpper(),
 
-                    CollorButton = (Color)Color.FromHex("#5856ff"),
+                    CollorButton = Color.FromHex("#5856ff"),
                     ImageButton = "atividades.svg",
                     typePage = (new AtividadePage()).GetType()
                 },
@@ -476,7 +476,7 @@ namespace _TALLEMEX.UI.Menu
 
                     LabelButton = (TranslateString.TranslateText("Cases de") + Environment.NewLine + TranslateString.TranslateText("Sucesso")).ToUpper(),
 
-                    CollorButton = (Color)Color.FromHex("#007aff"),
+                    CollorButton = Color.FromHex("#007aff"),
                     ImageButton = "case.svg",
                     typePage = (new CasesSucessoPage()).GetType()
                 },
@@ -494,7 +494,7 @@ namespace _TALLEMEX.UI.Menu
 
                     LabelButton = (TranslateString.TranslateText("Notícias do") + Environment.NewLine + TranslateString.TranslateText("evento")).ToUpper(),
 
-                    CollorButton = (Color)Color.FromHex("#4cd77f"),
+                    CollorButton = Color.FromHex("#4cd77f"),
                     ImageButton = "noticias.svg",
                     typePage = (new NoticiasPage()).GetType()
                 },
@@ -513,7 +513,7 @@ namespace _TALLEMEX.UI.Menu
 
                     LabelButton = (TranslateString.TranslateText("Prêmios e") + " " + Environment.NewLine + TranslateString.TranslateText("Votações")).ToUpper(),
 
-                    CollorButton = (Color)Color.FromHex("#d89827"),
+                    CollorButton = Color.FromHex("#d89827"),
                     ImageButton = "votacoes.svg",
                     typePage = (new PremiosVotacoesPage()).GetType()
                 },
@@ -529,7 +529,7 @@ namespace _TALLEMEX.UI.Menu
                     }),
                     LabelButton = ("QR" + Environment.NewLine  + "CODE").ToUpper(),
 
-                    CollorButton = (Color)Color.FromHex("#aa007a"),
+                    CollorButton = Color.FromHex("#aa007a"),
                     ImageButton = "qr_code_icon.svg",
                     typePage = (new QrCodeScanPage()).GetType()
                 }
@@ -693,7 +693,7 @@ namespace _TALLEMEX.UI.Menu
                     }),
                     LabelButton = ("Pesquisa de" + Environment.NewLine + "Satisfação").ToUpper(),
 
-                    CollorButton = (Color)Color.FromHex("#ed2152"),
+                    CollorButton = Color.FromHex("#ed2152"),
                     ImageButton = "pesquisa.svg",
                     typePage = (new SatisfacaoPage()).GetType()
                 },
@@ -711,7 +711,7 @@ namespace _TALLEMEX.UI.Menu
 
                     LabelButton = ("Inscrição de" + Environment.NewLine + "Atividades").ToUpper(),
 
-                    CollorButton = (Color)Color.FromHex("#5856ff"),
+                    CollorButton = Color.FromHex("#5856ff"),
                     ImageButton = "atividades.svg",
                     typePage = (new AtividadePage()).GetType()
                 },
@@ -838,7 +838,7 @@ namespace _TALLEMEX.UI.Menu
 
                 LabelButton = (TranslateString.TranslateText("Prêmios e") + " " + Environment.NewLine + TranslateString.TranslateText("Votações")).ToUpper(),
 
-                CollorButton = (Color)Color.FromHex("#d89827"),
+                CollorButton = Color.FromHex("#d89827"),
                 ImageButton = "votacoes.svg",
                 typePage = (new PremiosVotacoesPage()).GetType()
             });
@@ -859,7 +859,7 @@ namespace _TALLEMEX.UI.Menu
 
                 LabelButton = (TranslateString.TranslateText("PARTICIPANTES")),
 
-                CollorButton = (Color)Color.FromHex("#45cc3e"),
+                CollorButton = Color.FromHex("#45cc3e"),
                 ImageButton = "participantes.svg",
                 typePage = (new ParticipantesPage()).GetType()
             });
@@ -879,7 +879,7 @@ namespace _TALLEMEX.UI.Menu
 
                 LabelButton = (TranslateString.TranslateText("Pesquisa de Satisfação")).ToUpper(),
 
-                CollorButton = (Color)Color.FromHex("#ed2152"),
+                CollorButton = Color.FromHex("#ed2152"),
                 ImageButton = "pesquisa.svg",
                 typePage = (new SatisfacaoPage()).GetType()
             });
@@ -897,7 +897,7 @@ namespace _TALLEMEX.UI.Menu
 
                 LabelButton = (TranslateString.TranslateText("Notícias do") + Environment.NewLine + TranslateString.TranslateText("evento")).ToUpper(),
 
-                CollorButton = (Color)Color.FromHex("#4cd77f"),
+                CollorButton = Color.FromHex("#4cd77f"),
                 ImageButton = "noticias.svg",
                 typePage = (new NoticiasPage()).GetType()
             });
@@ -915,7 +915,7 @@ namespace _TALLEMEX.UI.Menu
 
                 LabelButton = (TranslateString.TranslateText("Empresas") + Environment.NewLine + TranslateString.TranslateText("Parceiras")).ToUpper(),
 
-                CollorButton = (Color)Color.FromHex("#e21b1b"),
+                CollorButton = Color.FromHex("#e21b1b"),
                 ImageButton = "parceiras.svg",
                 typePage = (new EmpresasParceirasPage()).GetType()
             });
@@ -1001,7 +1001,7 @@ namespace _TALLEMEX.UI.Menu
                 LabelButton = TranslateString.TranslateText("Ensalamento").ToUpper(),
 
 
-                CollorButton = (Color)Color.FromHex("#b4318b"),
+                CollorButton = Color.FromHex("#b4318b"),
                 ImageButton = "ensalamento.svg",
                 typePage = (new EnsalamentoPage()).GetType()
             });
@@ -1020,7 +1020,7 @@ namespace _TALLEMEX.UI.Menu
 
                 LabelButton = TranslateString.TranslateText("PARTICIPANTES"),
 
-                CollorButton = (Color)Color.FromHex("#45cc3e"),
+                CollorButton = Color.FromHex("#45cc3e"),
                 ImageButton = "participantes.svg",
                 typePage = (new ParticipantesPage()).GetType()
             });
@@ -1038,7 +1038,7 @@ namespace _TALLEMEX.UI.Menu
 
                 LabelButton = (TranslateString.TranslateText("Prêmios e") + " " + Environment.NewLine + TranslateString.TranslateText("Votações")).ToUpper(),
 
-                CollorButton = (Color)Color.FromHex("#d89827"),
+                CollorButton = Color.FromHex("#d89827"),
                 ImageButton = "votacoes.svg",
                 typePage = (new PremiosVotacoesPage()).GetType()
             });
@@ -1056,7 +1056,7 @@ namespace _TALLEMEX.UI.Menu
                    }),
                 LabelButton = (TranslateString.TranslateText("Pesquisa de Satisfação")).ToUpper(),
 
-                CollorButton = (Color)Color.FromHex("#ed2152"),
+                CollorButton = Color.FromHex("#ed2152"),
                 ImageButton = "pesquisa.svg",
                 typePage = (new SatisfacaoPage()).GetType()
             });
@@ -1073,7 +1073,7 @@ namespace _TALLEMEX.UI.Menu
                       }),
 
                 LabelButton = (TranslateString.TranslateText("Notícias do") + Environment.NewLine + TranslateString.TranslateText("evento")).ToUpper(),
-                CollorButton = (Color)Color.FromHex("#4cd77f"),
+                CollorButton = Color.FromHex("#4cd77f"),
                 ImageButton = "noticias.svg",
                 typePage = (new NoticiasPage()).GetType()
             });
@@ -1091,7 +1091,7 @@ namespace _TALLEMEX.UI.Menu
 
                 LabelButton = (TranslateString.TranslateText("Empresas") + Environment.NewLine + TranslateString.TranslateText("Parceiras")).ToUpper(),
 
-                CollorButton = (Color)Color.FromHex("#e21b1b"),
+                CollorButton = Color.FromHex("#e21b1b"),
                 ImageButton = "parceiras.svg",
                 typePage = (new EmpresasParceirasPage()).GetType()
             });
@@ -1111,7 +1111,7 @@ namespace _TALLEMEX.UI.Menu
 
                 LabelButton = (TranslateString.TranslateText("participantesrelatorio2")) + Environment.NewLine + (TranslateString.TranslateText("participantesrelatorio3")),
 
-                CollorButton = (Color)Color.FromHex("#661F7C"),
+                CollorButton = Color.FromHex("#661F7C"),
                 ImageButton = "relatorio.svg",
                 typePage = (new MailingPage()).GetType()
             });
@@ -1195,7 +1195,7 @@ namespace _TALLEMEX.UI.Menu
 
                 LabelButton = ("PARTICIPANTES"),
 
-                CollorButton = (Color)Color.FromHex("#45cc3e"),
+                CollorButton = Color.FromHex("#45cc3e"),
                 ImageButton = "participantes.svg",
                 typePage = (new ParticipantesPage()).GetType()
             };
@@ -1213,7 +1213,7 @@ namespace _TALLEMEX.UI.Menu
 
                 LabelButton = ("Pesquisa de Satisfação").ToUpper(),
 
-                CollorButton = (Color)Color.FromHex("#ed2152"),
+                CollorButton = Color.FromHex("#ed2152"),
                 ImageButton = "pesquisa.svg",
                 typePage = (new SatisfacaoPage()).GetType()
             };
@@ -1239,7 +1239,7 @@ namespace _TALLEMEX.UI.Menu
 
                     LabelButton = (TranslateString.TranslateText("participantesrelatorio2")) + Environment.NewLine + (TranslateString.TranslateText("participantesrelatorio3")),
 
-                    CollorButton = (Color)Color.FromHex("#661F7C"),
+                    CollorButton = Color.FromHex("#661F7C"),
                     ImageButton = "relatorio.svg",
                     typePage = (new MailingPage()).GetType()
                 });
@@ -1262,7 +1262,7 @@ namespace _TALLEMEX.UI.Menu
                         }),
                     LabelButton = ("QR" + Environment.NewLine + "CODE").ToUpper(),
 
-                    CollorButton = (Color)Color.FromHex("#aa007a"),
+                    CollorButton = Color.FromHex("#aa007a"),
                     ImageButton = "qr_code_icon.svg",
                     typePage = (new QrCodeScanPage()).GetType()
                 });
@@ -1346,7 +1346,7 @@ namespace _TALLEMEX.UI.Menu
                         }),
                     LabelButton = (TranslateString.TranslateText("Network")+ Environment.NewLine + TranslateString.TranslateText("Point")).ToUpper(),
 
-                    CollorButton = (Color)Color.FromHex("#ff9500"),
+                    CollorButton = Color.FromHex("#ff9500"),
                     ImageButton = "netwpoint.svg",
                     typePage = (new StandsPage()).GetType()
                 },
@@ -1365,7 +1365,7 @@ namespace _TALLEMEX.UI.Menu
 
                     LabelButton = (TranslateString.TranslateText("Notícias do") + Environment.NewLine + TranslateString.TranslateText("evento")).ToUpper(),
 
-                    CollorButton = (Color)Color.FromHex("#4cd77f"),
+                    CollorButton = Color.FromHex("#4cd77f"),
                     ImageButton = "noticias.svg",
                     typePage = (new NoticiasPage()).GetType()
                 },
@@ -1383,7 +1383,7 @@ namespace _TALLEMEX.UI.Menu
 
                     LabelButton = (TranslateString.TranslateText("Empresas") + Environment.NewLine + TranslateString.TranslateText("Parceiras")).ToUpper(),
 
-                    CollorButton = (Color)Color.FromHex("#e21b1b"),
+                    CollorButton = Color.FromHex("#e21b1b"),
                     ImageButton = "parceiras.svg",
                     typePage = (new EmpresasParceirasPage()).GetType()
                 },
@@ -1403,7 +1403,7 @@ namespace _TALLEMEX.UI.Menu
 
                    LabelButton = TranslateString.TranslateText("PARTICIPANTES"),
 
-                   CollorButton = (Color)Color.FromHex("#45cc3e"),
+                   CollorButton = Color.FromHex("#45cc3e"),
                    ImageButton = "participantes.svg",
                    typePage = (new ParticipantesAgrupadosPage()).GetType()
                },
@@ -1421,7 +1421,7 @@ namespace _TALLEMEX.UI.Menu
 
                    LabelButton = (TranslateString.TranslateText("Cases de") + Environment.NewLine + TranslateString.TranslateText("Sucesso")).ToUpper(),
 
-                   CollorButton = (Color)Color.FromHex("#007aff"),
+                   CollorButton = Color.FromHex("#007aff"),
                    ImageButton = "case.svg",
                    typePage = (new CasesSucessoPage()).GetType()
                },
@@ -1439,7 +1439,7 @@ namespace _TALLEMEX.UI.Menu
 
                    LabelButton = (TranslateString.TranslateText("Inscrição de") + Environment.NewLine + TranslateString.TranslateText("Atividades")).ToUpper(),
 
-                   CollorButton = (Color)Color.FromHex("#5856ff"),
+                   CollorButton = Color.FromHex("#5856ff"),
                    ImageButton = "atividades.svg",
                    typePage = (new AtividadePage()).GetType()
                },
@@ -1457,7 +1457,7 @@ namespace _TALLEMEX.UI.Menu
 
                    LabelButton = (TranslateString.TranslateText("Hospedagem") + Environment.NewLine + TranslateString.TranslateText("&TRANSFER")).ToUpper(),
 
-                   CollorButton = (Color)Color.FromHex("#09c8fa"),
+                   CollorButton = Color.FromHex("#09c8fa"),
                    ImageButton = "hospedagem.svg",
                    typePage = (new HospedagemPage()).GetType()
                },
@@ -1474,7 +1474,7 @@ namespace _TALLEMEX.UI.Menu
                         }),
                     LabelButton = (TranslateString.TranslateText("Pesquisa de") + Environment.NewLine + TranslateString.TranslateText("Satisfação")).ToUpper(),
 
-                    CollorButton = (Color)Color.FromHex("#ed2152"),
+                    CollorButton = Color.FromHex("#ed2152"),
                     ImageButton = "pesquisa.svg",
                     typePage = (new SatisfacaoPage()).GetType()
                 },
@@ -1492,7 +1492,7 @@ namespace _TALLEMEX.UI.Menu
 
                     LabelButton = (TranslateString.TranslateText("Prêmios e") + Environment.NewLine + TranslateString.TranslateText("Votações")).ToUpper(),
 
-                    CollorButton = (Color)Color.FromHex("#d89827"),
+                    CollorButton = Color.FromHex("#d89827"),
                     ImageButton = "votacoes.svg",
                     typePage = (new PremiosVotacoesPage()).GetType()
                 },
@@ -1510,7 +1510,7 @@ namespace _TALLEMEX.UI.Menu
 
                     LabelButton = (TranslateString.TranslateText("participantesrelatorio2")) + Environment.NewLine + (TranslateString.TranslateText("participantesrelatorio3")),
 
-                    CollorButton = (Color)Color.FromHex("#661F7C"),
+                    CollorButton = Color.FromHex("#661F7C"),
                     ImageButton = "relatorio.svg",
                     typePage = (new MailingPage()).GetType()
                 },
