@@ -92,7 +92,7 @@ namespace _TALLEMEX.View
 
             if (toolbaritems != null)
             {
-                var cleckk = UpdateIconBadgeNotificacao(toolbaritems);
+                UpdateIconBadgeNotificacao(toolbaritems);
             }
 
             if (toolbaritemsMSG != null)
