@@ -382,7 +382,7 @@ namespace _TALLEMEX.Droid.Renderers
 
                         if (notificationToolbarItem != null)
                         {
-                            var countBadge = UpdateIconBadgeNotificacao(notificationToolbarItem, page);
+                            UpdateIconBadgeNotificacao(notificationToolbarItem, page);
                         }
                         if (messageToolbarItem != null)
                         {
@@ -397,7 +397,7 @@ namespace _TALLEMEX.Droid.Renderers
 
                         if (notificationToolbarItem != null)
                         {
-                            var countBadge = UpdateIconBadgeNotificacao(notificationToolbarItem, page);
+                            UpdateIconBadgeNotificacao(notificationToolbarItem, page);
                         }
 
                         if (messageToolbarItem != null)
