@@ -21,8 +21,7 @@ namespace _TALLEMEX.View
 
         async void TapGestureRecognizer_BindingContextChanged(object sender, EventArgs e)
         {
-            FFImageLoading.Forms.CachedImage cached = new FFImageLoading.Forms.CachedImage();
-            cached = (FFImageLoading.Forms.CachedImage)sender;
+            var cached = (FFImageLoading.Forms.CachedImage)sender;
             var uri = cached.Source?.GetValue(UriImageSource.UriProperty);
             ViewModel.IdImage = uri?.ToString();
             await cached.ScaleTo(0.9, 50, Easing.Linear);

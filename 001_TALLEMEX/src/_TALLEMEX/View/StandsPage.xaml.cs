@@ -20,8 +20,7 @@ namespace _TALLEMEX.View
 
         async void TapGestureRecognizer_BindingContextChanged(object sender, EventArgs e)
         {
-            var cached = new FFImageLoading.Forms.CachedImage();
-            cached = (FFImageLoading.Forms.CachedImage)sender;
+            var cached = (FFImageLoading.Forms.CachedImage)sender;
             
             var value=cached.Source?.GetValue(UriImageSource.UriProperty);
             ViewModel.IdImage = value.ToString();
