@@ -171,8 +171,6 @@ namespace _TALLEMEX.ViewModels
 
                         var response = await this.HubService.PostUserSMS(PhoneNumber);
 
-                        DadosPessoais dadosPessoais = response.dados;
-
                         CodeResult = response.codigo.ToString();
                     }
                 }
@@ -210,7 +208,6 @@ namespace _TALLEMEX.ViewModels
                     int newIndex = ((currentIndex + 1) >= collectionLayout.Count)
                         ? 0 : (currentIndex + 1);
 
-                    Xamarin.Forms.View currentView = collectionLayout[currentIndex];
                     Xamarin.Forms.View newView = collectionLayout.ElementAt(newIndex);
 
                     if (newIndex == 1)
@@ -249,7 +246,6 @@ namespace _TALLEMEX.ViewModels
                         int newIndex = ((currentIndex - 1) >= collectionLayout.Count)
                             ? 0 : (currentIndex - 1);
 
-                        Xamarin.Forms.View currentView = collectionLayout[currentIndex];
                         Xamarin.Forms.View newView = collectionLayout.ElementAt(newIndex);
 
                         if (newIndex == 1)
