@@ -146,7 +146,6 @@ namespace _TALLEMEX.ViewModels
                     int indexStackListLayoutPrime = stackListLayout.IndexOf(stackListLayout[numberNext]);
                     int indexStackListLayout = ((indexStackListLayoutPrime + 1) >= stackListLayout.Count) ? 0 : (indexStackListLayoutPrime + 1);
 
-                    Xamarin.Forms.View viewStackListLayoutDescription = stackListLayout[indexStackListLayoutPrime];
                     Xamarin.Forms.View viewStackListLayout = stackListLayout.ElementAt(indexStackListLayout);
 
                     if (indexStackListLayout == 1)
@@ -172,7 +171,6 @@ namespace _TALLEMEX.ViewModels
                         int indexStackListLayoutPrime = stackListLayout.IndexOf(stackListLayout[numberNext]);
                         int indexStackListLayout = ((indexStackListLayoutPrime - 1) >= stackListLayout.Count) ? 0 : (indexStackListLayoutPrime - 1);
 
-                        Xamarin.Forms.View viewStackListLayoutDescription = stackListLayout[indexStackListLayoutPrime];
                         Xamarin.Forms.View viewStackListLayout = stackListLayout.ElementAt(indexStackListLayout);
 
                         if (indexStackListLayout == 1)
