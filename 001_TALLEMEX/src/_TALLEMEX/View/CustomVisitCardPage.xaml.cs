@@ -51,7 +51,6 @@ namespace _TALLEMEX.View
 
             await ViewModel.LoadAsync();
 
-            var first = Application.Current.MainPage?.Navigation;
             if (Navigation != null)
             {
                 if (Navigation.NavigationStack.Count() > 0)
