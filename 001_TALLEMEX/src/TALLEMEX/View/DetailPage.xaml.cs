@@ -34,7 +34,7 @@ namespace _TALLEMEX.View
             {
                 try
                 {
-                    double imageRatio = ((SuccessEventArgs)e).ImageInformation.OriginalWidth / (double)((SuccessEventArgs)e).ImageInformation.OriginalHeight;
+                    double imageRatio = e.ImageInformation.OriginalWidth / (double)e.ImageInformation.OriginalHeight;
                     logoTema.HeightRequest = ((App.ScreenWidth - 10) / imageRatio);
                 }
                 catch
