@@ -16,7 +16,7 @@ namespace _TALLEMEX.View
 
             imagemNoticia.Success += (sender, e) =>
             {
-                var height = (double)e.ImageInformation.OriginalWidth / (double)e.ImageInformation.OriginalHeight;
+                var height = (double)e.ImageInformation.OriginalWidth / e.ImageInformation.OriginalHeight;
                 imagemNoticia.HeightRequest = App.ScreenWidth / height;
             };
         }
