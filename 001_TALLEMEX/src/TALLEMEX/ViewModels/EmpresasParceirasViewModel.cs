@@ -176,7 +176,7 @@ namespace _TALLEMEX.ViewModels
                                 HeightRequest = width,
                                 WidthRequest = width,
                                 BitmapOptimizations = true,
-                                Source = (string)patrocinador.logo,
+                                Source = patrocinador.logo,
                                 LoadingPlaceholder = (ImageSource)("generica.png"),
                                 ErrorPlaceholder = (ImageSource)("generica.png"),
                                 Transformations = new List<FFImageLoading.Work.ITransformation>
