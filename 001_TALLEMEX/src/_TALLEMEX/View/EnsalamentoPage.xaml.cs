@@ -43,7 +43,7 @@ namespace _TALLEMEX.View
             if (ensalamentoListView.SelectedItem == null || Device.RuntimePlatform == Device.Android)
                 base.OnAppearing();
 
-            ((ListView)ensalamentoListView).SelectedItem = null;
+            ensalamentoListView.SelectedItem = null;
         }
     }
 }
