@@ -200,7 +200,7 @@ namespace _TALLEMEX.ViewModels
                 {
                     var loginLayout = codePage.CodeEntrySMS1.Parent.Parent as StackLayout;
 
-                    var collectionLayout = loginLayout.Children as IList<Xamarin.Forms.View>;
+                    var collectionLayout = loginLayout.Children;
 
                     int currentIndex = collectionLayout
                         .IndexOf(collectionLayout[numberNext]);
@@ -238,7 +238,7 @@ namespace _TALLEMEX.ViewModels
                     {
                         var loginLayout = codePage.CodeEntrySMS1.Parent.Parent as StackLayout;
 
-                        var collectionLayout = loginLayout.Children as IList<Xamarin.Forms.View>;
+                        var collectionLayout = loginLayout.Children;
 
                         int currentIndex = collectionLayout
                             .IndexOf(collectionLayout[numberNext]);
