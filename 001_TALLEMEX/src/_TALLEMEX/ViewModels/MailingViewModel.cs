@@ -160,7 +160,7 @@ namespace _TALLEMEX.ViewModels
                     backupMailing.DownloadedMailing = false;
                 }
 
-                if ((bool)backupMailing.DownloadedMailing)
+                if (backupMailing.DownloadedMailing)
                 {
                     MailingText1 = TranslateString.TranslateText("É possivel realizar o download da planilha com dados dos participantes apenas uma vez por evento. Você realizou o download na data de " + backupMailing.DateDownload.ToString("dd/MM/yyyy HH:mm"));
                     MailingDisponivel = false;
