@@ -426,10 +426,10 @@ namespace _TALLEMEX.ViewModels
             }
             // The goal is 70% of the total rounded up: for example, 11 stands give ceil(7.7)
             // = 8. For codes 742 and 743 it is 25% of 24, which is 6.
-            int goal = (int)Math.Ceiling((double)countTotalStands * 0.7);
+            int goal = (int)Math.Ceiling(countTotalStands * 0.7);
             if (EventoAtual.codigoevento == 742 || EventoAtual.codigoevento == 743)
             {
-                goal = (int)Math.Ceiling((double)countTotalStands * 0.25);
+                goal = (int)Math.Ceiling(countTotalStands * 0.25);
             }
             serviceBackup.ReadLastBackup<DadosPessoais>();
             float lineSize = 0f;
@@ -900,7 +900,7 @@ namespace _TALLEMEX.ViewModels
             {
                 countTotalStandStands = 24;
             }
-            string totalMinimo = Math.Ceiling((double)countTotalStandStands * 0.7).ToString();
+            string totalMinimo = Math.Ceiling(countTotalStandStands * 0.7).ToString();
             if (totalMinimo == "0")
             {
                 totalMinimo = "70%";
@@ -908,7 +908,7 @@ namespace _TALLEMEX.ViewModels
             // For codes 742 and 743 the 25% goal replaces the 70% one; 24 stands give 6.
             if (EventoAtual.codigoevento == 742 || EventoAtual.codigoevento == 743)
             {
-                totalMinimo = Math.Ceiling((double)countTotalStandStands * 0.25).ToString();
+                totalMinimo = Math.Ceiling(countTotalStandStands * 0.25).ToString();
             }
             await DisplayAlertApp("Informações", "Para este evento você precisa escanear pelo menos " + totalMinimo + " das empresas no 4Interacting Múltiplo para retirar o seu brinde!", "OK");
         }
