@@ -269,7 +269,7 @@ namespace _TALLEMEX.Droid.Renderers
                                 main.IsPresented = true;
                             };
 
-                            ((Android.Views.View)ToolbarStack).Parent.BringChildToFront(imageView);
+                            ToolbarStack.Parent.BringChildToFront(imageView);
                             ToolbarStack.AddView(imageView, ToolbarStack.LayoutParameters);
                         }
                     }
