@@ -113,11 +113,11 @@ namespace Xamarin.Forms.Platform.Android
                     break;
                 case Button button:
                     list.Add(new Item { Kind = "button", Text = button.Text ?? ImageName(button.ImageSource), Target = button,
-                        OnTap = button.IsEnabled ? ((IButtonController)button).SendClicked : (Action)null });
+                        OnTap = button.IsEnabled ? ((IButtonController)button).SendClicked : null });
                     break;
                 case ImageButton imageButton:
                     list.Add(new Item { Kind = "button", Text = ImageName(imageButton.Source), Target = imageButton,
-                        OnTap = imageButton.IsEnabled ? ((IButtonController)imageButton).SendClicked : (Action)null });
+                        OnTap = imageButton.IsEnabled ? ((IButtonController)imageButton).SendClicked : null });
                     break;
                 case Switch sw:
                     list.Add(new Item { Kind = "switch", Text = sw.IsToggled ? "on" : "off", Target = sw, OnTap = () => sw.IsToggled = !sw.IsToggled });
@@ -226,7 +226,7 @@ namespace Xamarin.Forms.Platform.Android
                 var inner = new List<Item>();
                 Walk(content, inner);
                 list.Add(new Item { Kind = "row", Target = data, Text = string.Join(" · ", inner.Where(i => !i.CanTap && !i.CanType).Select(i => i.Text)),
-                    OnTap = view is SelectableItemsView s && s.SelectionMode != SelectionMode.None ? () => s.SelectedItem = data : (Action)null });
+                    OnTap = view is SelectableItemsView s && s.SelectionMode != SelectionMode.None ? () => s.SelectedItem = data : null });
                 list.AddRange(inner.Where(i => i.CanTap || i.CanType));
             }
         }

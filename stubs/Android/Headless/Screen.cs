@@ -23,7 +23,7 @@ namespace Xamarin.Forms.Platform.Android
         /// (or yes/ok), an action sheet the button text, a prompt the text (null when cancelled).</summary>
         public void Answer(string text)
         {
-            if (Kind == "alert") Answer((object)(string.Equals(text, Accept, StringComparison.OrdinalIgnoreCase) || text is "yes" or "ok" or "true"));
+            if (Kind == "alert") Answer(string.Equals(text, Accept, StringComparison.OrdinalIgnoreCase) || text is "yes" or "ok" or "true");
             else if (Kind == "sheet") Answer((object)(new[] { Destruction, Cancel }.Concat(Buttons).FirstOrDefault(b => string.Equals(b, text, StringComparison.OrdinalIgnoreCase)) ?? text));
             else Answer((object)(string.Equals(text, Cancel, StringComparison.OrdinalIgnoreCase) ? null : text));
         }
