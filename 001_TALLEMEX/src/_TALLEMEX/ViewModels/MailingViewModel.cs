@@ -117,7 +117,7 @@ namespace _TALLEMEX.ViewModels
                         
                         MailingText3 = "Abrir arquivo: " + reportPath.Split('/').LastOrDefault();
 
-                        Xamarin.Essentials.ExperimentalFeatures.Enable("ShareFileRequest_Experimental");
+                        Xamarin.Essentials.ExperimentalFeatures.Enable(Xamarin.Essentials.ExperimentalFeatures.ShareFileRequest);
                         var compartilharExportarRelatorio = Xamarin.Essentials.Share.RequestAsync(new ShareFileRequest { File = new Xamarin.Essentials.ShareFile(reportPath) });
                         await compartilharExportarRelatorio;
                         

@@ -176,7 +176,7 @@ namespace _TALLEMEX.ViewModels
                     if (status == PermissionStatus.Granted)
                     {
                         var filePath = serviceBackup.SaveExcelFileGuests(ParticipantesBackup, $"{TranslateString.TranslateText("Participantes")}_{EventoAtual.nomeevento.Replace(" ", "_")}.xlsx");
-                        ExperimentalFeatures.Enable("ShareFileRequest_Experimental");
+                        ExperimentalFeatures.Enable(ExperimentalFeatures.ShareFileRequest);
                         await Share.RequestAsync(new ShareFileRequest
                         {
                             File = new ShareFile(filePath)

@@ -67,7 +67,7 @@ namespace _TALLEMEX.ViewModels
                         if (pdfByteArray != null)
                         {
                             var filePath = serviceBackup.SaveFile(pdfByteArray, Path.GetFileName(pdfUrl));
-                            ExperimentalFeatures.Enable("ShareFileRequest_Experimental");
+                            ExperimentalFeatures.Enable(ExperimentalFeatures.ShareFileRequest);
                             await Xamarin.Essentials.Share.RequestAsync(new ShareFileRequest
                             {
                                 File = new ShareFile(filePath)
