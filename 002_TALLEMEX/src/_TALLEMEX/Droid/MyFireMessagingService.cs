@@ -101,7 +101,7 @@ namespace _TALLEMEX.Droid
                                    .SetSmallIcon(_TALLEMEX.Droid.Resource.Drawable.ic_noticon)
                                    .SetColor((int)global::Android.Graphics.Color.DarkSeaGreen)
                                    .SetContentIntent(pendingIntent)
-                                   .SetChannelId("br.com.fenbeLiaMSG.app")
+                                   .SetChannelId(Constants.MSG_CHANNEL)
                                    .SetPriority(NotificationCompat.PriorityHigh)
                                    .SetDefaults((int)(NotificationDefaults.Sound | NotificationDefaults.Vibrate))
                                    .SetAutoCancel(false);
@@ -116,7 +116,7 @@ namespace _TALLEMEX.Droid
                     bigTextStyleMsg.SetSummaryText(TituloMensagem);
                     notificationBuilder.SetStyle(bigTextStyleMsg);
                     NotificationImportance importance = NotificationImportance.High;
-                    var notificationChannel = new NotificationChannel("br.com.fenbeLiaMSG.app", "4", importance);
+                    var notificationChannel = new NotificationChannel(Constants.MSG_CHANNEL, "4", importance);
                     notificationChannel.EnableVibration(true);
                     notificationChannel.LockscreenVisibility = NotificationVisibility.Public;
                     notificationManager.CreateNotificationChannel(notificationChannel);
@@ -218,7 +218,7 @@ namespace _TALLEMEX.Droid
                                    .SetContentTitle(titulo)
                                    .SetContentText(SubMensagem)
                                    .SetContentIntent(pendingIntent)
-                                   .SetChannelId("br.com.fenbeLiaNotify.app")
+                                   .SetChannelId(Constants.NOTIFICATION_CHANNEL)
                                    .SetPriority(NotificationCompat.PriorityHigh)
                                    .SetDefaults((int)(NotificationDefaults.Sound | NotificationDefaults.Vibrate))
                                    .SetAutoCancel(false);
@@ -238,7 +238,7 @@ namespace _TALLEMEX.Droid
 
                     NotificationImportance importance = NotificationImportance.High;
 
-                    var notificationChannel = new NotificationChannel("br.com.fenbeLiaNotify.app", "4", importance);
+                    var notificationChannel = new NotificationChannel(Constants.NOTIFICATION_CHANNEL, "4", importance);
                     notificationChannel.EnableVibration(true);
                     notificationChannel.LockscreenVisibility = NotificationVisibility.Public;
                     notificationManager.CreateNotificationChannel(notificationChannel);
