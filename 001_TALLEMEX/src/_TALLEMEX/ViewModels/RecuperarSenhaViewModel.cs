@@ -62,6 +62,8 @@ namespace _TALLEMEX.ViewModels
             }
         }
 
+        private Color avisoCor;
+
         public Color AvisoCor
         {
             get
