@@ -824,21 +824,20 @@ namespace _TALLEMEX.ViewModels
             }
             InitCaptureButton = false;
             LoadingValues = true;
-            string idImage = IdImage;
             StandsModel patrocinadorresult = new StandsModel();
             foreach (StandsViewList item in StandsList)
             {
                 // A later match overwrites an earlier one; if nothing matches, the result stays a
                 // new, empty StandsModel.
-                if (item.Patrocinador1.img == idImage)
+                if (item.Patrocinador1.img == IdImage)
                 {
                     patrocinadorresult = item.Patrocinador1;
                 }
-                if (item.Patrocinador2.img == idImage)
+                if (item.Patrocinador2.img == IdImage)
                 {
                     patrocinadorresult = item.Patrocinador2;
                 }
-                if (item.Patrocinador3.img == idImage)
+                if (item.Patrocinador3.img == IdImage)
                 {
                     patrocinadorresult = item.Patrocinador3;
                 }
