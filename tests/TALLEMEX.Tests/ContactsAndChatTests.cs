@@ -10,9 +10,9 @@ using Xunit;
 
 namespace TALLEMEX.Tests
 {
-    // Jobs 50-56 (issue 11): contacts, card requests and chat, from the start through MainActivity against the server stand-in.
+    // Contacts, card requests and chat, from the start through MainActivity against the server stand-in.
     // Bruno (502) and Carla (503) are contacts with one unread message from Carla.
-    public class Jobs11Tests
+    public class ContactsAndChatTests
     {
 
         static Phone SignIn(string email, string senha, Phone phone = null)
@@ -49,7 +49,7 @@ namespace TALLEMEX.Tests
             Task.Run(async () => (await new ContatoDatabaseHelper<ContatoDatabaseContext>().GetContatosAsync(codigousuario)).SelectMany(c => c.Mensagens).ToList()).GetAwaiter().GetResult();
 
         [Fact]
-        public void Job50_ContactsListAndSearch()
+        public void ContactsListAndSearch()
         {
             using (var phone = SignIn("bruno.lima@tallemex.test", "bruno123"))
             {
@@ -62,7 +62,7 @@ namespace TALLEMEX.Tests
         }
 
         [Fact]
-        public void Job51_ExportsContactsToExcel()
+        public void ExportsContactsToExcel()
         {
             using (var phone = SignIn("bruno.lima@tallemex.test", "bruno123"))
             {
@@ -77,7 +77,7 @@ namespace TALLEMEX.Tests
         }
 
         [Fact]
-        public void Job52_ContactRequestsIgnoreAcceptAndAcceptAll()
+        public void ContactRequestsIgnoreAcceptAndAcceptAll()
         {
             using (var phone = SignIn("bruno.lima@tallemex.test", "bruno123"))
             {
@@ -110,7 +110,7 @@ namespace TALLEMEX.Tests
         }
 
         [Fact]
-        public void Job53_AddsAContactByQrCode()
+        public void AddsAContactByQrCode()
         {
             using (var phone = SignIn("bruno.lima@tallemex.test", "bruno123"))
             {
@@ -130,7 +130,7 @@ namespace TALLEMEX.Tests
         }
 
         [Fact]
-        public void Job54_ConversationsWithUnreadCount()
+        public void ConversationsWithUnreadCount()
         {
             using (var phone = SignIn("bruno.lima@tallemex.test", "bruno123"))
             {
@@ -143,7 +143,7 @@ namespace TALLEMEX.Tests
         }
 
         [Fact]
-        public void Job55_ChatSendsReceivesAndMarksRead()
+        public void ChatSendsReceivesAndMarksRead()
         {
             using (var phone = SignIn("bruno.lima@tallemex.test", "bruno123"))
             {
@@ -165,7 +165,7 @@ namespace TALLEMEX.Tests
         }
 
         [Fact]
-        public void Job56_MessageWithTheChatClosedIsNotifiedAndContactsStayOffline()
+        public void MessageWithTheChatClosedIsNotifiedAndContactsStayOffline()
         {
             var server = TALLEMEX.Server.ServerApp.Start("http://127.0.0.1:0");
             using (var phone = SignIn("bruno.lima@tallemex.test", "bruno123", Phone.Start(server.Urls.First())))

@@ -4,8 +4,8 @@ using Xunit;
 
 namespace TALLEMEX.Tests
 {
-    // Jobs 46-49: awards, voting and the satisfaction survey, each from the app's start against the server stand-in.
-    public class Jobs10Tests
+    // Awards, voting and the satisfaction survey, each from the app's start against the server stand-in.
+    public class VotingAndSurveyTests
     {
         // Signs in as Ana, accepts the terms, skips the card set-up and waits for the home tiles.
         static Phone Home()
@@ -41,7 +41,7 @@ namespace TALLEMEX.Tests
         static Phone Popup(Phone phone, string text, string button) =>
             phone.WaitFor(() => phone.Items.FirstOrDefault()?.Kind == "popup" && phone.Shows(text)).Tap(button).Pump();
 
-        // Job 46: the awards of the event are listed from the server.
+        // The awards of the event are listed from the server.
         [Fact]
         public void ListsTheAwards()
         {
@@ -52,7 +52,7 @@ namespace TALLEMEX.Tests
             }
         }
 
-        // Job 47: a vote for a candidate is registered; a second vote for the same award gets the server's refusal.
+        // A vote for a candidate is registered; a second vote for the same award gets the server's refusal.
         [Fact]
         public void VotesForACandidateOnceOnly()
         {
@@ -68,7 +68,7 @@ namespace TALLEMEX.Tests
             }
         }
 
-        // Job 48: one company per category goes through; the same company cannot take two categories.
+        // One company per category goes through; the same company cannot take two categories.
         [Fact]
         public void VotesForOneCompanyPerCategory()
         {
@@ -96,7 +96,7 @@ namespace TALLEMEX.Tests
             }
         }
 
-        // Job 48 with three categories: one company in each goes through.
+        // With three categories, one company in each goes through.
         [Fact]
         public void VotesForOneCompanyInEachOfThreeCategories()
         {
@@ -116,7 +116,7 @@ namespace TALLEMEX.Tests
             }
         }
 
-        // Job 49: the survey refuses to go blank, is sent with the written answer left empty, and then shows as answered.
+        // The survey refuses to go blank, is sent with the written answer left empty, and then shows as answered.
         [Fact]
         public void AnswersTheSurvey()
         {

@@ -7,8 +7,8 @@ using Xunit;
 
 namespace TALLEMEX.Tests
 {
-    // Jobs 32-45 (issue 9): participants, card exchange, sponsors and stands, each from the start through MainActivity.
-    public class Jobs09Tests
+    // Participants, card exchange, sponsors and stands, each from the start through MainActivity.
+    public class ParticipantsAndSponsorsTests
     {
         // Signs in as a seeded user and accepts the terms; the home tiles are then on the screen.
         static Phone SignIn(string email, string senha, Action<TALLEMEX.Server.Store> setUp = null)
@@ -48,7 +48,7 @@ namespace TALLEMEX.Tests
         }
 
         [Fact]
-        public void Job32_FlatParticipantsSearchAndFilterAtARelaxEvent()
+        public void FlatParticipantsSearchAndFilterAtARelaxEvent()
         {
             using var phone = Bruno(s => { s.Event0["tipoevento"] = 3088; s.UserByConvidado(90004)["checkin"] = false; });
             phone.Tap("PARTICIPANTES").WaitFor("Diego Alves");
@@ -66,7 +66,7 @@ namespace TALLEMEX.Tests
         }
 
         [Fact]
-        public void Job33_GroupedParticipantsSearchAndFilter()
+        public void GroupedParticipantsSearchAndFilter()
         {
             using var phone = Bruno();
             phone.Tap("PARTICIPANTES").WaitFor("Ana Souza");
@@ -78,7 +78,7 @@ namespace TALLEMEX.Tests
         }
 
         [Fact]
-        public void Job35_SponsorExportsParticipantsToExcel()
+        public void SponsorExportsParticipantsToExcel()
         {
             using var phone = Sponsor();
             phone.Tap("PARTICIPANTES").WaitFor("Ana Souza");
@@ -91,7 +91,7 @@ namespace TALLEMEX.Tests
         }
 
         [Fact]
-        public void Job34_ConfirmedParticipantsFromANotification()
+        public void ConfirmedParticipantsFromANotification()
         {
             using var phone = Bruno();
             var http = new System.Net.Http.HttpClient();
@@ -112,7 +112,7 @@ namespace TALLEMEX.Tests
         }
 
         [Fact]
-        public void Job36_CardExchangeReachesTheOtherUser()
+        public void CardExchangeReachesTheOtherUser()
         {
             using var phone = Bruno();
             phone.Tap("PARTICIPANTES").WaitFor("Ana Souza").Tap("Ana Souza").WaitFor("TROCAR CARTÃO DE VISITAS");
@@ -124,7 +124,7 @@ namespace TALLEMEX.Tests
         }
 
         [Fact]
-        public void Job37_CompanyCardExchangesWithAllMembers()
+        public void CompanyCardExchangesWithAllMembers()
         {
             // Ana has Carla's invitation, so exchanging with Órbita Cloud's members completes it.
             using var phone = SignIn("ana.souza@tallemex.test", "ana123");
@@ -135,7 +135,7 @@ namespace TALLEMEX.Tests
         }
 
         [Fact]
-        public void Job38_EmailAndCallAContact()
+        public void EmailAndCallAContact()
         {
             using var phone = Bruno();
             phone.Tap("≡").Tap("Contatos").WaitFor("Carla Mendes").Tap("Carla Mendes").WaitFor("ENVIAR E-MAIL").Tap("ENVIAR E-MAIL");
@@ -145,7 +145,7 @@ namespace TALLEMEX.Tests
         }
 
         [Fact]
-        public void Job39_BlockAndUnblockAContact()
+        public void BlockAndUnblockAContact()
         {
             using var phone = Bruno();
             phone.Tap("≡").Tap("Contatos").WaitFor("Carla Mendes").Tap("Carla Mendes").WaitFor("BLOQUEAR CONTATO");
@@ -157,7 +157,7 @@ namespace TALLEMEX.Tests
         }
 
         [Fact]
-        public void Job40_ParticipantReportAfterTheEvent()
+        public void ParticipantReportAfterTheEvent()
         {
             using var phone = Sponsor(s => { foreach (var a in s.Seed["agenda"].AsArray()) a["DataTermino"] = TALLEMEX.Server.Store.Iso(DateTime.Now.AddDays(-1)); });
             phone.Tap("Relatório de").WaitFor("Faça aqui o download");
@@ -170,7 +170,7 @@ namespace TALLEMEX.Tests
         }
 
         [Fact]
-        public void Job41_42_PartnerGridOpensSponsorDetailAndFolder()
+        public void PartnerGridOpensSponsorDetailAndFolder()
         {
             using var phone = Bruno();
             phone.Tap("EMPRESAS").WaitFor("Patrocinador Master");
@@ -180,7 +180,7 @@ namespace TALLEMEX.Tests
         }
 
         [Fact]
-        public void Job43_StandVisitByQrCode()
+        public void StandVisitByQrCode()
         {
             // both stands count on the progress gauge
             using var phone = Bruno(store => store.Seed["stands"][0]["possuimultiplo"] = true);

@@ -4,8 +4,8 @@ using Xunit;
 
 namespace TALLEMEX.Tests
 {
-    /// <summary>Jobs 1-13 (issue 7): start, sign-in and session, each run from MainActivity against the server stand-in.</summary>
-    public class Jobs07Tests
+    /// <summary>Start, sign-in and session, each run from MainActivity against the server stand-in.</summary>
+    public class SignInTests
     {
         internal static Phone SignIn(Phone phone, string email = "ana.souza@tallemex.test", string password = "ana123")
         {
@@ -15,7 +15,7 @@ namespace TALLEMEX.Tests
 
         internal static Phone AcceptTerms(Phone phone) => phone.WaitFor("Aceitar", 20).Tap("Aceitar").WaitFor(() => !phone.Shows("Aceitar"));
 
-        // Job 1: no saved token shows the login page; after a sign-in a new start opens the main shell.
+        // No saved token shows the login page; after a sign-in a new start opens the main shell.
         [Fact]
         public void StartShowsLoginThenTheMainShellOnceSignedIn()
         {
@@ -30,7 +30,7 @@ namespace TALLEMEX.Tests
             Assert.False(phone.Shows("Esqueci minha senha"));
         }
 
-        // Job 3: the e-mail sign-in, with the code's own alerts for a malformed e-mail and a wrong password.
+        // The e-mail sign-in, with the code's own alerts for a malformed e-mail and a wrong password.
         [Fact]
         public void EmailSignInAlertsOnBadInput()
         {
@@ -43,7 +43,7 @@ namespace TALLEMEX.Tests
             Assert.False(phone.Shows("Esqueci minha senha"));
         }
 
-        // Job 7: password recovery; an address the server does not know gets the code's warning.
+        // Password recovery; an address the server does not know gets the code's warning.
         [Fact]
         public void PasswordRecoveryForAKnownAddressOnly()
         {
@@ -55,7 +55,7 @@ namespace TALLEMEX.Tests
             Assert.False(phone.Shows("RECUPERAR SENHA"));
         }
 
-        // Job 9: refusing the terms of use signs the user out to the login page.
+        // Refusing the terms of use signs the user out to the login page.
         [Fact]
         public void RefusingTheTermsLogsOut()
         {
@@ -81,7 +81,7 @@ namespace TALLEMEX.Tests
             return phone;
         }
 
-        // Jobs 4 and 5: a scanned badge asks the last three digits of the mobile on record; a wrong answer is refused, the right one signs in.
+        // A scanned badge asks the last three digits of the mobile on record; a wrong answer is refused, the right one signs in.
         [Fact]
         public void QrSignInChecksTheLastDigitsOfTheMobile()
         {
@@ -94,7 +94,7 @@ namespace TALLEMEX.Tests
             Assert.Equal(502, phone.Store.SessionOf(Xamarin.Forms.Application.Current.Properties["Token"] as string)?.Usuario);
         }
 
-        // Job 4: a badge whose guest has no mobile on record gets the code's alert; back at the login the scanner reads the next badge.
+        // A badge whose guest has no mobile on record gets the code's alert; back at the login the scanner reads the next badge.
         [Fact]
         public void QrSignInWithoutMobileAlertsAndScansAgain()
         {
@@ -107,7 +107,7 @@ namespace TALLEMEX.Tests
             Assert.Equal(90004, phone.Store.SessionOf(Xamarin.Forms.Application.Current.Properties["Token"] as string)?.Convidado);
         }
 
-        // Job 4: a QR sign-in tried off-line gets the code's notice and leaves the login page usable; the e-mail sign-in then works.
+        // A QR sign-in tried off-line gets the code's notice and leaves the login page usable; the e-mail sign-in then works.
         [Fact]
         public void QrSignInOfflineLeavesTheLoginUsable()
         {
@@ -127,7 +127,7 @@ namespace TALLEMEX.Tests
 
         static System.Text.Json.Nodes.JsonObject LastSms(Phone phone) { lock (phone.Store.Lock) return phone.Store.SmsSent["11912345678"]; }
 
-        // Job 6: the mobile number gets a 4-digit code through the SMS gateway; back returns to the login, resend sends a new code, the code signs in.
+        // The mobile number gets a 4-digit code through the SMS gateway; back returns to the login, resend sends a new code, the code signs in.
         [Fact]
         public void SmsSignInWithBackAndResend()
         {
@@ -141,7 +141,7 @@ namespace TALLEMEX.Tests
             Assert.Equal(502, phone.Store.SessionOf(Xamarin.Forms.Application.Current.Properties["Token"] as string)?.Usuario);
         }
 
-        // Job 6 in Spanish: a full number in the Spanish format the page shows gets the SMS code step.
+        // The SMS sign-in in Spanish: a full number in the Spanish format the page shows gets the SMS code step.
         [Fact]
         public void SmsSignInInSpanish()
         {
@@ -156,7 +156,7 @@ namespace TALLEMEX.Tests
 
         static Phone Language(Phone phone, string name) { phone.Items.First(i => i.Kind == "picker").Type(name); return phone; }
 
-        // Job 8: the language picked on the login page translates it and the screens after it; Portuguese comes back the same way.
+        // The language picked on the login page translates it and the screens after it; Portuguese comes back the same way.
         [Fact]
         public void LanguageChoiceTranslatesTheScreens()
         {

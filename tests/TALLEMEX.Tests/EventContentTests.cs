@@ -11,14 +11,14 @@ using Xunit;
 
 namespace TALLEMEX.Tests
 {
-    // Issue 8, jobs 14-31: the side menu, the home tiles and the event content, each from the app's start against the server stand-in.
-    public sealed class Jobs08Tests : IDisposable
+    // The side menu, the home tiles and the event content, each from the app's start against the server stand-in.
+    public sealed class EventContentTests : IDisposable
     {
         readonly WebApplication server;
         readonly string host;
         readonly Store store;
 
-        public Jobs08Tests()
+        public EventContentTests()
         {
             server = ServerApp.Start("http://127.0.0.1:0");
             host = server.Urls.First();
@@ -55,7 +55,7 @@ namespace TALLEMEX.Tests
         JsonObject Ana => store.UserByConvidado(90001);
 
         [Fact]
-        public void Job14_SideMenuOpensTheSections()
+        public void SideMenuOpensTheSections()
         {
             using var phone = SignIn();
             phone.Tap("≡");
@@ -65,7 +65,7 @@ namespace TALLEMEX.Tests
         }
 
         [Fact]
-        public void Job15_HomeTilesAndQuickRating()
+        public void HomeTilesAndQuickRating()
         {
             using var phone = SignIn();
             On<DetailPage>(phone, "PARTICIPANTES");
@@ -78,7 +78,7 @@ namespace TALLEMEX.Tests
 
         // At an event named Relax the kept tiles still open their own pages.
         [Fact]
-        public void Job15_HomeTilesAtARelaxEvent()
+        public void HomeTilesAtARelaxEvent()
         {
             store.Event0["nomeevento"] = "Encontro Relax de Líderes de TI";
             using var phone = SignIn();
@@ -87,7 +87,7 @@ namespace TALLEMEX.Tests
         }
 
         [Fact]
-        public void Job16_EventInformationBeforeTheEvent()
+        public void EventInformationBeforeTheEvent()
         {
             store.Event0["eventoAtivo"] = false;
             using var phone = SignIn();
@@ -96,7 +96,7 @@ namespace TALLEMEX.Tests
         }
 
         [Fact]
-        public void Job17_TechnicalActivitiesListDetailAndPdf()
+        public void TechnicalActivitiesListDetailAndPdf()
         {
             using var phone = SignIn();
             Menu(phone, "Informações Gerais");
@@ -105,7 +105,7 @@ namespace TALLEMEX.Tests
         }
 
         [Fact]
-        public void Job18_GeneralInformationOfAnInsightEvent()
+        public void GeneralInformationOfAnInsightEvent()
         {
             store.Event0["tipoevento"] = 3084;
             using var phone = SignIn();
@@ -114,7 +114,7 @@ namespace TALLEMEX.Tests
         }
 
         [Fact]
-        public void Job19_AgendaByDay()
+        public void AgendaByDay()
         {
             // an activity on the same day number of a later month (the next that has it) stays off today's list
             var day = Enumerable.Range(1, 12).Select(DateTime.Today.AddMonths).First(d => d.Day == DateTime.Today.Day);
@@ -131,7 +131,7 @@ namespace TALLEMEX.Tests
 
         // Off-line the agenda comes from the backup of the last load and says so.
         [Fact]
-        public void Job19_AgendaOfflineFromTheBackup()
+        public void AgendaOfflineFromTheBackup()
         {
             using var phone = SignIn();
             Menu(phone, "Agenda");
@@ -148,7 +148,7 @@ namespace TALLEMEX.Tests
         }
 
         [Fact]
-        public void Job20_AgendaItemDetail()
+        public void AgendaItemDetail()
         {
             using var phone = SignIn();
             Menu(phone, "Agenda");
@@ -163,7 +163,7 @@ namespace TALLEMEX.Tests
         }
 
         [Fact]
-        public void Job21_SwitchToTheCompanionAgenda()
+        public void SwitchToTheCompanionAgenda()
         {
             using var phone = SignIn();
             Menu(phone, "Agenda");
@@ -176,7 +176,7 @@ namespace TALLEMEX.Tests
         }
 
         [Fact]
-        public void Job22_NewsListAndArticle()
+        public void NewsListAndArticle()
         {
             using var phone = SignIn();
             Menu(phone, "Notícias");
@@ -191,7 +191,7 @@ namespace TALLEMEX.Tests
         }
 
         [Fact]
-        public void Job23_SuccessCases()
+        public void SuccessCases()
         {
             var aCase = store.Seed["materias"].AsArray().First(m => (bool)m["case"]);
             using var phone = SignIn();
@@ -201,7 +201,7 @@ namespace TALLEMEX.Tests
         }
 
         [Fact]
-        public void Job24_ActivitySignUpAndCancellation()
+        public void ActivitySignUpAndCancellation()
         {
             using var phone = SignIn();
             Menu(phone, "Inscrição de Atividades");
@@ -216,7 +216,7 @@ namespace TALLEMEX.Tests
         }
 
         [Fact]
-        public void Job25_LodgingFlightsAndTransfer()
+        public void LodgingFlightsAndTransfer()
         {
             using var phone = SignIn();
             Menu(phone, "Hospedagem & transfer");
@@ -229,7 +229,7 @@ namespace TALLEMEX.Tests
         }
 
         [Fact]
-        public void Job26_RegistrationWebPage()
+        public void RegistrationWebPage()
         {
             store.Event0["eventoAtivo"] = false;
             using var phone = SignIn();
@@ -239,7 +239,7 @@ namespace TALLEMEX.Tests
         }
 
         [Fact]
-        public void Job27_TransparencyWebPage()
+        public void TransparencyWebPage()
         {
             using var phone = SignIn();
             Menu(phone, "Transparência & Dados");
@@ -247,7 +247,7 @@ namespace TALLEMEX.Tests
         }
 
         [Fact]
-        public void Job28_Seating()
+        public void Seating()
         {
             Ana["tipoconvidadocodigo"] = (int)_TALLEMEX.Models.Enums.TipoConvidadoEnum.Presidente;
             using var phone = SignIn();
@@ -256,7 +256,7 @@ namespace TALLEMEX.Tests
         }
 
         [Fact]
-        public void Job29_FraternoPoints()
+        public void FraternoPoints()
         {
             store.Visitas.Add((90001, 301));
             using var phone = SignIn();
@@ -266,7 +266,7 @@ namespace TALLEMEX.Tests
         }
 
         [Fact]
-        public void Job30_ParticipationCertificate()
+        public void ParticipationCertificate()
         {
             store.Respostas[90001] = new System.Collections.Generic.Dictionary<string, string> { ["1"] = "5" };
             foreach (var a in store.Seed["agenda"].AsArray()) a["DataInicio"] = Store.Iso(DateTime.Now.AddDays(-1));
@@ -279,7 +279,7 @@ namespace TALLEMEX.Tests
         }
 
         [Fact]
-        public void Job31_ViewAndShareAPdf()
+        public void ViewAndShareAPdf()
         {
             var shared = Xamarin.Essentials.Share.Shared.Count;
             using var phone = SignIn();

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace TALLEMEX.Tests
 {
-    public class Jobs13Tests
+    public class CardSettingsTests
     {
         // Waits until the page on the screen, with no popup or dialog over it, is of the type and its view model has loaded.
         static T Loaded<T>(Phone phone) where T : Page
@@ -57,7 +57,7 @@ namespace TALLEMEX.Tests
             return null;
         }
 
-        // Job 67: the first access asks for the card exchange; the sharing chosen is kept by the server and home opens.
+        // The first access asks for the card exchange; the sharing chosen is kept by the server and home opens.
         [Fact]
         public void FirstAccessEnablesTheCardExchange()
         {
@@ -69,7 +69,7 @@ namespace TALLEMEX.Tests
             Assert.Equal((true, false, true), ((bool)consent["emailaccept"], (bool)consent["phoneaccept"], (bool)consent["exchangecardaccept"]));
         }
 
-        // Job 63: the settings show the card as the server keeps it (colours, name), the version and the actions.
+        // The settings show the card as the server keeps it (colours, name), the version and the actions.
         [Fact]
         public void SettingsShowTheServersCard()
         {
@@ -79,7 +79,7 @@ namespace TALLEMEX.Tests
             Assert.True(phone.Shows("Versão 0.1") && phone.Shows("PERSONALIZAR CARTÃO") && phone.Shows("LOGOUT"));
         }
 
-        // Job 64: tapping the card offers camera or gallery; a cancelled pick sends nothing, a photo taken reaches the
+        // Tapping the card offers camera or gallery; a cancelled pick sends nothing, a photo taken reaches the
         // server and the card shows it.
         [Fact]
         public void PhotoTakenReachesTheServerAndTheCard()
@@ -102,7 +102,7 @@ namespace TALLEMEX.Tests
             Assert.EndsWith("/public/uploads/" + upload.Key, Card(phone).Img);
         }
 
-        // Job 65: a nickname with digits is refused; a valid one, the phone and its sharing are kept by the server.
+        // A nickname with digits is refused; a valid one, the phone and its sharing are kept by the server.
         [Fact]
         public void CardSettingsRefuseDigitsAndSaveNicknameAndPhone()
         {
@@ -120,7 +120,7 @@ namespace TALLEMEX.Tests
             Assert.Equal(("Aninha", "(11) 95555-4444", true), ((string)user["apelidopessoa"], (string)user["celularusuario"], (bool)phone.Store.Consents[501]["phoneaccept"]));
         }
 
-        // Job 66: a colour code too short is refused; a valid one with black text is kept by the server and the card shows it.
+        // A colour code too short is refused; a valid one with black text is kept by the server and the card shows it.
         [Fact]
         public void CardColoursRefuseAShortCodeAndSave()
         {

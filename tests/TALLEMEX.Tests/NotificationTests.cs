@@ -10,7 +10,7 @@ using Xunit;
 
 namespace TALLEMEX.Tests
 {
-    public class Jobs12Tests
+    public class NotificationTests
     {
         // Signs Ana in, accepts the terms and enables the card exchange: the main shell with its toolbar is on the screen.
         static Phone SignIn()
@@ -45,7 +45,7 @@ namespace TALLEMEX.Tests
         static Android.Service.Notification.StatusBarNotification[] Shown() =>
             Android.App.NotificationManager.FromContext(Android.App.Application.Context).GetActiveNotifications();
 
-        // Jobs 57, 70: the bell carries the unread count; tapping it lists the user's notifications.
+        // The bell carries the unread count; tapping it lists the user's notifications.
         [Fact]
         public void BellShowsTheUnreadCountAndOpensTheList()
         {
@@ -55,7 +55,7 @@ namespace TALLEMEX.Tests
             Assert.IsType<_TALLEMEX.View.NotificacaoPage>(phone.Page);
         }
 
-        // Jobs 69, 68, 61, 58: the token is registered at sign-in, a push for the user reaches the phone as a system
+        // The token is registered at sign-in, a push for the user reaches the phone as a system
         // notification, and tapping it opens the app on the notification, which is then read and its push cancelled.
         [Fact]
         public void PushReachesThePhoneAndOpensTheNotification()
@@ -72,7 +72,7 @@ namespace TALLEMEX.Tests
             phone.WaitFor(() => sent().Length == 0).WaitFor("Notificação (1)");
         }
 
-        // Job 71: every page shown counts one more use of its name.
+        // Every page shown counts one more use of its name.
         [Fact]
         public void PagesCountTheirUse()
         {
@@ -93,7 +93,7 @@ namespace TALLEMEX.Tests
             phone.WaitFor(() => phone.Page is _TALLEMEX.View.NotificacoesDetailPage).WaitFor("Confira.");
         }
 
-        // Job 59: the action button opens the notification's link in the browser ("CLIQUE AQUI"), or the app page its label names.
+        // The action button opens the notification's link in the browser ("CLIQUE AQUI"), or the app page its label names.
         [Fact]
         public void NotificationActionOpensTheLinkOrThePage()
         {
@@ -105,7 +105,7 @@ namespace TALLEMEX.Tests
             phone.WaitFor("Agenda").Tap("Agenda").WaitFor(() => phone.Page is _TALLEMEX.View.AgendaPage);
         }
 
-        // Job 62: a category turned off in the settings is kept by the server, which then holds back its pushes.
+        // A category turned off in the settings is kept by the server, which then holds back its pushes.
         [Fact]
         public void PreferenceTurnedOffStopsThePushes()
         {
@@ -118,7 +118,7 @@ namespace TALLEMEX.Tests
             Assert.Equal(0, Fetch(phone, "user=501"));
         }
     
-        // Job 60: accepting a card-exchange request from its notification completes the exchange and tells the inviter.
+        // Accepting a card-exchange request from its notification completes the exchange and tells the inviter.
         [Fact]
         public void AcceptingACardRequestTellsTheInviter()
         {

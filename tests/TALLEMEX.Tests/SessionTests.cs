@@ -7,19 +7,19 @@ using Xunit;
 
 namespace TALLEMEX.Tests
 {
-    /// <summary>Jobs 10-13 (issue 7): the session's end and the current event, each run from MainActivity against the server stand-in.</summary>
-    public class Jobs07SessionTests
+    /// <summary>The session's end and the current event, each run from MainActivity against the server stand-in.</summary>
+    public class SessionTests
     {
         // Bruno has his card-exchange choice on record: after the terms he lands on the home page.
-        static Phone SignIn(Phone phone) => Jobs07Tests.SignIn(phone, "bruno.lima@tallemex.test", "bruno123");
+        static Phone SignIn(Phone phone) => SignInTests.SignIn(phone, "bruno.lima@tallemex.test", "bruno123");
 
-        static Phone AcceptTerms(Phone phone) => Jobs07Tests.AcceptTerms(phone);
+        static Phone AcceptTerms(Phone phone) => SignInTests.AcceptTerms(phone);
 
         static Phone Home() { var phone = Phone.Start(); AcceptTerms(SignIn(phone)).WaitFor(() => phone.Page is DetailPage); return phone; }
 
         static string Backup(Phone phone, string model) => Path.Combine(phone.DataDir, "backup", "data.backupLast" + model + ".CIO");
 
-        // Job 10: a login saved more than 15 days ago is refused at the next start: the alert, the push registration removed, the login page.
+        // A login saved more than 15 days ago is refused at the next start: the alert, the push registration removed, the login page.
         [Fact]
         public void ALoginOlderThan15DaysMustBeRedone()
         {
@@ -34,7 +34,7 @@ namespace TALLEMEX.Tests
             Assert.DoesNotContain("502", phone.Store.PushTokens.Values);
         }
 
-        // Job 10: every page checks the backed-up token; a page opened once it is gone leads to the login page.
+        // Every page checks the backed-up token; a page opened once it is gone leads to the login page.
         [Fact]
         public void APageOpenedWithoutTheTokenLeadsToLogin()
         {
@@ -44,7 +44,7 @@ namespace TALLEMEX.Tests
             phone.Tap("AGENDA").WaitFor("Esqueci minha senha", 20);
         }
 
-        // Job 11: the first signed-in start stores the server's version; a newer one then prompts on resume and at start.
+        // The first signed-in start stores the server's version; a newer one then prompts on resume and at start.
         // "Fechar" closes the app and keeps the old version (so it prompts again); "Ok" opens the store and closes the app.
         [Fact]
         public void ANewerServerVersionPromptsToUpdate()
@@ -64,7 +64,7 @@ namespace TALLEMEX.Tests
             Assert.Contains("\"versioncode\":2", File.ReadAllText(Backup(phone, "VersionAppModel")));
         }
 
-        // Job 12: LOGOUT on the settings page, confirmed, removes the push registration and the user's data; the next start asks for a login.
+        // LOGOUT on the settings page, confirmed, removes the push registration and the user's data; the next start asks for a login.
         [Fact]
         public void LogoutFromTheSettingsPage()
         {
@@ -78,7 +78,7 @@ namespace TALLEMEX.Tests
             phone.WaitFor("Esqueci minha senha", 20);
         }
 
-        // Job 13: Bruno's events are listed by date; tapping the next one makes it current (its information page, as it has
+        // Bruno's events are listed by date; tapping the next one makes it current (its information page, as it has
         // not begun), and a "Semana do conhecimento" entry opens that programme's page.
         [Fact]
         public void ChangeTheCurrentEventAndOpenTheKnowledgeWeek()
