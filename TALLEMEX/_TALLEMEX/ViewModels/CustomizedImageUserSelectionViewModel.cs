@@ -264,6 +264,7 @@ namespace _TALLEMEX.ViewModels
                             }
                         }
 
+                        stream.Dispose();
                         results.Dispose();
                     }
                 }
@@ -309,6 +310,7 @@ namespace _TALLEMEX.ViewModels
                                 if (master.Detail.Navigation.NavigationStack.LastOrDefault() is ConfigVisitCardPage configPage)
                                     configPage.ImgUser.Source = imageSource;
                             }
+                            stream.Dispose();
                             results.Dispose();
                         }
                     }
