@@ -69,6 +69,7 @@ namespace TALLEMEX.Tests
         {
             using var phone = SignIn();
             On<DetailPage>(phone, "PARTICIPANTES");
+            Assert.Single(phone.Items, i => i.CanTap && i.Text == "QR\nCODE");
             phone.Tap("HOSPEDAGEM");
             On<HospedagemPage>(phone, "Hotel Central");
             Menu(phone, "Principal");

@@ -516,22 +516,6 @@ namespace _TALLEMEX.UI.Menu
                     CollorButton = Color.FromHex("#d89827"),
                     ImageButton = "votacoes.svg",
                     typePage = (new PremiosVotacoesPage()).GetType()
-                },
-                new DetailButtons(){
-                    CommandButton = new Command(
-                    execute: async () =>
-                    {
-                        await ExecuteQRCODESCANCommand(baseModel,EventoAtual);
-                    },
-                    canExecute: () =>
-                    {
-                        return IsEnabled;
-                    }),
-                    LabelButton = ("QR" + Environment.NewLine  + "CODE").ToUpper(),
-
-                    CollorButton = Color.FromHex("#aa007a"),
-                    ImageButton = "qr_code_icon.svg",
-                    typePage = (new QrCodeScanPage()).GetType()
                 }
             };
 
