@@ -20,7 +20,7 @@ namespace _TALLEMEX.UI.Controls
             Device.StartTimer(new TimeSpan(0, 0, 0, 3, 0), () =>
             {
                 scanPage.zxing.AutoFocus();
-                return true;
+                return scanPage.Parent != null;
             });
 
             return scanPage;
@@ -37,7 +37,7 @@ namespace _TALLEMEX.UI.Controls
             Device.StartTimer(new TimeSpan(0, 0, 0, 3, 0), () =>
             {
                 scanPage.AutoFocus();
-                return true;
+                return scanPage.Parent != null;
             });
 
             return scanPage;
