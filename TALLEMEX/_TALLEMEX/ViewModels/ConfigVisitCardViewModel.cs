@@ -178,7 +178,8 @@ namespace _TALLEMEX.ViewModels
                         if (d1)
                         {
                             Userdate.emailusuario = Email;
-                            Userdate.telefoneusuario = Telefone;
+                            if (!string.IsNullOrEmpty(Telefone))
+                                Userdate.telefoneusuario = Telefone;
                         }
                         await Navigation.PopAsync();
                     }
