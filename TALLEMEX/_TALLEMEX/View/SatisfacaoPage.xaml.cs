@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using FFImageLoading.Forms;
 using _TALLEMEX.UI.Controls;
 using _TALLEMEX.ViewModels;
 using Xamarin.Forms;
